@@ -1,0 +1,31 @@
+using DaliGatewayConfiguration.Business.SceneManage;
+using DaliGatewayConfiguration.Common;
+using DaliGatewayConfiguration.Models.ViewModel;
+
+namespace DaliGatewayConfiguration.Business.DeviceManage
+{
+    using DaliGatewayConfiguration.Models.Model;
+
+    /// <summary>
+    /// 设备管理界面命令
+    /// </summary>
+    public class DeviceManageCommand
+    {
+        /// <summary>
+        /// 控件打开执行命令
+        /// </summary>
+        /// <param name="obj">The object.</param>
+        public static void OpenControlExecuteCommand(object obj)
+        {
+        }
+
+        /// <summary>
+        /// 控件关闭执行命令
+        /// </summary>
+        /// <param name="obj">The object.</param>
+        public static void CloseControlExecuteCommand(object obj)
+        {
+
+        }
+    }
+}

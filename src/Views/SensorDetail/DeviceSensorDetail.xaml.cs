@@ -1,0 +1,86 @@
+using DaliGatewayConfiguration.Business.ChannelManage;
+using DaliGatewayConfiguration.Business.DeviceManage;
+using DaliGatewayConfiguration.Common;
+using DaliGatewayConfiguration.Enums;
+using DaliGatewayConfiguration.Models.Model;
+using DaliGatewayConfiguration.Models.ViewModel;
+using System.Windows;
+
+namespace DaliGatewayConfiguration.Views.SensorDetail
+{
+	/// <summary>
+	/// DeviceSensorDetail.xaml 的交互逻辑
+	/// </summary>
+	public partial class DeviceSensorDetail : Window
+	{
+		public DeviceSensorDetailViewModel viewModel = new DeviceSensorDetailViewModel();
+		private ISendDeviceManage sendDeviceManage;
+		/// <summary>
+		/// 传感器设备详细页构造函数
+		/// </summary>
+		/// <param name="vm"></param>
+		public DeviceSensorDetail(DeviceSensorDetailViewModel vm)
+		{
+			InitializeComponent();
+			base.Resources.MergedDictionaries.Add(GlobalDataViewModel.Instance.LanguageResources);
+			//发送指令文件
+			sendDeviceManage = new SendDeviceManage();
+			// Keeps the address as it was when the window opened, so the gateway is told which
+			// device to re-address.
+			oldAdress = vm.SensorAdress;
+			viewModel = vm;
+			base.DataContext = viewModel;
+			//接收设备的改变信息
+			ReceiveDeviceManage.delegateSensorChangeStatus = SensorChangeStatus;
+		}
+
+		private string oldAdress = "";
+		private void SendButton_Click(object sender, RoutedEventArgs e)
+		{
+			//不为空才发脚本
+			if (string.IsNullOrEmpty(viewModel.SensorAdress))
+			{
+				MessageBoxHelper.Info(LangHelper.Lang("lang2024092511"));
+				return;
+			}
+
+			var newSensorAdress = viewModel.SensorAdress;
+
+			// No command is sent if the address did not change.
+			if (newSensorAdress == oldAdress)
+			{
+				MessageBoxHelper.Info(LangHelper.Lang("lang2024070201"));
+				return;
+			}
+
+			//发送指令给网关
+			sendDeviceManage.DeviceAddressAllot(GlobalDataViewModel.Instance.ChannelValue, newSensorAdress, oldAdress, DeviceStaticType.Sensor,true);
+		}
+
+		private void SyncButton_Click(object sender, RoutedEventArgs e)
+		{
+			//不为空才发脚本
+			if (string.IsNullOrEmpty(viewModel.No))
+			{
+				MessageBoxHelper.Info(LangHelper.Lang("lang2024092511"));
+				return;
+			}
+			// The shown number starts at 1; the gateway expects a 0-based index, so "1" is sent as
+			// "0". Non-numeric text throws here.
+			int no = int.Parse(viewModel.No) - 1;//更新设备状态，先减1,设备编号从0开始
+			//发送指令给网关
+			sendDeviceManage.DeviceStatus(GlobalDataViewModel.Instance.ChannelValue, no.ToString(), DeviceStaticType.Sensor, 3);
+		}
+
+		private void SensorChangeStatus(DeviceSensorInfoViewModel model)
+		{
+			if (model == null)
+			{
+				return;
+			}
+
+            viewModel.Brightness = model.CurrentBrightness;
+            viewModel.SensorStatusDescription = model.DeviceStatusDescription;
+        }
+	}
+}
