@@ -1,9 +1,7 @@
-using DaliGatewayConfiguration.Constants;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.Model.EtsData;
 using DaliGatewayConfiguration.Models.ViewModel;
-using DaliGatewayConfiguration.UserControls;
 using DaliGatewayConfiguration.Views;
 using Knx.Ets.Sdk.Project;
 using System;

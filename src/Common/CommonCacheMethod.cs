@@ -3,7 +3,6 @@ using DaliGatewayConfiguration.Models;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.Model.EtsData;
 using DaliGatewayConfiguration.Models.ViewModel;
-using Knx.Ets.Sdk.Plugin;
 using Microsoft.Win32;
 using System.Collections.Generic;
 using System.Linq;

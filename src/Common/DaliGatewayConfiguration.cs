@@ -8,12 +8,9 @@ using System.Reflection;
 using System.Web.UI;
 using System.Windows.Controls;
 using Knx.Ets.Sdk.Project;
-using DaliGatewayConfiguration.Constants;
 using DaliGatewayConfiguration.Models.Model.EtsData;
-using DaliGatewayConfiguration.UserControls;
 using DaliGatewayConfiguration.Enums;
 using Microsoft.Win32;
-using DaliGatewayConfiguration.Helper;
 
 namespace DaliGatewayConfiguration.Common
 {

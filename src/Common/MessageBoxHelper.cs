@@ -1,4 +1,3 @@
-using DaliGatewayConfiguration.Constants;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;

@@ -1,7 +1,6 @@
 using DaliGatewayConfiguration.Business.DeviceManage;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
-using DaliGatewayConfiguration.Models.Config;
 using DaliGatewayConfiguration.Models.ViewModel;
 using System;
 using System.Windows.Input;
@@ -371,7 +370,7 @@ public class UpdateAddressCommand : UpdateAddressViewModel
                 CurrentAddressImage = "NoLamp";
             }
         }
-        _ = sendDeviceManage.DeviceControl(comId, address, "0", "swh", data, DeviceStaticType.Control);
+        sendDeviceManage.DeviceControl(comId, address, "0", "swh", data, DeviceStaticType.Control);
     }
 
     /// <summary>

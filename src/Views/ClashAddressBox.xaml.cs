@@ -3,6 +3,7 @@ using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.KnxComm;
 using DaliGatewayConfiguration.Models.Model;
+using DaliGatewayConfiguration.Models.ViewModel;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;

@@ -17,7 +17,6 @@ using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;
 using DaliGatewayConfiguration.Models.ViewModel.DeviceManage;
 using DaliGatewayConfiguration.Views;
-using DaliGatewayConfiguration.Views.Controls;
 using Knx.Ets.Sdk.Project;
 using System.IO.Compression;
 using System.IO;

@@ -5,8 +5,6 @@ using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.Model.EtsData;
 using DaliGatewayConfiguration.Models.ViewModel;
-using DaliGatewayConfiguration.Views.Buttons;
-using DaliGatewayConfiguration.Views.CustomPopup;
 using DaliGatewayConfiguration.Views.DeviceDetail;
 using DaliGatewayConfiguration.Views.Selector;
 using Microsoft.Win32;

@@ -3,7 +3,6 @@ using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.Model.EtsData;
-using DaliGatewayConfiguration.Models.Model.Language;
 using DaliGatewayConfiguration.Models.ViewModel;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using DaliGatewayConfiguration.Common;
-using DaliGatewayConfiguration.Helper;
 using DaliGatewayConfiguration.Models.ViewModel;
 using System;
 using System.Collections.Generic;

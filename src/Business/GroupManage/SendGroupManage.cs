@@ -1,4 +1,3 @@
-using DaliGatewayConfiguration.Business.DeviceControl;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.KnxComm;

@@ -1,11 +1,8 @@
-using DaliGatewayConfiguration.Business.DeviceControl;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;
 using DaliGatewayConfiguration.KnxComm;
-using DaliGatewayConfiguration.UiService;
-using JALRATIX_DALI2_Gateway_Configuration.Resources.LanguageResources;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.ViewModel;
-using DaliGatewayConfiguration.Views.Upgrade;
+using static DaliGatewayConfiguration.Views.Upgrade;
 
 namespace DaliGatewayConfiguration.Business.UpgradationManage
 {

@@ -1,7 +1,6 @@
 using DaliGatewayConfiguration.Business.DeviceManage;
 using DaliGatewayConfiguration.Business.GroupManage;
 using DaliGatewayConfiguration.Business.SceneManage;
-using DaliGatewayConfiguration.ClassifyModel;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.Model;

@@ -1,4 +1,3 @@
-using DaliGatewayConfiguration.Business.LocalCache;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,5 @@
 using DaliGatewayConfiguration.Business.DeviceManage;
+using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;

@@ -1,4 +1,3 @@
-using DaliGatewayConfiguration.Business.ChannelManage;
 using DaliGatewayConfiguration.Business.DeviceManage;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
