@@ -3,7 +3,7 @@ using System.Text;
 
 namespace DaliGatewayConfiguration.Common
 {
-    public class ByteHelper
+    public static class ByteHelper
     {
 
         /// <summary>
@@ -12,7 +12,7 @@ namespace DaliGatewayConfiguration.Common
         /// <param name="data">指令</param>
         /// <param name="index">开始位</param>
         /// <param name="value">改变的值</param>
-        public static byte SetBitValueByStartLow(byte data, int index, bool value)
+        public static byte SetBitValueByStartLow(this byte data, int index, bool value)
         {
             if (index > 8 || index < 1)
             {

@@ -200,8 +200,8 @@ namespace DaliGatewayConfiguration.Common
                                 var fun3 = errorInfo.Fun.StringToEnum<GroupManageFunEnum>();
                                 switch (fun3)
                                 {
-                                    case GroupManageFunEnum.AskConfigValue:
-                                    case GroupManageFunEnum.ConfigValue:
+                                    case GroupManageFunEnum.AskDeviceGroupConfig:
+                                    case GroupManageFunEnum.DeviceGroupConfig:
                                         var val = DeviceManageError(errorInfo.Data);
                                         items.Add(val);
                                         break;

@@ -550,7 +550,7 @@ namespace DaliGatewayConfiguration.KnxComm
                     int sid = GlobalDataModel.GetSessionId;
                     // This header is built only to measure its length. fl and fd are empty here,
                     // and the real segment frame is rebuilt per piece in SendUpgradeSegmentKnx.
-                    var cd = $"{sid};cmd={(int)CmdEnum.Upgrade};fun={(int)UpgradeManageFunEnum.Segment};pst=0;deviceid={deviceId},fn={blockNum},fg=0,fl=,fd=;"; // 分包指令的数据段长度
+                    var cd = $"{sid};cmd={(int)CmdEnum.Update};fun={(int)UpgradationManageFunEnum.FirmwareData};pst=0;deviceid={deviceId},fn={blockNum},fg=0,fl=,fd=;"; // 分包指令的数据段长度
                     var cdBytes = Encoding.ASCII.GetBytes(cd);
                     // Room left for hex payload in a 250-character frame after the header and 3
                     // more characters. Each byte becomes two hex characters, so an odd length
@@ -678,7 +678,7 @@ namespace DaliGatewayConfiguration.KnxComm
                 }
 
                 var origion =
-                      $"{sid};cmd={(int)CmdEnum.Upgrade};fun={(int)UpgradeManageFunEnum.Segment};pst=0;deviceid={deviceId},fn={blickCount},fg={(int)flag},fl={cLen},fd={dc};";
+                      $"{sid};cmd={(int)CmdEnum.Update};fun={(int)UpgradationManageFunEnum.FirmwareData};pst=0;deviceid={deviceId},fn={blickCount},fg={(int)flag},fl={cLen},fd={dc};";
                 // Frame layout is '#', the text, the CRC8 of the text's ASCII bytes, then '*'. The
                 // '*' is also what replies are split on.
                 var origionEdit = "#" + origion + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(origion)) + "*"; //开始符+EDC+结束符

@@ -139,7 +139,7 @@ namespace DaliGatewayConfiguration.Views
                 return;
             }
 
-            if (upgradeModel.IsAmpleSpace == UpgradeSpaceEnum.NO)
+            if (upgradeModel.IsAmpleSpace == UpgradeSpaceEnum.NOT)
             {
                 MessageBoxHelper.Info(LangHelper.Lang("lang2024070506"));
                 return;

@@ -74,10 +74,10 @@ namespace DaliGatewayConfiguration.Business.SystemManage
         public void AskMcuBaseInfo()
         {
             int sessionId = GlobalDataModel.GetSessionId;
-            string data = $"{sessionId};cmd={(byte)CmdEnum.System};fun={(int)SystemManageFunEnum.AskMcuBaseInfo};pst=0;";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.System};fun={(int)SystemManageFunEnum.McuInfo};pst=0;";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
-            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.System, (int)SystemManageFunEnum.AskMcuBaseInfo);
+            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.System, (int)SystemManageFunEnum.McuInfo);
         }
     }
 }

@@ -23,10 +23,10 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
             // Frame layout is "#" + payload + CRC-8 of the ASCII payload + "*"; the checksum
             // covers everything between the delimiters, so any payload change must happen before
             // it is computed.
-            string data = $"{sessionId};cmd={(byte)CmdEnum.UpgradationManage};fun={1};pst=0;deviceid={id};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={1};pst=0;deviceid={id};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
-            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.UpgradationManage, (int)UpgradeManageFunEnum.QueryHostType);
+            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.Update, (int)UpgradationManageFunEnum.HostType);
         }
 
         /// <summary>
@@ -36,10 +36,10 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
         public void QueryHostInfo(string id)
         {
             int sessionId = GlobalDataModel.GetSessionId;
-            string data = $"{sessionId};cmd={(byte)CmdEnum.UpgradationManage};fun={2};pst=0;deviceid={id};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={2};pst=0;deviceid={id};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
-            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.UpgradationManage, (int)UpgradeManageFunEnum.QueryHostInfo);
+            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.Update, (int)UpgradationManageFunEnum.HostInfo);
         }
 
         /// <summary>
@@ -52,10 +52,10 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
             int sessionId = GlobalDataModel.GetSessionId;
             // Parameters after deviceid are joined with ',' inside the same ';' segment, and the
             // receive side splits on that comma.
-            string data = $"{sessionId};cmd={(byte)CmdEnum.UpgradationManage};fun={3};pst=0;deviceid={id},firewarelen={len};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={3};pst=0;deviceid={id},firewarelen={len};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
-            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.UpgradationManage, (int)UpgradeManageFunEnum.UpdateFirmwareLen);
+            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.Update, (int)UpgradationManageFunEnum.FirmwareLen);
         }
 
         /// <summary>
@@ -67,10 +67,10 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
             int sessionId = GlobalDataModel.GetSessionId;
             // The key names differ from the values they carry: firefirewaredata holds len and
             // firedatalen holds the data string, and the receiver expects these key names.
-            string dataInfo = $"{sessionId};cmd={(byte)CmdEnum.UpgradationManage};fun={4};pst=0;deviceid={id},framenum={num},fireflag={flag},firefirewaredata={len},firedatalen={data};";
+            string dataInfo = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={4};pst=0;deviceid={id},framenum={num},fireflag={flag},firefirewaredata={len},firedatalen={data};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(dataInfo));
             string msgBuilder = "#" + dataInfo + receiveSumCheck + "*";
-            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.UpgradationManage, (int)UpgradeManageFunEnum.UpdateFirmwareData);
+            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.Update, (int)UpgradationManageFunEnum.FirmwareData);
         }
 
         /// <summary>
@@ -81,10 +81,10 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
         public void UpdateFinish(string id, long len)
         {
             int sessionId = GlobalDataModel.GetSessionId;
-            string data = $"{sessionId};cmd={(byte)CmdEnum.UpgradationManage};fun={5};pst=0;deviceid={id},firewarelen={len};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={5};pst=0;deviceid={id},firewarelen={len};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
-            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.UpgradationManage, (int)UpgradeManageFunEnum.UpdateFinish);
+            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.Update, (int)UpgradationManageFunEnum.FirmwareFinish);
         }
 
         /// <summary>
@@ -94,12 +94,12 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
         public void UpdateFirmwareStart(string id)
         {
             int sessionId = GlobalDataModel.GetSessionId;
-            string data = $"{sessionId};cmd={(byte)CmdEnum.UpgradationManage};fun={6};pst=0;deviceid={id};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={6};pst=0;deviceid={id};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
             // The trailing 20 is an extra argument to the send queue that the status requests do
             // not pass.
-            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.UpgradationManage, (int)UpgradeManageFunEnum.UpdateFirmwareStart, 20);
+            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.Update, (int)UpgradationManageFunEnum.FirmwareStart, 20);
         }
 
         /// <summary>
@@ -109,12 +109,12 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
         public void CheckUpdate(string id)
         {
             int sessionId = GlobalDataModel.GetSessionId;
-            string data = $"{sessionId};cmd={(byte)CmdEnum.UpgradationManage};fun={7};pst=0;deviceid={id};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={7};pst=0;deviceid={id};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
             // Sent about once a second from the polling loop; the extra argument 60 matches its 60
             // attempts.
-            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.UpgradationManage, (int)UpgradeManageFunEnum.CheckUpdate, 60);
+            SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.Update, (int)UpgradationManageFunEnum.Check, 60);
         }
     }
 }

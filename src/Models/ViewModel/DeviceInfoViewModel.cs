@@ -695,7 +695,7 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                             case ColourTypeEnum.RGB:
                             case ColourTypeEnum.RGBW:
                             case ColourTypeEnum.XY:
-                                _this.ToolTipInfo = LangHelper.Lang("lang2023120502") + ":" + _this.CurrentBrightness + "%" + "\r\n" + LangHelper.Lang("lang2023120504") + ":" + CommonMethod.ColourViewString(_this.CurrentColour);
+                                _this.ToolTipInfo = LangHelper.Lang("lang2023120502") + ":" + _this.CurrentBrightness + "%" + "\r\n" + LangHelper.Lang("lang2023120504") + ":" + AttributeExtensions.ColourViewFormat(_this.CurrentColour);
                                 break;
                             case ColourTypeEnum.Unknown:
                                 _this.ToolTipInfo = LangHelper.Lang("lang2023120502") + ":" + _this.CurrentBrightness + "%";
@@ -720,7 +720,7 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                             case ColourTypeEnum.RGB:
                             case ColourTypeEnum.RGBW:
                             case ColourTypeEnum.XY:
-                                _this.ToolTipInfo = LangHelper.Lang("lang2023120502") + ":" + _this.CurrentBrightness + "%" + "\r\n" + LangHelper.Lang("lang2023120504") + ":" + CommonMethod.ColourViewString(_this.CurrentColour);
+                                _this.ToolTipInfo = LangHelper.Lang("lang2023120502") + ":" + _this.CurrentBrightness + "%" + "\r\n" + LangHelper.Lang("lang2023120504") + ":" + AttributeExtensions.ColourViewFormat(_this.CurrentColour);
                                 break;
                         }
                         break;
@@ -733,7 +733,7 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                 _this.Background = White;
                 _this.EcgAddressColor = Black;
                 _this.DeviceAddressColor = Black;
-                _this.ToolTipInfo = LangHelper.Lang("lang2023120502") + ":" + _this.CurrentBrightness + "%" + "\r\n" + LangHelper.Lang("lang2023120504") + ":" + CommonMethod.ColourViewString(_this.CurrentColour);
+                _this.ToolTipInfo = LangHelper.Lang("lang2023120502") + ":" + _this.CurrentBrightness + "%" + "\r\n" + LangHelper.Lang("lang2023120504") + ":" + AttributeExtensions.ColourViewFormat(_this.CurrentColour);
             }
         }
     }

@@ -363,7 +363,7 @@ namespace DaliGatewayConfiguration.Models.ViewModel
         {
             // Empty slot: no ECG type, no address status and no device address. The whole card is
             // shown grey with white text.
-            if (this.EcgType == SensorTypeEnum.Unknown && this.DeviceStatus == SensorStatusEnum.NoduleAdrress && string.IsNullOrEmpty(this.DeviceAddress))
+            if (this.EcgType == SensorTypeEnum.Unknown && this.DeviceStatus == SensorStatusEnum.Unknown && string.IsNullOrEmpty(this.DeviceAddress))
             {
                 this.Background = Gray;
                 this.DeviceAddressColor = White;
@@ -386,7 +386,7 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                 {
                     this.EcgAddressColor = Red;
                 }
-                if (this.DeviceStatus == SensorStatusEnum.NoduleAdrress && string.IsNullOrEmpty(this.DeviceAddress))
+                if (this.DeviceStatus == SensorStatusEnum.Unknown && string.IsNullOrEmpty(this.DeviceAddress))
                 {
                     this.DeviceAddressColor = Red;
                 }

@@ -217,7 +217,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         public void SetDeviceConfig(DeviceInfoViewModel model)
         {
             // Replies for any other device type are ignored.
-            if (model.DeviceUniqueType != DeviceUniqueTypeEnum.DALI2_Single___tape)
+            if (model.DeviceUniqueType != UniqueTypeEnum.LED)
             {
                 return;
             }

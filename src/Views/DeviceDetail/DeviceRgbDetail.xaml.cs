@@ -251,7 +251,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
 
             #region 设备控制
             //开关控制
-            if (deviceInfo.SwitchStatus == DeviceSwitchEnum.Off)
+            if (deviceInfo.SwitchStatus == DeviceSwitchEnum.OFF)
             {
                 OpenControlBtn.Content = LangHelper.Lang("lang2023113022");
             }
@@ -264,7 +264,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                 var currentColour = deviceInfo.CurrentColour.ArraySplit();
                 var rgba = new RgbaColor(currentColour);
                 viewModel.ColourControlModel.ColorHex = rgba.HexString;
-                viewModel.ColourControl = CommonMethod.ColourParameterView(deviceInfo.CurrentColour);
+                viewModel.ColourControl = AttributeExtensions.ColourViewFormat(deviceInfo.CurrentColour);
             }
             #endregion
         }
@@ -326,7 +326,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         {
             Application.Current.Dispatcher.Invoke(() =>
             {
-                if (deviceInfoView.SwitchStatus == DeviceSwitchEnum.Off)
+                if (deviceInfoView.SwitchStatus == DeviceSwitchEnum.OFF)
                 {
                     OpenControlBtn.Content = LangHelper.Lang("lang2023113022");
                 }
@@ -341,7 +341,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                     var currentColour = deviceInfoView.CurrentColour.ArraySplit();
                     var rgba = new RgbaColor(currentColour);
                     viewModel.ColourControlModel.ColorHex = rgba.HexString;
-                    viewModel.ColourControl = CommonMethod.ColourParameterView(deviceInfoView.CurrentColour);
+                    viewModel.ColourControl = AttributeExtensions.ColourViewFormat(deviceInfoView.CurrentColour);
                 }
             });
         }
