@@ -1,7 +1,6 @@
 // Stand-in for the ETS SDK: the add-in contract that ETS loads and the context it hands in.
 using System;
 using System.Collections.Generic;
-using System.Windows;
 using System.Xml;
 using Knx.Ets.Sdk.Project;
 
@@ -21,19 +20,20 @@ namespace Knx.Ets.Sdk.AddIns.AddInViews
         Project.Project Project { get; }
     }
 
+    /// <summary>
+    /// Only the members that need no WPF type: the UI members (GetAddInUI, GetSidebarControl,
+    /// GetSidebarProperties, GetDcaUi) are called by ETS on the add-in's class and nothing here
+    /// calls them through this interface, so the class still loads where WPF is missing.
+    /// </summary>
     public interface IDeviceConfigurationAddIn : IDisposable
     {
         string AppId { get; }
         XmlDocument Configuration { get; }
         XmlDocument UserConfiguration { get; }
         void Initialize(IInitializationContext initializationContext);
-        FrameworkElement GetAddInUI();
         void Ets4SelectionChanged(IEnumerable<DomObject> selectedObjects);
         void ToolbarItemClick(string itemIdentifier);
-        FrameworkElement GetSidebarControl(IEnumerable<object> selectedObjects);
-        FrameworkElement GetSidebarProperties(IEnumerable<object> selectedObjects);
         bool ShowConfigurationDialog(XmlDocument configuration, XmlDocument userConfiguration);
-        FrameworkElement GetDcaUi(IEnumerable<Device> devices);
         void OnProjectOpened(Project.Project openedProject);
         void OnProjectClosing(Project.Project closingProject, bool changesSinceProjectOpened);
         void OnDeviceAffectingOperationIsStarting(DcaLifeCycleEventReasons reason, IEnumerable<Device> affectedDevices);
