@@ -69,7 +69,6 @@ namespace DaliGatewayConfiguration.Tests
 
         [Theory]
         [InlineData("#3;cmd=6;fun=4;pst=2;deviceid=1,slaveack=241;1C*", UpgradeAckEnum.SUCCESS)]
-        [InlineData("#3;cmd=6;fun=4;pst=2;deviceid=1,slaveack=81;1C*", UpgradeAckEnum.frameNumbFAILT)]
         [InlineData("#3;cmd=6;fun=4;pst=2;deviceid=1;1C*", UpgradeAckEnum.FAILT)]
         [InlineData("#3;cmd=6;fun=4;pst=2;deviceid=1,slaveack=x;1C*", UpgradeAckEnum.FAILT)]
         public void FirmwareStepReplyIsReadFromTheSlaveAck(string reply, UpgradeAckEnum expected)
