@@ -216,8 +216,8 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         }
         public void SetDeviceConfig(DeviceInfoViewModel model)
         {
-            // Replies for any other device type are ignored.
-            if (model.DeviceUniqueType != UniqueTypeEnum.LED)
+            // Replies for a device of another type than this page's are ignored.
+            if (model.DeviceUniqueType.IntToString() != viewModel.DeviceUniqueType)
             {
                 return;
             }
