@@ -60,9 +60,9 @@ namespace DaliGatewayConfiguration.Views
                     {
                         foreach (var row in GroupManageDataGrid.Items)
                         {
-                            // ContainerFromItem returns null for rows that have no generated
-                            // container (for example, rows scrolled out of a virtualized grid).
-                            // Those rows are skipped and keep their previous checkbox state.
+                            // Row virtualization is off, so every row has a generated
+                            // container; ContainerFromItem returns null only before the rows
+                            // are generated.
                             if (GroupManageDataGrid.ItemContainerGenerator.ContainerFromItem(row) is DataGridRow dataGridRow)
                             {
                                 DeviceInfoViewModel deviceInfo = dataGridRow.Item as DeviceInfoViewModel;

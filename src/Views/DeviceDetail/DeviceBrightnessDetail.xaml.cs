@@ -1,4 +1,5 @@
 using DaliGatewayConfiguration.Business.DeviceManage;
+using DaliGatewayConfiguration.Business.GroupManage;
 using DaliGatewayConfiguration.Business.SceneManage;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
@@ -8,6 +9,7 @@ using DaliGatewayConfiguration.Models.Model.EtsData;
 using DaliGatewayConfiguration.Models.ViewModel;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web.Script.Serialization;
@@ -50,6 +52,10 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
             // Must be merged before the flashing button's DynamicResource label can resolve.
             Resources.MergedDictionaries.Add(GlobalDataViewModel.Instance.LanguageResources);
             LoadDeviceDetailUi(deviceInfo);
+            CommonMethod.GroupButtons(GroupButtonPanel, viewModel.Groups, ButtonGroup_Click);
+            // While the page is shown, group reads of its device reach it beside the groups page.
+            Loaded += (sender, e) => ReceiveGroupManage.delegateDeviceGroupManage += SetDeviceGroup;
+            Unloaded += (sender, e) => ReceiveGroupManage.delegateDeviceGroupManage -= SetDeviceGroup;
             viewModel.SwitchControl = LangHelper.Lang("lang2024010401");
         }
         private void LoadDeviceDetailUi(DeviceInfoViewModel deviceInfo)
@@ -213,6 +219,22 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
             }
 
 
+        }
+        /// <summary>
+        /// A group read of this page's device: its groups, now in the cache, become the page's
+        /// groups and re-colour the buttons.
+        /// </summary>
+        public void SetDeviceGroup(string groups, string adr)
+        {
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                if (adr != this.adr)
+                {
+                    return;
+                }
+                viewModel.Groups = new ObservableCollection<string>(CommonCacheMethod.DeviceInfo(chl, adr).Groups);
+                CommonMethod.GroupButtons(GroupButtonPanel, viewModel.Groups, ButtonGroup_Click);
+            });
         }
         public void SetDeviceConfig(DeviceInfoViewModel model)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web.Script.Serialization;
@@ -10,6 +11,7 @@ using System.Windows.Media;
 
 
 using DaliGatewayConfiguration.Business.DeviceManage;
+using DaliGatewayConfiguration.Business.GroupManage;
 using DaliGatewayConfiguration.Business.SceneManage;
 using System.Threading;
 using DaliGatewayConfiguration.Views.Selector;
@@ -85,6 +87,10 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
             // Runs after DataContext is set because it writes BrightnessControl and the colour
             // control model on the view model.
             LoadDeviceDetailUi(deviceInfo);
+            CommonMethod.GroupButtons(GroupButtonPanel, viewModel.Groups, ButtonGroup_Click);
+            // While the page is shown, group reads of its device reach it beside the groups page.
+            Loaded += (sender, e) => ReceiveGroupManage.delegateDeviceGroupManage += SetDeviceGroup;
+            Unloaded += (sender, e) => ReceiveGroupManage.delegateDeviceGroupManage -= SetDeviceGroup;
 
             viewModel.SwitchControl = LangHelper.Lang("lang2024010401");
         }
@@ -343,6 +349,22 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                     viewModel.ColourControlModel.ColorHex = rgba.HexString;
                     viewModel.ColourControl = AttributeExtensions.ColourViewFormat(deviceInfoView.CurrentColour);
                 }
+            });
+        }
+        /// <summary>
+        /// A group read of this page's device: its groups, now in the cache, become the page's
+        /// groups and re-colour the buttons.
+        /// </summary>
+        public void SetDeviceGroup(string groups, string adr)
+        {
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                if (adr != this.adr)
+                {
+                    return;
+                }
+                viewModel.Groups = new ObservableCollection<string>(CommonCacheMethod.DeviceInfo(chl, adr).Groups);
+                CommonMethod.GroupButtons(GroupButtonPanel, viewModel.Groups, ButtonGroup_Click);
             });
         }
         /// <summary>
