@@ -167,14 +167,14 @@ namespace DaliGatewayConfiguration
 
         /// <summary>
         /// Every device in the list has its comment cleared. The one whose individual address
-        /// matches the current device is also recorded as the affected device. _nowDevice must be
-        /// set beforehand, or reading its address throws.
+        /// matches the current device is also recorded as the affected device; before any device's
+        /// UI has been opened there is no current device and none is recorded.
         /// </summary>
         private static void EnforceWriteAccess(IEnumerable<Device> devices)
         {
             foreach (var device in devices)
             {
-                if (device.IndividualAddressString == _nowDevice.IndividualAddressString)
+                if (_nowDevice != null && device.IndividualAddressString == _nowDevice.IndividualAddressString)
                 {
                     GlobalDataModel.affectedDevice = _nowDevice;
                     LogUtil.Info("受影响的设备" + _nowDevice.IndividualAddressString);
@@ -205,13 +205,13 @@ namespace DaliGatewayConfiguration
 
         public void OnProjectOpened(Project openedProject)
         {
-            // Reads _nowDevice, so SetNowDevice must have been called first, or this throws.
-            LogUtil.Info("打开项目" + _nowDevice.IndividualAddressString);
+            // ETS can open a project before any device's UI has set _nowDevice.
+            LogUtil.Info("打开项目" + _nowDevice?.IndividualAddressString);
         }
 
         public void OnProjectClosing(Project closingProject, bool changesSinceProjectOpened)
         {
-            LogUtil.Info("关闭项目" + _nowDevice.IndividualAddressString);
+            LogUtil.Info("关闭项目" + _nowDevice?.IndividualAddressString);
         }
 
         public void OnDeviceAffectingOperationIsStarting(DcaLifeCycleEventReasons reason, IEnumerable<Device> affectedDevices)

@@ -75,11 +75,12 @@ namespace DaliGatewayConfiguration.KnxComm
                             GlobalDataModel.SendQueue.TryDequeue(out msg);
                             var b = sendMessage?.KnxCmdFunc(msg);
                             // A failed command counts toward the heartbeat failure total only
-                            // while connected. That total decides which summary box is shown when
-                            // the queue empties.
+                            // while connected, and is kept for the failure summary. That total
+                            // decides which summary box is shown when the queue empties.
                             if (b == false && connectionManagement.IsConnected)
                             {
                                 GlobalDataModel.HeartbeatFailNumber= GlobalDataModel.HeartbeatFailNumber+1;
+                                ErrorMessage.Add(msg);
                             }
                             GlobalDataViewModel.Instance.SendQueueCount = GlobalDataModel.SendQueue.Count;
                         }

@@ -531,20 +531,20 @@ namespace DaliGatewayConfiguration.Views
                 childNode.ColourTemperature = nothing;
                 // Incoming colour text is converted for display by ColourParameterView unless it
                 // is "N/A".
-                childNode.Colour = colour == nothing ? "R:0;G:0;B:0" : AttributeExtensions.ColourViewFormat(colour);
+                childNode.Colour = colour == nothing ? "R:0;G:0;B:0" : CommonMethod.ColourParameterView(colour);
                 return;
             }
 
             if (childNode.DeviceType == UniqueTypeEnum.RGBW)
             {
                 childNode.ColourTemperature = nothing;
-                childNode.Colour = colour == nothing ? "R:0;G:0;B:0;W:0" : AttributeExtensions.ColourViewFormat(colour);
+                childNode.Colour = colour == nothing ? "R:0;G:0;B:0;W:0" : CommonMethod.ColourParameterView(colour);
                 return;
             }
             if (childNode.DeviceType == UniqueTypeEnum.XY)
             {
                 childNode.ColourTemperature = nothing;
-                childNode.Colour = colour == nothing ? "X:0;Y:0" : AttributeExtensions.ColourViewFormat(colour);
+                childNode.Colour = colour == nothing ? "X:0;Y:0" : CommonMethod.ColourParameterView(colour);
                 return;
             }
 
@@ -695,17 +695,17 @@ namespace DaliGatewayConfiguration.Views
             else if (deviceType == UniqueTypeEnum.RGB)
             {
                 sceneDevice.ColourTemperature = nothing;
-                sceneDevice.Colour = string.IsNullOrEmpty(colour) ? "R:0;G:0;B:0" : AttributeExtensions.ColourViewFormat(colour);
+                sceneDevice.Colour = string.IsNullOrEmpty(colour) ? "R:0;G:0;B:0" : CommonMethod.ColourParameterView(colour);
             }
             else if (deviceType == UniqueTypeEnum.RGBW)
             {
                 sceneDevice.ColourTemperature = nothing;
-                sceneDevice.Colour = string.IsNullOrEmpty(colour) ? "R:0;G:0;B:0;W:0" : AttributeExtensions.ColourViewFormat(colour);
+                sceneDevice.Colour = string.IsNullOrEmpty(colour) ? "R:0;G:0;B:0;W:0" : CommonMethod.ColourParameterView(colour);
             }
             else if (deviceType == UniqueTypeEnum.XY)
             {
                 sceneDevice.ColourTemperature = nothing;
-                sceneDevice.Colour = string.IsNullOrEmpty(colour) ? "X:0;Y:0" : AttributeExtensions.ColourViewFormat(colour);
+                sceneDevice.Colour = string.IsNullOrEmpty(colour) ? "X:0;Y:0" : CommonMethod.ColourParameterView(colour);
             }
 
             //判断是否存在显示列表

@@ -1,7 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using DaliGatewayConfiguration.Business.SceneManage;
 using DaliGatewayConfiguration.Business.SystemManage;
 using DaliGatewayConfiguration.Business.UpgradationManage;
+using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.Model;
 using Knx.Ets.Sdk.AddIns.AddInViews;
@@ -54,6 +58,37 @@ namespace DaliGatewayConfiguration.Tests
             Assert.Equal("", other.Comment);
             Assert.Equal("", same.Comment);
             Assert.Same(current, GlobalDataModel.affectedDevice);
+        }
+
+        [Fact]
+        public void ProjectOpenCloseAndDownloadBeforeAnyDeviceUiClearCommentsAndRecordNoDevice()
+        {
+            DcaAppMain.SetNowDevice(null);
+            GlobalDataModel.affectedDevice = null;
+            var app = new DcaAppMain();
+            var device = new Device { IndividualAddressString = "1.1.1", Comment = "note" };
+
+            app.OnProjectOpened(new Project());
+            app.OnDeviceAffectingOperationIsStarting(DcaLifeCycleEventReasons.Download, new[] { device });
+            app.OnProjectClosing(new Project(), false);
+
+            Assert.Equal("", device.Comment);
+            Assert.Null(GlobalDataModel.affectedDevice);
+        }
+
+        [Fact]
+        public void SceneReadShowsXyAsCoordinatesFromBothFirmwares()
+        {
+            var shown = new List<string>();
+            ReceiveSceneManage.delegateGlobalScene = (scsno, ksno, chal, nub, type, enb, bt, ct, colour, ft, kb, kct, kc, pst) => shown.Add(CommonMethod.ColourParameterView(colour));
+            GlobalDataModel.GlobalSceneAttributes[0].KnxsceneNo = "1";
+            // newer firmware: a 10-byte record, x 3127 and y 3290 big-endian, type XY
+            var record = Convert.ToBase64String(new byte[] { 0, 1, 1, 0, 0x0C, 0x37, 0x0C, 0xDA, 0, (byte)UniqueTypeEnum.XY });
+
+            new ReceiveSceneManage().ReceiveSceneManageMessage("15", $"#1;cmd=5;fun=15;pst=2;chal=0,val={record};00*");
+            new ReceiveSceneManage().ReceiveSceneManageMessage("5", "#1;cmd=5;fun=5;pst=2;scsno=0,chal=0,nub=0,enb=1,xy=|3127|3290;00*");
+
+            Assert.Equal(new[] { "X:0.3127;Y:0.329", "X:0.3127;Y:0.329" }, shown);
         }
 
         [Fact]

@@ -658,7 +658,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
             deviceModel.Enable = "1";
 
             //修改物联网地址卡
-            var addressCardValue = sendDeviceManage.AddressCardChange(chl, adr, deviceModel.DeviceAddress);
+            var addressCardValue = sendDeviceManage.AddressCardChange(chl, deviceModel.DeviceAddress, adr);
             if (string.IsNullOrEmpty(addressCardValue))
             {
                 return;

@@ -46,7 +46,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                 Chl = deviceInfo.Channel,
                 Adr = deviceInfo.DeviceAddress,
                 DeviceType = (UniqueTypeEnum)int.Parse(viewModel.DeviceColourType),
-                LastTimeColourVal = string.IsNullOrEmpty(deviceInfo.CurrentColour) ? new ColourModel() : Common.CommonMethod.Colour(deviceInfo.CurrentColour)
+                LastTimeColourVal = Common.CommonMethod.ColourRGBW(Common.AttributeExtensions.ColourViewFormat(deviceInfo.CurrentColour))
             }));
         }
     }
