@@ -270,7 +270,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                 var currentColour = deviceInfo.CurrentColour.ArraySplit();
                 var rgba = new RgbaColor(currentColour);
                 viewModel.ColourControlModel.ColorHex = rgba.HexString;
-                viewModel.ColourControl = AttributeExtensions.ColourViewFormat(deviceInfo.CurrentColour);
+                viewModel.ColourControl = CommonMethod.ColourParameterView(deviceInfo.CurrentColour);
             }
             #endregion
         }
@@ -347,7 +347,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                     var currentColour = deviceInfoView.CurrentColour.ArraySplit();
                     var rgba = new RgbaColor(currentColour);
                     viewModel.ColourControlModel.ColorHex = rgba.HexString;
-                    viewModel.ColourControl = AttributeExtensions.ColourViewFormat(deviceInfoView.CurrentColour);
+                    viewModel.ColourControl = CommonMethod.ColourParameterView(deviceInfoView.CurrentColour);
                 }
             });
         }
