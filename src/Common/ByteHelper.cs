@@ -36,9 +36,8 @@ namespace DaliGatewayConfiguration.Common
             {
                 return data;
             }
-            // Index shifts 1 directly, so 1 gives mask 2 and 8 gives 256. In that case the byte
-            // cast drops the bit when setting, and clearing leaves the byte unchanged.
-            return value ? (byte)(data | (1 << index)) : (byte)(data & ~(1 << index));
+            // Index counts from 1 at the highest bit: 1 gives mask 128, 2 gives 64, 8 gives 1.
+            return value ? (byte)(data | (1 << (8 - index))) : (byte)(data & ~(1 << (8 - index)));
         }
 
         /// <summary>

@@ -69,7 +69,7 @@ namespace DaliGatewayConfiguration.Common
                            WindowStartupLocation = WindowStartupLocation.CenterScreen
                        };
 
-                       if (mainFormWindow != null && myMessageBox.Owner != null)
+                       if (mainFormWindow != null && myMessageBox.Owner == null)
                        {
                            myMessageBox.Owner = mainFormWindow;
                        }

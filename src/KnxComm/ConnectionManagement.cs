@@ -73,9 +73,8 @@ namespace DaliGatewayConfiguration.KnxComm
 
                 IsConnected = false;
 
-                // If no app instance exists yet, a throwaway DcaAppMain supplies the device. Line
-                // 628 still reads DcaAppMain.Instance and throws if it is null; the catch block
-                // turns that into a false return.
+                // If no app instance exists yet, a new DcaAppMain supplies the device and becomes
+                // DcaAppMain.Instance, which is read again below.
                 var device = DcaAppMain.Instance == null ? new DcaAppMain().NowDevice : DcaAppMain.Instance.NowDevice;
                 if(device == null)
                 {
@@ -84,8 +83,7 @@ namespace DaliGatewayConfiguration.KnxComm
                 }
                 LogUtil.Info("【Connect】DCA设备不为空");
 
-                // An old connection is torn down first. Disconnect also disposes
-                // DcaAppMain.Instance, which line 628 relies on afterwards.
+                // An old connection is torn down first; the app instance used below stays.
                 if(Management != null)
                 {
                     Disconnect();
@@ -177,9 +175,8 @@ namespace DaliGatewayConfiguration.KnxComm
         {
             try
             {
-                // The app instance is disposed before the bus link, and this happens even when
-                // there is no Management.
-                DcaAppMain.Instance?.Dispose();
+                // Only the bus link is released: a later Connect still takes its device and
+                // project from the app instance, which is disposed in Dispose.
                 if(Management != null)
                 {
                     Management.Disconnect();
@@ -205,6 +202,7 @@ namespace DaliGatewayConfiguration.KnxComm
         public void Dispose()
         {
             Disconnect();
+            DcaAppMain.Instance?.Dispose();
         }
 
     }

@@ -92,11 +92,12 @@ namespace DaliGatewayConfiguration.KnxComm
                         // 发送和接收队列数为0时
                         else if (GlobalDataModel.RecQueue.Count == 0)
                         {
-                            // Runs once after a user batch drains, because EnqueueSendQueue clears
-                            // isKnxHeartbeat. It shows failures if any, or a success message, and
-                            // then resets the counters.
+                            // Runs once after a user batch drains: EnqueueSendQueue clears
+                            // isKnxHeartbeat and this sets it again. It shows failures if any, or
+                            // a success message, and then resets the counters.
                             if (!isKnxHeartbeat && !IsFlashing)
                             {
+                                isKnxHeartbeat = true;
                            
                                 if (GlobalDataModel.HeartbeatFailNumber != 0)
                                 {
@@ -162,12 +163,12 @@ namespace DaliGatewayConfiguration.KnxComm
             {
                 DaliGatewayConfiguration.Common.LogUtil.Info($"【指令>>>发送】{msg.Data}");
 
-                // Empty data clears the queue and shows an error, but the send still goes ahead.
+                // Empty data clears the queue, shows an error and is not sent.
                 if (string.IsNullOrEmpty(msg.Data))
                 {
                     MessageBoxHelper.Error(LangHelper.Lang("lang2024042002"));
                     GlobalDataModel.SendQueue = new ConcurrentQueue<KnxMessageModel<string>>();
-
+                    return false;
                 }
                 // When the link is down, all queued commands are dropped and the failure count is
                 // reset so no heartbeat error summary is shown.
@@ -184,16 +185,16 @@ namespace DaliGatewayConfiguration.KnxComm
             }
             catch (Exception e)
             {
-                // Up to sendRepeate retries, waiting 1, 2 and then 3 seconds. The result of a
-                // retry is not returned: the caller gets false even if a retry succeeded.
+                // Up to sendRepeate retries, waiting 1, 2 and then 3 seconds; the caller gets the
+                // result of the retry.
+                DaliGatewayConfiguration.Common.LogUtil.Error($"【协议发送错误】{e}");
                 if (msg.RepeateCount < sendRepeate)
                 {
                     msg.RepeateCount++;
                     Thread.Sleep(1000 * msg.RepeateCount);// 按顺序暂停发送
                     DaliGatewayConfiguration.Common.LogUtil.Error($"【第{msg.RepeateCount}重发送数据】{msg.Data}");
-                    KnxCmdFunc(msg);// 重发送
+                    return KnxCmdFunc(msg);// 重发送
                 }
-                DaliGatewayConfiguration.Common.LogUtil.Error($"【协议发送错误】{e}");
                 return false;
             }
             finally
@@ -319,12 +320,12 @@ namespace DaliGatewayConfiguration.KnxComm
                 var dataBytes = Encoding.ASCII.GetBytes(msg.Data);
 
 
-                // Chunk size is 30 bytes, lowered to the device's MaxApduLength when that is
-                // smaller and not zero.
+                // Chunk size is 30 bytes, lowered to the device's MaxApduLength less the 2 header
+                // bytes when that is smaller and MaxApduLength is not zero.
                 int knxDataLen = knxConnectLen;
-                if (connectionManagement.DeviceManagement.MaxApduLength < knxConnectLen && connectionManagement.DeviceManagement.MaxApduLength != 0)
+                if (connectionManagement.DeviceManagement.MaxApduLength - 2 < knxConnectLen && connectionManagement.DeviceManagement.MaxApduLength != 0)
                 {
-                    knxDataLen = connectionManagement.DeviceManagement.MaxApduLength;
+                    knxDataLen = connectionManagement.DeviceManagement.MaxApduLength - 2;
                 }
 
                 var loopbyte = new byte[knxDataLen];
@@ -581,8 +582,7 @@ namespace DaliGatewayConfiguration.KnxComm
                     {
                         DaliGatewayConfiguration.Common.LogUtil.Info($"【升级<<<接收】{resItem}");
                         // A block counts as delivered only if some reply segment contains
-                        // "slaveack". A non-SUCCESS ack leaves only the inner loop, and the block
-                        // loop then goes on to the repeat check.
+                        // "slaveack" with SUCCESS. A non-SUCCESS ack ends the upgrade below.
                         if (resItem.Contains("slaveack"))
                         {
                             hasFlag = true;
@@ -591,6 +591,7 @@ namespace DaliGatewayConfiguration.KnxComm
                             // 固件传输结束
                             if (res != UpgradeAckEnum.SUCCESS)
                             {
+                                hasFlag = false;
                                 break;
                             }
                             DaliGatewayConfiguration.Common.LogUtil.Info($"【升级<<<接收】{resItem}");
@@ -598,7 +599,7 @@ namespace DaliGatewayConfiguration.KnxComm
                     }
                     if (!hasFlag)
                     {
-                        DaliGatewayConfiguration.Common.LogUtil.Error($"【升级异常】没有接收到slaveack应答，跳出传输固件循环");
+                        DaliGatewayConfiguration.Common.LogUtil.Error($"【升级异常】没有接收到成功的slaveack应答，跳出传输固件循环");
                         break;
                     }
                     // The repeat counter is shared with SendUpgradeKnx. Once it reaches

@@ -1,6 +1,7 @@
 // Stand-in for the ETS SDK: the project data that ETS hands to the plug-in, plain classes that a host or a test fills.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using Knx.Ets.Common.Types.Enumerations;
 using Knx.Ets.Sdk.MasterData;
@@ -64,15 +65,31 @@ namespace Knx.Ets.Sdk.Project
         public Root Root { get; set; } = new Root();
     }
 
-    public class Device : DomObject
+    public class Device : DomObject, INotifyPropertyChanged
     {
+        private CompletionStatus completionStatus;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public string IndividualAddressString { get; set; }
         public string Comment { get; set; }
         public Project ParentProject { get; set; }
         public Root Root => ParentProject?.Root;
-        public CompletionStatus CompletionStatus { get; set; }
+
+        public CompletionStatus CompletionStatus
+        {
+            get { return completionStatus; }
+            set
+            {
+                completionStatus = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CompletionStatus)));
+            }
+        }
+
         public int ReadMaxApduLength { get; set; }
         public List<ModuleInstance> ModuleInstances { get; } = new List<ModuleInstance>();
+        public List<ParameterInstanceRef> ParameterInstanceRefs { get; } = new List<ParameterInstanceRef>();
+        public List<ComObjectInstanceRef> ComObjectInstanceRefs { get; } = new List<ComObjectInstanceRef>();
     }
 
     public class ModuleDef : DomObject

@@ -33,6 +33,8 @@ namespace DaliGatewayConfiguration.Tests
             Assert.Equal(0xFD, ByteHelper.SetBitValueByStartLow(0xFF, 2, false));
             Assert.Equal(0x05, ByteHelper.SetBitValueByStartLow(0x05, 0, true));
             Assert.Equal(0x05, ByteHelper.SetBitValueByStartLow(0x05, 9, true));
+            Assert.Equal(0x80, ByteHelper.SetBitValueByStartHigh(0, 1, true));
+            Assert.Equal(0xFE, ByteHelper.SetBitValueByStartHigh(0xFF, 8, false));
 
             Assert.True(ByteHelper.GetBitValue(0x05, 0));
             Assert.False(ByteHelper.GetBitValue(0x05, 1));

@@ -1328,11 +1328,12 @@ namespace DaliGatewayConfiguration.Business.DeviceManage
                     IEnumerable<DeviceInfoViewModel> deviceInfoViewModels = CommonCacheMethod.DeviceInfos(GlobalDataModel.DeviceClashAddress[0].Channel);
                     foreach (EtsEcgModel item in GlobalDataModel.DeviceClashAddress)
                     {
-                        // Every clash entry is expected to have a cached controller model here; a
-                        // missing one makes the next line throw, and the exception is caught and
-                        // logged by ReceiveDeviceManageMessage, which skips the remaining steps.
+                        // A clash entry with no cached controller model is skipped.
                         DeviceInfoViewModel d = CommonCacheMethod.DeviceInfo(item.Channel, item.Ecg);
-                        d.DeviceStatus = DeviceStatusEnum.Clash;
+                        if (d != null)
+                        {
+                            d.DeviceStatus = DeviceStatusEnum.Clash;
+                        }
                     }
                         // Controllers on the same channel whose address is not in the clash list
                         // are set back to NORMAL, so a clash that the gateway no longer reports is

@@ -291,24 +291,29 @@ namespace DaliGatewayConfiguration.Business.DeviceManage
                 if (cmdtype == "xy")
                 {
                     model.CurrentColour = val;
-                    // Index 0 is skipped and x and y are read from indexes 1 and 2, so val must
-                    // carry a leading separator, as in "|0.3|0.3". A value without them throws on
-                    // parse.
-                    string[] xy = SplitHelper.ArraySplit(val);
-                    double x = double.Parse(xy[1]);
-                    double y = double.Parse(xy[2]);
-                    // If x is at most 1, both values are taken as fractions and scaled by
-                    // XyConvertValue. The check is made on x only, so y is scaled whenever x is.
-                    if (x <= 1)
-                    {
-                        x *= DcaConfiguration.XyConvertValue;
-                        y *= DcaConfiguration.XyConvertValue;
-                    }
-                    // The wire format is rebuilt with a leading "|", as in "|x|y", even though the
-                    // card keeps the original val.
-                    val = $"|{x}|{y}";
                 }
                 model.ViewCardStatus(); // 刷新卡片状态
+            }
+            // The xy value is scaled whether or not the device has a cached card, as in
+            // BroadcastDeviceControl.
+            if (cmdtype == "xy")
+            {
+                // Index 0 is skipped and x and y are read from indexes 1 and 2, so val must
+                // carry a leading separator, as in "|0.3|0.3". A value without them throws on
+                // parse.
+                string[] xy = SplitHelper.ArraySplit(val);
+                double x = double.Parse(xy[1]);
+                double y = double.Parse(xy[2]);
+                // If x is at most 1, both values are taken as fractions and scaled by
+                // XyConvertValue. The check is made on x only, so y is scaled whenever x is.
+                if (x <= 1)
+                {
+                    x *= DcaConfiguration.XyConvertValue;
+                    y *= DcaConfiguration.XyConvertValue;
+                }
+                // The wire format is rebuilt with a leading "|" and whole numbers, as in "|x|y",
+                // even though the card keeps the original val.
+                val = $"|{(int)x}|{(int)y}";
             }
             int sId = GlobalDataModel.GetSessionId;
             string messageData =
@@ -340,7 +345,7 @@ namespace DaliGatewayConfiguration.Business.DeviceManage
                     x *= DcaConfiguration.XyConvertValue;
                     y *= DcaConfiguration.XyConvertValue;
                 }
-                val = $"|{x}|{y}";
+                val = $"|{(int)x}|{(int)y}";
             }
             int sId = GlobalDataModel.GetSessionId;
             string messageData =
@@ -360,14 +365,14 @@ namespace DaliGatewayConfiguration.Business.DeviceManage
         /// <param name="model">The model.</param>
         public void SetDeviceConfig(DeviceInfoViewModel model, bool isAll = false)
         {
-            // The device config is sent before the dimming curve, which is sent even when the
-            // config was skipped for having no address.
+            // The device config is sent before the dimming curve; a device skipped for having no
+            // address gets neither.
             bool isSetDeviceConfig = SetOneDeviceConfig(model, isAll);
-            SetDimmingCurve(model.Channel, model.DeviceAddress, model.DeviceType.IntToString(), model.DimmingCurve.ToString());
             if (!isSetDeviceConfig)
             {
                 return;
             }
+            SetDimmingCurve(model.Channel, model.DeviceAddress, model.DeviceType.IntToString(), model.DimmingCurve.ToString());
             // Scene config is sent only after the device config was actually queued.
             sendSceneManage.DeviceSceneConfig(model);
         }

@@ -50,7 +50,7 @@ namespace DaliGatewayConfiguration.Business.GroupManage
                     x = x * DcaConfiguration.XyConvertValue;
                     y = y * DcaConfiguration.XyConvertValue;
                 }
-                val = string.Format("|{0}|{1}", x, y);
+                val = string.Format("|{0}|{1}", (int)x, (int)y);
             }
             int sid = GlobalDataModel.GetSessionId;
             string value = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},gno={4},{5}={6};", sid, 4, 5, chal, gno, cmdtype, val);

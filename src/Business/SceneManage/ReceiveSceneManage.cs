@@ -437,8 +437,9 @@ namespace DaliGatewayConfiguration.Business.SceneManage
         #region SceneValueToByte
         /// <summary>
         /// The decoded data is a sequence of 10-byte records. Byte 0 is the scene number. Byte 1
-        /// holds the flags: bit 0 is enb, bit 1 is kb, bit 2 is kct and bit 3 is kc. Byte 2 is nub,
-        /// byte 3 is the fade time, bytes 4 to 8 hold colour data and byte 9 is the type.
+        /// holds the flags: bit 0 is the channel (0 or 1), bit 1 is kb, bit 2 is kct and bit 3 is kc.
+        /// Byte 2 is nub, byte 3 the brightness, bytes 4 to 8 hold colour data and byte 9 is the
+        /// type, as Scene.SceneValueToByte writes them. Only enabled entries are stored.
         /// </summary>
         private void SceneValueToByte(string base64String)
         {
@@ -531,7 +532,8 @@ namespace DaliGatewayConfiguration.Business.SceneManage
                     var pst = "1";
 
                     // Arguments are matched to the delegate by position. The inline labels name
-                    // the slot each argument fills. pst is always "1" here.
+                    // the slot each argument fills: the flag bit 0 is the channel and byte 3 the
+                    // brightness. pst is always "1" here.
                     delegateGlobalScene(
                       scsno.ToString(),//scsno
                       model.KnxsceneNo, //ksno

@@ -33,14 +33,14 @@ namespace DaliGatewayConfiguration.Business.SceneManage
                 double x = double.Parse(model.ColourX);
                 double y = double.Parse(model.ColourY);
                 // Values up to 1 are treated as normalised chromaticity and scaled by
-                // XyConvertValue; larger values are taken as already scaled. The scaled result is
-                // not truncated, so a fraction can be sent.
+                // XyConvertValue; larger values are taken as already scaled. Both are sent as
+                // integers, as DeviceSceneConfig does.
                 if (x <= 1f)
                 {
                     x = x * DcaConfiguration.XyConvertValue;
                     y = y * DcaConfiguration.XyConvertValue;
                 }
-                colourXy = string.Format("|{0}|{1}", x, y);
+                colourXy = string.Format("|{0}|{1}", (int)x, (int)y);
             }
             string RgbWValue;
             // An empty ColourW selects the rgb field and blanks rgbw; otherwise rgb is blanked and
@@ -128,7 +128,7 @@ namespace DaliGatewayConfiguration.Business.SceneManage
                     x = x * DcaConfiguration.XyConvertValue;
                     y = y * DcaConfiguration.XyConvertValue;
                 }
-                colourXy = string.Format("|{0}|{1}", x, y);
+                colourXy = string.Format("|{0}|{1}", (int)x, (int)y);
             }
             string RgbWValue;
             if (string.IsNullOrEmpty(model.ColourW))

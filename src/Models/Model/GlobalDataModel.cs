@@ -13,20 +13,23 @@ namespace DaliGatewayConfiguration.Models.Model
     public class GlobalDataModel
     {
         private static int sessionId = 0;
+        private static readonly object sessionIdLock = new object();
         /// <summary>
         /// Hands out session numbers 0 to 249 and then wraps, so each value fits in one byte; after
-        /// 249 the next read returns 0. The unlocked read and increment can hand the same number to
-        /// two threads.
+        /// 249 the next read returns 0. The lock keeps two threads from getting the same number.
         /// </summary>
         public static int GetSessionId
         {
             get
             {
-                if (sessionId == 250)
+                lock (sessionIdLock)
                 {
-                    sessionId = 0;
+                    if (sessionId == 250)
+                    {
+                        sessionId = 0;
+                    }
+                    return sessionId++;
                 }
-                return sessionId++;
             }
         }
 

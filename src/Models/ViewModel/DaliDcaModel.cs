@@ -58,11 +58,10 @@ namespace DaliGatewayConfiguration.Models.ViewModel
             set
             {
                 // The notes are rewritten only when the text actually changes. The old entry is
-                // deleted first and the new one added in finally, so the add runs even when the
-                // delete throws, and that exception still propagates after the add.
+                // deleted first, if there is one, and the new one added in finally.
                 if (!string.Equals(ProjectNotes, value))
                 {
-                    try { AddinData addinData = _project.AddinData[DcaAppMain.ProjectNotesId]; _project.AddinData.Delete(addinData); }
+                    try { AddinData addinData = _project.AddinData[DcaAppMain.ProjectNotesId]; _project.AddinData.Delete(addinData); } catch (Exception) { }
                     finally { _project.AddinData.Add(DcaAppMain.ProjectNotesId, Encoding.UTF8.GetBytes(value)); OnPropertyChanged("ProjectNotes"); }
                 }
             }

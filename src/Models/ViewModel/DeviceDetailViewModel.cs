@@ -736,10 +736,14 @@ namespace DaliGatewayConfiguration.Models.ViewModel
         /// <param name="obj"></param>
         private void SetDeviceGroup(object obj)
         {
-            // Copies the edits into the cache first. Unlike SetDeviceConfig, there is no null
-            // check: a missing cache entry, or a null Groups collection, throws here.
-            CommonMethod.ViewModelUpdateCacheModel(this);
+            // As in SetDeviceConfig, nothing is copied or sent when the cache has no device for
+            // this channel and address.
             DeviceInfoViewModel viewModel = CommonCacheMethod.DeviceInfo(Channel, DeviceAddress);
+            if (viewModel == null)
+            {
+                return;
+            }
+            CommonMethod.ViewModelUpdateCacheModel(this);
             sendGroupManage.DeviceGroupConfig(Channel, DeviceAddress, viewModel.EcgAddress, Groups.ToList());
         }
         #endregion
@@ -803,9 +807,13 @@ namespace DaliGatewayConfiguration.Models.ViewModel
         /// <param name="obj"></param>
         private void SetDeviceScene(object obj)
         {
-            // There is no null check on this lookup. Scenes must be attached to the cached device
-            // before it is sent.
+            // As in SetDeviceConfig, nothing is sent when the cache has no device for this
+            // channel and address. Scenes must be attached to the cached device before it is sent.
             DeviceInfoViewModel deviceInfoView = CommonCacheMethod.DeviceInfo(Channel, DeviceAddress);
+            if (deviceInfoView == null)
+            {
+                return;
+            }
             deviceInfoView.Scenes = Scenes;
 
             CommonMethod.ViewModelUpdateCacheModel(this);

@@ -29,6 +29,11 @@ namespace DaliGatewayConfiguration.Models.ViewModel
             // Constructing a wrapper also registers the device as the current one, so the last
             // wrapper created decides which device that call holds.
             DcaAppMain.SetNowDevice(device);
+            _device.PropertyChanged += DeviceOnPropertyChanged;
+            _parameterRefViewSource = new CollectionViewSource { Source = _device.ParameterInstanceRefs };
+            _parameterRefViewSource.Filter += OnParameterRefViewSourceOnFilter;
+            _comObjectSource = new CollectionViewSource { Source = _device.ComObjectInstanceRefs };
+            _comObjectSource.View.CurrentChanged += ActiveComObjectRefChanged;
         }
 
         /// <summary>
@@ -137,6 +142,10 @@ namespace DaliGatewayConfiguration.Models.ViewModel
 
         public override void Dispose()
         {
+            // The setter disposes the held datapoint wrappers.
+            DatapointTypes = null;
+            _device.PropertyChanged -= DeviceOnPropertyChanged;
+            _comObjectSource.View.CurrentChanged -= ActiveComObjectRefChanged;
             base.Dispose();
         }
     }

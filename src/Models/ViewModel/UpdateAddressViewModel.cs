@@ -38,9 +38,9 @@ namespace DaliGatewayConfiguration.Models.ViewModel
             }
             set
             {
-                // The stored value is the full path, so the check compares a bare name with a path
-                // and passing the same name twice builds the path again.
-                if (currentAddressImage != value)
+                // The stored value is the full path; a bare name or a path equal to it changes
+                // nothing.
+                if (currentAddressImage != value && currentAddressImage != path + value + ".png")
                 {
                     // E.g. "Lamp" becomes DLL path + ";component/Images/Lamp.png".
                     currentAddressImage = path + value + ".png";
@@ -75,7 +75,7 @@ namespace DaliGatewayConfiguration.Models.ViewModel
             }
             set
             {
-                if (updateAddressImage != value)
+                if (updateAddressImage != value && updateAddressImage != path + value + ".png")
                 {
                     updateAddressImage = path + value + ".png";
                     OnPropertyChanged("UpdateAddressImage");
