@@ -231,6 +231,11 @@ namespace DaliGatewayConfiguration.Views
         /// </summary>
         private void GetColourTemperature(Action<string, Color> func, int currentVal, int min, int max)
         {
+            // Without a control mode there is no target, as in BroadMethedControl: no dialog opens.
+            if (SelectBroadMethed.SelectedValue == null)
+            {
+                return;
+            }
             ShowDialogModel model = new ShowDialogModel
             {
                 SendType = int.Parse(SelectBroadMethed.SelectedValue?.ToString()),
@@ -292,6 +297,10 @@ namespace DaliGatewayConfiguration.Views
         /// </summary>
         private void GetColorXy(Action<ColourModel> func, ColourModel colour)
         {
+            if (SelectBroadMethed.SelectedValue == null)
+            {
+                return;
+            }
             ShowDialogModel model = new ShowDialogModel
             {
                 SendType = int.Parse(SelectBroadMethed.SelectedValue?.ToString()),
@@ -318,6 +327,10 @@ namespace DaliGatewayConfiguration.Views
         }
         private void GetColor(Action<ColourModel> func, ColourModel colour)
         {
+            if (SelectBroadMethed.SelectedValue == null)
+            {
+                return;
+            }
             ShowDialogModel model = new ShowDialogModel
             {
                 SendType = int.Parse(SelectBroadMethed.SelectedValue?.ToString()),
@@ -414,22 +427,25 @@ namespace DaliGatewayConfiguration.Views
             }
             FlashingLightsControlBtn.Content = LangHelper.Lang("lang2024102104"); ;
             isOn = true;
+            // Each start has its own run number, so a loop still sleeping from an earlier start
+            // ends instead of running beside this one.
+            int run = ++flashRun;
             // The blink loop runs on a pool thread and reads isOn only between sends, so after it
             // is cleared one more "swh" command can still go out within up to 3 seconds.
             Task.Run(() =>
             {
                 // Each cycle sends on, waits 3000 ms, sends off and waits 3000 ms, so one full
                 // blink takes 6 seconds.
-                while (isOn)
+                while (isOn && run == flashRun)
                 {
-                    if(isOn)
+                    if (isOn && run == flashRun)
                     {
                         BroadMethedControl("swh", "1");
                     }
                     System.Threading.Thread.Sleep(3000);
                     // isOn is checked again after each sleep so that a stop during the wait does
                     // not send a further command.
-                    if (isOn)
+                    if (isOn && run == flashRun)
                     {
                         BroadMethedControl("swh", "0");
                     }
@@ -441,6 +457,7 @@ namespace DaliGatewayConfiguration.Views
         /// 下发状态
         /// </summary>
         private bool isOn;
+        private int flashRun;
         /// <summary>
         /// Closing the window stops the blink loop and, if blinking was active, sends a final "swh"
         /// 0 so the lights are not left switched on.

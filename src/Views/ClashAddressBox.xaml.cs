@@ -24,6 +24,7 @@ namespace DaliGatewayConfiguration.Views
         /// stops only at its next check.
         /// </summary>
         private bool isOn = false;
+        private int flashRun;
         public ClashAddressBox(ObservableCollection<EtsEcgModel> adrs,bool isFlashing=true)
         {
             InitializeComponent();
@@ -78,19 +79,22 @@ namespace DaliGatewayConfiguration.Views
                 return;
             }
             isOn = true;
+            // Each start has its own run number, so a loop still sleeping from an earlier start
+            // ends instead of running beside this one.
+            int run = ++flashRun;
             FlashingLightsControlBtn.Content = LangHelper.Lang("lang2024102104");
             // Toggles the lamp on and off every 5 seconds until isOn is cleared. After a stop, a
             // command already past its check may still be sent for up to 5 seconds.
             Task.Run(() =>
             {
-                while (isOn)
+                while (isOn && run == flashRun)
                 {
-                    if (isOn)
+                    if (isOn && run == flashRun)
                     {
                         sendDeviceManage.DeviceControl(etsEcg?.Channel, etsEcg?.Ecg, type, "swh", "1", etsEcg?.Cate);
                     }
                     Thread.Sleep(5000);
-                    if (isOn)
+                    if (isOn && run == flashRun)
                     {
                         sendDeviceManage.DeviceControl(etsEcg?.Channel, etsEcg?.Ecg, type, "swh", "0", etsEcg?.Cate);
                     }
@@ -137,7 +141,8 @@ namespace DaliGatewayConfiguration.Views
         }
 
         /// <summary>
-        /// Changing the selection stops any flashing and turns the selected device off; with no
+        /// Changing the selection stops any flashing, so the button offers flashing again, and
+        /// turns the selected device off; with no
         /// match, the command is sent with null channel and address.
         /// </summary>
         private void AddressComb_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
@@ -146,6 +151,7 @@ namespace DaliGatewayConfiguration.Views
             {
                 isOn = false;
                 SendMessage.IsFlashing = false;
+                FlashingLightsControlBtn.Content = LangHelper.Lang("lang2024102103");
                 var adr = AddressComb.SelectedValue?.ToString();
                 var etsEcg = GlobalDataModel.DeviceClashAddress.FirstOrDefault(f => f.Ecg == adr);
                 var type = etsEcg?.Type ?? "0";

@@ -182,11 +182,17 @@ namespace DaliGatewayConfiguration.Views
             {
                 GlobalDataViewModel.Instance.LoadingView = Visibility.Visible;
                 GlobalDataViewModel.Instance.LoadingText = "Connect...";
-                ins.Connect();
+                // The ETS data is read and the devices asked on the UI thread, once Connect has
+                // succeeded.
+                if (ins.Connect())
+                {
+                    Dispatcher.Invoke(() =>
+                    {
+                        GlobalDataViewModel.Instance.EtsStatus = ReceiveAckEnum.Success;
+                        EtsCommonMethod.QueryEtsDataInfos(GlobalDataModel.devices, true, true, true);
+                    });
+                }
             });
-            // These two lines run right after the task is queued, not after Connect has finished.
-            GlobalDataViewModel.Instance.EtsStatus = ReceiveAckEnum.Success;
-            EtsCommonMethod.QueryEtsDataInfos(GlobalDataModel.devices, true, true, true);
         }
 
         public void ViewLanguage()

@@ -253,8 +253,9 @@ namespace DaliGatewayConfiguration.Views
                 Chl = GlobalDataViewModel.Instance.ChannelValue.ToString(),
                 Adr = tag.ToString(),
                 LastTimeColorTemperatureVal = device?.CurrentColourTemperature,
-                MinColorTemperatureVal = string.IsNullOrEmpty(device.MinPhyColourTemperature) ? DaliGatewayConfiguration.Common.DcaConfiguration.MinColourTemperatureValue : int.Parse(device.MinPhyColourTemperature),
-                MaxColorTemperatureVal = string.IsNullOrEmpty(device.MaxPhyColourTemperature) ? DaliGatewayConfiguration.Common.DcaConfiguration.MaxColourTemperatureValue : int.Parse(device.MaxPhyColourTemperature)
+                // A card missing from the cache, or a limit that is not a number, takes the default.
+                MinColorTemperatureVal = int.TryParse(device?.MinPhyColourTemperature, out int minPhy) ? minPhy : DaliGatewayConfiguration.Common.DcaConfiguration.MinColourTemperatureValue,
+                MaxColorTemperatureVal = int.TryParse(device?.MaxPhyColourTemperature, out int maxPhy) ? maxPhy : DaliGatewayConfiguration.Common.DcaConfiguration.MaxColourTemperatureValue
             };
             var ColourTemperature = new ColourTemperature(ColourTemperatureData);
             var window = new Window();
@@ -571,14 +572,15 @@ namespace DaliGatewayConfiguration.Views
             //拖动范围内边界处理begin
             double dropW = ItemsControlCard.ActualWidth;
             double dropH = ItemsControlCard.ActualHeight;
-            // The popup's top edge is clamped between the top of the grid and the grid height
-            // minus one card height, so the image never leaves the card area.
-            double moveY = screenPoint.Y;
+            // The popup's top edge (pointer less the grab offset) is clamped between the top of
+            // the grid and the grid height minus one card height, so the image never leaves the
+            // card area.
+            double moveY = screenPoint.Y - downPosition.Y;
             double winY = PositionMainWin.Y;
             double winMaxY = PositionMainWin.Y + dropH - downY;
             if (winY < moveY && moveY < winMaxY)
             {
-                tmpPopup.VerticalOffset = moveY - downPosition.Y;
+                tmpPopup.VerticalOffset = moveY;
             }
             else if (moveY > winMaxY)
             {
@@ -698,6 +700,8 @@ namespace DaliGatewayConfiguration.Views
             // early return below still leaves the grid usable.
             SetOpacity(1);
             ultUE.ReleaseMouseCapture(); //释放鼠标
+            // The drag has ended: a later release without a press on a card does nothing.
+            ultUE = null;
             //处理鼠标左键拖动部分end
 
 
@@ -953,7 +957,7 @@ namespace DaliGatewayConfiguration.Views
                         DaliGatewayConfiguration.Common.MessageBoxHelper.Info(DaliGatewayConfiguration.Common.LangHelper.Lang("lang2024111202"));
                         return;
                     }
-                    address.Add(item);
+                    address.Add(number.ToString());
                 }
             }
             address = address.Distinct().ToList();

@@ -260,7 +260,7 @@ namespace DaliGatewayConfiguration.Views
             double parentWidth = ItemsControlCard.ActualWidth;
             //编辑区的宽
             double parentHeight = ItemsControlCard.ActualHeight;
-            double mouseRealY = mouseAbsolutelyPoint.Y;
+            double mouseRealY = mouseAbsolutelyPoint.Y - downPosition.Y;
             double parentRealY = menuscreen.Y;
             // This is the lowest screen Y where the popup still fits inside the grid: the grid top
             // plus its height, minus the card height.
@@ -268,9 +268,9 @@ namespace DaliGatewayConfiguration.Views
             //将移动的控件限制在编辑区
             if (parentRealY < mouseRealY && mouseRealY < parentRealY1)
             {
-                // The grab offset is subtracted so the card stays under the cursor at the point
-                // where it was picked up, not with its corner jumping to the cursor.
-                tmpPopup.VerticalOffset = mouseRealY - downPosition.Y;
+                // The grab offset is subtracted above so the card stays under the cursor at the
+                // point where it was picked up, not with its corner jumping to the cursor.
+                tmpPopup.VerticalOffset = mouseRealY;
             }
             else if (mouseRealY > parentRealY1)
             {
@@ -373,6 +373,8 @@ namespace DaliGatewayConfiguration.Views
             SetOpacity(1);
             //去除鼠标捕获到的对象
             ultUE.ReleaseMouseCapture();
+            // The drag has ended: a later release without a press on a card does nothing.
+            ultUE = null;
             var tempBorder = (sender as Border);
             //当前放置的对象
             DeviceSensorInfoViewModel curSensorInfo = tempBorder.DataContext as DeviceSensorInfoViewModel;

@@ -114,13 +114,35 @@ namespace DaliGatewayConfiguration.Views
         /// </summary>
         private void RefreshData(string fail, string workTime, string chal, string adr)
         {
-            // Matches an existing row by channel and "A"-prefixed address, but the model is still
-            // added again below, so a repeated reply produces a duplicate row and is counted
-            // again.
+            // Rows and counters change only on the UI thread, where DataInit clears them.
+            if (!Application.Current.Dispatcher.CheckAccess())
+            {
+                Application.Current.Dispatcher.Invoke(() => RefreshData(fail, workTime, chal, adr));
+                return;
+            }
+            // Matches an existing row by channel and "A"-prefixed address. A repeated reply
+            // takes back the row's earlier counts and updates the row in place.
             var model = DiagnosisList.FirstOrDefault(f => f.Channel == chal && f.DeviceName == "A" + adr);
             if (model == null)
             {
                 model = new DiagnosisViewModel();
+            }
+            else
+            {
+                viewModel.LampTotal -= 1;
+                viewModel.AmperiteTotal -= 1;
+                if (!string.IsNullOrEmpty(model.LampFault))
+                {
+                    viewModel.FaultCount--;
+                    viewModel.LampFaultCount--;
+                }
+                if (!string.IsNullOrEmpty(model.AmperiteFault))
+                {
+                    viewModel.FaultCount--;
+                    viewModel.AmperiteFaultCount--;
+                }
+                model.LampFault = "";
+                model.AmperiteFault = "";
             }
 
             #region 数据赋值
@@ -179,8 +201,11 @@ namespace DaliGatewayConfiguration.Views
 
             Application.Current.Dispatcher.Invoke(() =>
             {
-                DiagnosisList.Add(model);
-                DiagnosisAllList.Add(model);
+                if (!DiagnosisList.Contains(model))
+                {
+                    DiagnosisList.Add(model);
+                    DiagnosisAllList.Add(model);
+                }
                 // Keeps one snapshot per channel, copied from the running totals, so a snapshot
                 // holds the totals accumulated so far for all channels.
                 var extViewModel = viewModels.FirstOrDefault(f => f.Channel == chal);

@@ -42,6 +42,8 @@ namespace DaliGatewayConfiguration.Views
             DeviceGroup();
         }
 
+        private RoutedEventHandler checkGroupsOnLoaded;
+
         public void DeviceGroup()
         {
             // Devices with an empty or null address are left out of the grid. The same filter is
@@ -49,10 +51,11 @@ namespace DaliGatewayConfiguration.Views
             var deviceInfoViewModels = CommonCacheMethod.DeviceInfos(GlobalDataViewModel.Instance.ChannelValue).Where(w => !string.IsNullOrEmpty(w.DeviceAddress));
 
             GroupManageDataGrid.ItemsSource = deviceInfoViewModels;
-            // The handler is added on every call, so each time the page becomes visible another
-            // one is subscribed. It queues the work at ApplicationIdle priority so that the grid
-            // has generated its row containers before checkboxes are looked up.
-            this.Loaded += (ss, ee) =>
+            // The handler of the previous call is replaced, so one is subscribed for the latest
+            // device list. It queues the work at ApplicationIdle priority so that the grid has
+            // generated its row containers before checkboxes are looked up.
+            this.Loaded -= checkGroupsOnLoaded;
+            checkGroupsOnLoaded = (ss, ee) =>
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
@@ -94,6 +97,7 @@ namespace DaliGatewayConfiguration.Views
                     }
                 }), System.Windows.Threading.DispatcherPriority.ApplicationIdle);
             };
+            this.Loaded += checkGroupsOnLoaded;
 
             GroupInfoView();
         }

@@ -65,8 +65,8 @@ namespace DaliGatewayConfiguration.Views
 
                 FileInfo f = new FileInfo(strFileName);
                 // The file name needs at least five '_'-separated parts, and the fifth must hold a
-                // dot. For example, "a_b_c_d_1.2.ota" gives "1.2". Shorter names throw, the catch
-                // below logs the error, and FirmwareVersion keeps its old value.
+                // dot. For example, "a_b_c_d_1.2.ota" gives "1.2". Shorter names throw, and the
+                // catch below logs the error and drops the file, so no earlier file is flashed.
                 upgradeModel.FirmwareVersion = f.Name.Split('_')[4].Split('.')[0] + "." + f.Name.Split('_')[4].Split('.')[1];
                 using (FileStream fs = new FileStream(strFileName, FileMode.Open, FileAccess.Read))
                 {
@@ -95,6 +95,8 @@ namespace DaliGatewayConfiguration.Views
             catch (Exception ex)
             {
                 LogUtil.Error(string.Format("【文件打开异常】{0}", ex));
+                upgradeModel.FirmwareVersion = "";
+                FilePath.Text = "";
             }
         }
 

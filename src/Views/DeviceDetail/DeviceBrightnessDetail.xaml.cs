@@ -452,6 +452,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         /// Static, so closing or stopping on any instance ends every blink loop.
         /// </summary>
         private static bool isOn = false;
+        private static int flashRun;
         private void CloseDeviceDetail_Click(object sender, RoutedEventArgs e)
         {
             FindChildControls(ScenarioCnfigGrid);
@@ -515,18 +516,21 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
             {
                 FlashingLightsControlBtn.Content = LangHelper.Lang("lang2024102104");
                 isOn = true;
+                // Each start has its own run number, so a loop still sleeping from an earlier start
+                // ends instead of running beside this one.
+                int run = ++flashRun;
                 // Blinks on for 3 s and off for 3 s on a worker thread. The check before each send
                 // keeps a stopped loop from switching again while it finishes its current sleep.
                 Task.Run(() =>
                 {
-                    while (isOn)
+                    while (isOn && run == flashRun)
                     {
-                        if (isOn)
+                        if (isOn && run == flashRun)
                         {
                             sendDeviceManage.DeviceControl(chl, adr, viewModel.DeviceColourType, "swh", "1", DeviceStaticType.Control);
                         }
                         System.Threading.Thread.Sleep(3 * 1000);
-                        if (isOn)
+                        if (isOn && run == flashRun)
                         {
                             sendDeviceManage.DeviceControl(chl, adr, viewModel.DeviceColourType, "swh", "0", DeviceStaticType.Control);
                         }

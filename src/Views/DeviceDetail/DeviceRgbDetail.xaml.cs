@@ -37,6 +37,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         private readonly ISendSceneManage sendSceneManage;
         private bool isMouseDownScene = false;
         private static bool isOn = false;
+        private static int flashRun;
         public DeviceRgbDetail(DeviceInfoViewModel deviceInfo)
         {
             sendDeviceManage = new SendDeviceManage();
@@ -1007,17 +1008,20 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
             {
                 FlashingLightsControlBtn.Content = LangHelper.Lang("lang2024102104");
                 isOn = true;
+                // Each start has its own run number, so a loop still sleeping from an earlier start
+                // ends instead of running beside this one.
+                int run = ++flashRun;
                 Task.Run(() =>
                 {
                     // isOn is static, so it is shared by every instance of this page.
-                    while (isOn)
+                    while (isOn && run == flashRun)
                     {
-                        if (isOn)
+                        if (isOn && run == flashRun)
                         {
                             sendDeviceManage.DeviceControl(chl, adr, viewModel.DeviceColourType, "swh", "1", DeviceStaticType.Control);
                         }
                         Thread.Sleep(3000);
-                        if (isOn)
+                        if (isOn && run == flashRun)
                         {
                             sendDeviceManage.DeviceControl(chl, adr, viewModel.DeviceColourType, "swh", "0", DeviceStaticType.Control);
                         }
