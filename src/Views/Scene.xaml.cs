@@ -390,9 +390,9 @@ namespace DaliGatewayConfiguration.Views
 
         private void AllSceneAddOrUpdate(SceneManageViewModel model)
         {
-            // The match is on scene, type and id only, not channel, so an entry with the same
-            // number on another channel is replaced as well.
-            GlobalDataModel.AllSceneList.RemoveAll(r => r.SceneId == model.SceneId && r.Type == model.Type && r.Id == model.Id);
+            // The match is on channel, scene, type and id, so an entry with the same number on
+            // another channel stays.
+            GlobalDataModel.AllSceneList.RemoveAll(r => r.Channel == model.Channel && r.SceneId == model.SceneId && r.Type == model.Type && r.Id == model.Id);
             GlobalDataModel.AllSceneList.Add(model);
         }
 
@@ -430,9 +430,9 @@ namespace DaliGatewayConfiguration.Views
         /// <param name="e"></param>
         private void SceneComb_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Saves the outgoing scene before switching. Every global entry with the old scene id
-            // is removed on all channels and replaced by the visible list.
-            GlobalDataModel.AllSceneList.RemoveAll(r => r.SceneId == sceneId);
+            // Saves the outgoing scene before switching. The global entries with the old scene id
+            // on this channel are replaced by the visible list.
+            GlobalDataModel.AllSceneList.RemoveAll(r => r.SceneId == sceneId && r.Channel == GlobalDataViewModel.Instance.ChannelValue);
             foreach (var item in currentSceneList)
             {
                 item.SceneDescription = SceneDisplay.Text;
@@ -522,9 +522,6 @@ namespace DaliGatewayConfiguration.Views
                 return;
             }
 
-            // Setting IsChecked fires CheckBox_Checked through the binding, which adds or updates
-            // the list entry.
-            childNode.IsChecked = enb == "1" ? true : false;
             childNode.Brightness = string.IsNullOrEmpty(bt) ? "0" : bt;
             if (childNode.DeviceType == UniqueTypeEnum.RGB)
             {
@@ -532,31 +529,30 @@ namespace DaliGatewayConfiguration.Views
                 // Incoming colour text is converted for display by ColourParameterView unless it
                 // is "N/A".
                 childNode.Colour = colour == nothing ? "R:0;G:0;B:0" : CommonMethod.ColourParameterView(colour);
-                return;
             }
-
-            if (childNode.DeviceType == UniqueTypeEnum.RGBW)
+            else if (childNode.DeviceType == UniqueTypeEnum.RGBW)
             {
                 childNode.ColourTemperature = nothing;
                 childNode.Colour = colour == nothing ? "R:0;G:0;B:0;W:0" : CommonMethod.ColourParameterView(colour);
-                return;
             }
-            if (childNode.DeviceType == UniqueTypeEnum.XY)
+            else if (childNode.DeviceType == UniqueTypeEnum.XY)
             {
                 childNode.ColourTemperature = nothing;
                 childNode.Colour = colour == nothing ? "X:0;Y:0" : CommonMethod.ColourParameterView(colour);
-                return;
             }
-
-            if (childNode.DeviceType == UniqueTypeEnum.CW)
+            else if (childNode.DeviceType == UniqueTypeEnum.CW)
             {
                 childNode.ColourTemperature = ct == nothing ? DcaConfiguration.MinColourTemperatureValue.ToString() : ct;
                 childNode.Colour = nothing;
-                return;
             }
-
-            childNode.ColourTemperature = nothing;
-            childNode.Colour = nothing;
+            else
+            {
+                childNode.ColourTemperature = nothing;
+                childNode.Colour = nothing;
+            }
+            // Set last: IsChecked fires CheckBox_Checked through the binding, which adds or
+            // updates the list entry from the node's brightness and colour.
+            childNode.IsChecked = enb == "1" ? true : false;
             return;
         }
         #region 从MCU读取场景设置信息
@@ -736,8 +732,8 @@ namespace DaliGatewayConfiguration.Views
                 AllSceneAddOrUpdate(sceneDevice);
             }));
 
-            // Runs outside the dispatcher call and changes tree nodes that are bound to the UI.
-            CheckedTreeItem(nub, type, enb, bt, ct, colour);
+            // The tree nodes are bound to the UI, so they are changed on the UI thread.
+            Application.Current.Dispatcher.Invoke(() => CheckedTreeItem(nub, type, enb, bt, ct, colour));
 
         }
 
@@ -859,9 +855,8 @@ namespace DaliGatewayConfiguration.Views
                 model.KeepBrightness = scene.KeepBrightness == true ? 1 : 0;
                 model.KeepColourTemperature = scene.KeepColourTemperature == true ? 1 : 0;
                 model.KeepColour = scene.KeepColour == true ? 1 : 0;
-                // An empty brightness falls back to MinColourTemperatureValue, not 0. A trailing
-                // '%' is removed.
-                model.Brightness = string.IsNullOrEmpty(scene.Brightness) ? DcaConfiguration.MinColourTemperatureValue.ToString() : scene.Brightness.Split('%')[0];
+                // An empty brightness is sent as 0. A trailing '%' is removed.
+                model.Brightness = string.IsNullOrEmpty(scene.Brightness) ? "0" : scene.Brightness.Split('%')[0];
                 if (scene.DeviceType == UniqueTypeEnum.CW)
                 {
                     model.ColourTemperature = (string.IsNullOrEmpty(scene.ColourTemperature)) ? "" : scene.ColourTemperature.Split('K')[0];
@@ -952,7 +947,8 @@ namespace DaliGatewayConfiguration.Views
             // empty list gives 0 batches, and only the order message is sent.
             var loop = scenes.Count % maxValueNumber == 0 ? scenes.Count / maxValueNumber : scenes.Count / maxValueNumber + 1;
             var outData = new List<byte>();
-            string scsno = "";
+            // An empty list keeps the page's scene, so the order message clears that scene.
+            string scsno = sceneId;
             for (int i = 0; i < loop; i++)
             {
                 var currents = scenes.Skip(i * (maxValueNumber)).Take(maxValueNumber);
@@ -969,8 +965,8 @@ namespace DaliGatewayConfiguration.Views
                 }
                 sendSceneManage.SendSceneConfigValue(Convert.ToBase64String(data.ToArray()));
             }
-            // When the list is empty scsno stays empty, so the order message carries an empty
-            // scene number and an empty device list.
+            // When the list is empty the order message carries the page's scene number and an
+            // empty device list.
             sendSceneManage.SendSceneConfigValueOrder(GlobalDataViewModel.Instance.ChannelValue, scsno, Convert.ToBase64String(outData.ToArray()));
         }
 
@@ -1109,27 +1105,30 @@ namespace DaliGatewayConfiguration.Views
         private void AllSceneConfig_Click(object sender, RoutedEventArgs e)
         {
             // Folds the page's current entries back into the global list first, so unsaved edits
-            // to the visible scene are included in the send.
-            GlobalDataModel.AllSceneList.RemoveAll(r => r.SceneId == sceneId);
+            // to the visible scene are included in the send. Only this channel's entries are
+            // replaced and sent, since every frame goes out on this channel.
+            var channel = GlobalDataViewModel.Instance.ChannelValue;
+            GlobalDataModel.AllSceneList.RemoveAll(r => r.SceneId == sceneId && r.Channel == channel);
             foreach (var item in currentSceneList)
             {
                 item.KnxSceneId = KnxSceneComb?.SelectedValue?.ToString();
                 GlobalDataModel.AllSceneList.Add(item);
             }
+            var channelScenes = GlobalDataModel.AllSceneList.Where(w => w.Channel == channel).ToList();
 
             var knxSeq = new string[DcaConfiguration.SceneNumber];
             var timeSeq = new string[DcaConfiguration.SceneNumber];
             // The first entry of each scene supplies that scene's KNX number and fade time; the
             // code assumes every entry of a scene agrees. A scene id at or above SceneNumber
             // throws.
-            foreach (var item in GlobalDataModel.AllSceneList.GroupBy(x => x.SceneId).Select(g => g.First()).ToList())
+            foreach (var item in channelScenes.GroupBy(x => x.SceneId).Select(g => g.First()).ToList())
             {
                 knxSeq[int.Parse(item.SceneId)] = item.KnxSceneId;
                 timeSeq[int.Parse(item.SceneId)] = item.GradientTime;
             }
 
             // Nothing at all is sent when every entry is still "No assignm" (70).
-            if (!GlobalDataModel.AllSceneList.Where(w => w.KnxSceneId != noAssignm.ToString()).Any())
+            if (!channelScenes.Where(w => w.KnxSceneId != noAssignm.ToString()).Any())
             {
                 return;
             }
@@ -1141,7 +1140,7 @@ namespace DaliGatewayConfiguration.Views
 
             for (int i = 0; i < DcaConfiguration.SceneNumber; i++)
             {
-                var allScenes = GlobalDataModel.AllSceneList.Where(w => w.SceneId == i.ToString());
+                var allScenes = channelScenes.Where(w => w.SceneId == i.ToString());
                 // Scenes with no entries, or whose entries are all unassigned, are skipped
                 // entirely.
                 var exisScenes = allScenes.Where(f => f.KnxSceneId != noAssignm.ToString());
@@ -1400,8 +1399,9 @@ namespace DaliGatewayConfiguration.Views
             try
             {
                 // Exceptions in the dispatched action propagate through Invoke, so a bad file
-                // reaches the catch and returns false. A null deserialisation returns early and is
-                // still reported as success.
+                // reaches the catch and returns false. A file that deserialises to nothing
+                // imports nothing and returns false too.
+                bool imported = false;
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     string jsonContent = File.ReadAllText(filePath);
@@ -1411,21 +1411,25 @@ namespace DaliGatewayConfiguration.Views
                     {
                         return;
                     }
-                    // The global list and the ETS data are replaced whole by the file contents.
-                    GlobalDataModel.AllSceneList = info.AllSceneList;
-                    currentSceneList.Clear();
                     sceneId = SceneComb.SelectedIndex.ToString();
-                    var allScene = GlobalDataModel.AllSceneList.Where(w => w.SceneId == sceneId && w.Channel == GlobalDataViewModel.Instance.ChannelValue);
-                    int knxSceneId = 0;
+                    var allScene = info.AllSceneList.Where(w => w.SceneId == sceneId && w.Channel == GlobalDataViewModel.Instance.ChannelValue).ToList();
+                    // With no entry for this scene and channel the KNX combo shows "No assignm".
+                    int knxSceneId = noAssignm;
                     int gradientTime = 0;
                     string display = "";
                     foreach (var item in allScene)
                     {
-                        // int.Parse throws on a missing KNX number or fade time, leaving the
-                        // global list already replaced.
+                        // int.Parse throws on a missing KNX number or fade time, before anything
+                        // has been replaced.
                         knxSceneId = int.Parse(item.KnxSceneId);
                         gradientTime = int.Parse(item.GradientTime);
                         display = item.SceneDescription;
+                    }
+                    // The global list and the ETS data are replaced whole by the file contents.
+                    GlobalDataModel.AllSceneList = info.AllSceneList;
+                    currentSceneList.Clear();
+                    foreach (var item in allScene)
+                    {
                         currentSceneList.Add(item);
                     }
                     GlobalDataModel.EtsDataInfos = info.EtsDataInfos;
@@ -1433,8 +1437,9 @@ namespace DaliGatewayConfiguration.Views
                     GradientTimeComb.SelectedIndex = gradientTime;
                     SceneDisplay.Text = display;
                     TreeView();
+                    imported = true;
                 }));
-                return true;
+                return imported;
             }
             catch (Exception)
             {

@@ -89,6 +89,8 @@ namespace DaliGatewayConfiguration.Tests
             new ReceiveSceneManage().ReceiveSceneManageMessage("5", "#1;cmd=5;fun=5;pst=2;scsno=0,chal=0,nub=0,enb=1,xy=|3127|3290;00*");
 
             Assert.Equal(new[] { "X:0.3127;Y:0.329", "X:0.3127;Y:0.329" }, shown);
+            // a stored entry's colour, as the tree is rebuilt from it, stays as it is shown
+            Assert.Equal("R:1;G:2;B:3", CommonMethod.ColourParameterView("R:1;G:2;B:3"));
         }
 
         [Fact]
