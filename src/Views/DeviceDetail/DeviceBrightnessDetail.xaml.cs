@@ -321,30 +321,35 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                                         combo.SelectedIndex = int.Parse(bt);
                                     }
                                 }
+                                // Each record updates the cached device's scene.
+                                SetCachedScene(chal, adr, scsno, enb, bt);
                             }
                         }
                     }
                 }
-                // Runs once after the loop, so only the last parsed record updates the cache.
-                var model = CommonCacheMethod.DeviceInfo(chal, adr);
-                if (model == null)
-                {
-                    return;
-                }
-                var device = model.Scenes.FirstOrDefault(f => f.No == scsno);
-                if (device == null)
-                {
-                    device = new DeviceSceneModel
-                    {
-                        No = scsno,
-                        IsEnabled = int.Parse(enb),
-                        Brightness = bt
-                    };
-                    model.Scenes.Add(device);
-                }
-                device.IsEnabled = int.Parse(enb);
-                device.Brightness = bt;
             });
+        }
+
+        private void SetCachedScene(string chal, string adr, string scsno, string enb, string bt)
+        {
+            var model = CommonCacheMethod.DeviceInfo(chal, adr);
+            if (model == null)
+            {
+                return;
+            }
+            var device = model.Scenes.FirstOrDefault(f => f.No == scsno);
+            if (device == null)
+            {
+                device = new DeviceSceneModel
+                {
+                    No = scsno,
+                    IsEnabled = int.Parse(enb),
+                    Brightness = bt
+                };
+                model.Scenes.Add(device);
+            }
+            device.IsEnabled = int.Parse(enb);
+            device.Brightness = bt;
         }
 
         private void DeviceInfoBtn_Click(object sender, RoutedEventArgs e)

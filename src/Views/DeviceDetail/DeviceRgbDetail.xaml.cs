@@ -194,7 +194,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                         color.R = (byte)int.Parse(scena?.ColourR);
                         color.G = (byte)int.Parse(scena?.ColourG);
                         color.B = (byte)int.Parse(scena?.ColourB);
-                        // A missing ColourA gives alpha 0, a fully transparent fill.
+                        // Every scene model starts with ColourA 255, so a stored colour shows opaque.
                         color.A = (byte)(scena?.ColourA ?? 0);
                         colourbutton.Background = new System.Windows.Media.SolidColorBrush(color);
                     }

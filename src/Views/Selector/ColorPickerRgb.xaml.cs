@@ -83,7 +83,8 @@ namespace DaliGatewayConfiguration.Views.Selector
                     colourView.ColorB = model.LastTimeColourVal.ColorB;
                     colourView.ColorW = model.LastTimeColourVal.ColorW;
                     colourView.ColorA = model.LastTimeColourVal.ColorA;
-                    var rg = new RgbaColor(R,G,Blue,W);
+                    // The thumbs, preview and swatch start from the stored colour.
+                    var rg = new RgbaColor(colourView.ColorR, colourView.ColorG, colourView.ColorB, 255);
                     H= rg.HsbaColor.H;
                     // Maps hue onto the bar top-down: H 180 on a height of 200 gives 100, less the
                     // thumb's Yoffset so the thumb centres on the point.
@@ -94,7 +95,9 @@ namespace DaliGatewayConfiguration.Views.Selector
 
                     CurrentColour.Background = rg.SolidColorBrush;
 
-                    double S = rg.HsbaColor.S;
+                    // Kept in the fields, so a later hue change uses the block's shown position.
+                    S = rg.HsbaColor.S;
+                    B = rg.HsbaColor.B;
                     // Brightness runs bottom-up, so B 0.25 on a height of 200 gives a top of 150;
                     // saturation runs left to right.
                     top = (1 - rg.HsbaColor.B) * thumbBlock.ActualHeight - thumbBlock.Yoffset;

@@ -245,10 +245,15 @@ namespace DaliGatewayConfiguration.Views.Selector
 
         private void SendBtn_Click(object sender, RoutedEventArgs e)
         {
-            // Both text boxes must hold a number, because double.Parse throws otherwise. Values
-            // are scaled by XyConvertValue and sent as "|x|y".
-            double xVal = double.Parse(SliderXValue.Text) * DcaConfiguration.XyConvertValue;
-            double yVal = double.Parse(SliderYValue.Text) * DcaConfiguration.XyConvertValue;
+            // Both text boxes must hold a number; otherwise nothing is sent. Values are scaled
+            // by XyConvertValue and sent as "|x|y".
+            if (!double.TryParse(SliderXValue.Text, out double xText) || !double.TryParse(SliderYValue.Text, out double yText))
+            {
+                MessageBoxHelper.Info(LangHelper.Lang("lang2024111202"));
+                return;
+            }
+            double xVal = xText * DcaConfiguration.XyConvertValue;
+            double yVal = yText * DcaConfiguration.XyConvertValue;
 
             // A value of 1 broadcasts and 2 targets groupNo. Any other value, including the
             // default 0, targets the single device chl/adr.

@@ -322,9 +322,12 @@ namespace DaliGatewayConfiguration.Views.Selector
 
 			var va = double.Parse(textBox.Text);
 
+			// A value above the maximum is capped in the text too, so the capped value is what
+			// listeners get and what is sent.
 			if (va > colorTempView.MaxValue)
 			{
                 va = colorTempView.MaxValue;
+				textBox.Text = va.ToString();
 			}
 
 			// A nonzero currentVal overrides the typed value once and is then reset to 0.
@@ -351,10 +354,14 @@ namespace DaliGatewayConfiguration.Views.Selector
             colorTempView.ColourTemperatureValue = (int)((int)(e.NewValue / 100.0) * 100);//将数字转换为100的倍数 100 200 300 400 500
 
             // The exact ends are kept so that a minimum or maximum that is not a multiple of 100
-            // can still be reached.
+            // can still be reached, and a value rounded down below the minimum is raised to it.
             if (e.NewValue == colorTempView.MinValue || e.NewValue == colorTempView.MaxValue)
             {
                 colorTempView.ColourTemperatureValue = (int)e.NewValue;
+            }
+            if (colorTempView.ColourTemperatureValue < colorTempView.MinValue)
+            {
+                colorTempView.ColourTemperatureValue = colorTempView.MinValue;
             }
 			Color selectcolor = CommonMethod.CalculateColorFromTemperature(Convert.ToDouble(colorTempView.ColourTemperatureValue), Convert.ToDouble(colorTempView.MinValue), Convert.ToDouble(colorTempView.MaxValue));
 

@@ -24,13 +24,21 @@ namespace DaliGatewayConfiguration.Views.SensorDetail
 			base.Resources.MergedDictionaries.Add(GlobalDataViewModel.Instance.LanguageResources);
 			//发送指令文件
 			sendDeviceManage = new SendDeviceManage();
-			// Keeps the address as it was when the window opened, so the gateway is told which
-			// device to re-address.
+			// Keeps the address the device has now, so the gateway is told which device to
+			// re-address.
 			oldAdress = vm.SensorAdress;
 			viewModel = vm;
 			base.DataContext = viewModel;
 			//接收设备的改变信息
 			ReceiveDeviceManage.delegateSensorChangeStatus = SensorChangeStatus;
+			// A closed window takes no more updates and is not kept alive by the delegate.
+			Closed += (sender, e) =>
+			{
+				if (ReceiveDeviceManage.delegateSensorChangeStatus == SensorChangeStatus)
+				{
+					ReceiveDeviceManage.delegateSensorChangeStatus = null;
+				}
+			};
 		}
 
 		private string oldAdress = "";
@@ -53,7 +61,11 @@ namespace DaliGatewayConfiguration.Views.SensorDetail
 			}
 
 			//发送指令给网关
-			sendDeviceManage.DeviceAddressAllot(GlobalDataViewModel.Instance.ChannelValue, newSensorAdress, oldAdress, DeviceStaticType.Sensor,true);
+			// Once the gateway has taken the new address, it is the one a later change starts from.
+			if (sendDeviceManage.DeviceAddressAllot(GlobalDataViewModel.Instance.ChannelValue, newSensorAdress, oldAdress, DeviceStaticType.Sensor,true))
+			{
+				oldAdress = newSensorAdress;
+			}
 		}
 
 		private void SyncButton_Click(object sender, RoutedEventArgs e)
