@@ -1,5 +1,6 @@
 // Stand-in for the ETS SDK: the bus link to the gateway device. It plays a plain gateway that
-// answers each complete request with "cmd=C;fun=F;pst=2;ack=1*" and does nothing more.
+// answers each complete request with "cmd=C;fun=F;pst=2;ack=1*", refuses frames longer than
+// MaxApduLength, and does nothing more.
 using System;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -41,6 +42,11 @@ namespace Knx.Ets.Sdk.Network
         /// </summary>
         public byte ReadFunctionProperty(int objectIndex, int propertyId, byte[] data, ref byte[] result)
         {
+            // A frame longer than the link's APDU is refused, as the bus refuses it.
+            if (data.Length > MaxApduLength)
+            {
+                throw new InvalidOperationException($"A frame of {data.Length} bytes exceeds the maximum APDU length {MaxApduLength}.");
+            }
             if (data.Length > 2)
             {
                 request.Append(Encoding.ASCII.GetString(data, 2, data.Length - 2));

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.Reflection;
 using DaliGatewayConfiguration.Business.SystemManage;
 using DaliGatewayConfiguration.Common;
+using DaliGatewayConfiguration.KnxComm;
+using DaliGatewayConfiguration.Models.Model;
 using Knx.Ets.Sdk.Project;
 using Xunit;
 
@@ -19,6 +22,31 @@ namespace DaliGatewayConfiguration.Tests
             Assert.Equal("2", message.Fun);
             // CRC-8, polynomial 0x07, init 0: the check value of "123456789"
             Assert.Equal("F4", Crc8Helper.ComputeChecksum(System.Text.Encoding.ASCII.GetBytes("123456789")));
+        }
+
+        [Fact]
+        public void RequestIsCutIntoFramesWithinTheGatewaysApduLength()
+        {
+            // the link that ConnectionManagement.Connect would have made, to a gateway with a short APDU
+            var link = new Knx.Ets.Sdk.Network.DeviceManagement { MaxApduLength = 20 };
+            var connection = ConnectionManagement.Instance;
+            typeof(ConnectionManagement).GetField("Management", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connection, link);
+            connection.IsConnected = true;
+            typeof(SendMessage).GetField("connectionManagement", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, connection);
+            var send = typeof(SendMessage).GetMethod("KnxCmdFunc", BindingFlags.NonPublic | BindingFlags.Instance);
+            try
+            {
+                var delivered = send.Invoke(new SendMessage(), new object[] { new SendSystemManage().CurrentVoltag("1") });
+
+                Assert.Equal(true, delivered);
+            }
+            finally
+            {
+                connection.IsConnected = false;
+                while (GlobalDataModel.RecQueue.TryDequeue(out _))
+                {
+                }
+            }
         }
 
         [Fact]
