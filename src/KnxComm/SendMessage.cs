@@ -320,12 +320,13 @@ namespace DaliGatewayConfiguration.KnxComm
                 var dataBytes = Encoding.ASCII.GetBytes(msg.Data);
 
 
-                // Chunk size is 30 bytes, lowered to the device's MaxApduLength less the 2 header
-                // bytes when that is smaller and MaxApduLength is not zero.
+                // Chunk size is 30 bytes, lowered to the APDU length that Connect set from the
+                // device (MaxUsedApduLength) less the 2 header bytes when that is smaller and the
+                // length is not zero.
                 int knxDataLen = knxConnectLen;
-                if (connectionManagement.DeviceManagement.MaxApduLength - 2 < knxConnectLen && connectionManagement.DeviceManagement.MaxApduLength != 0)
+                if (connectionManagement.DeviceManagement.MaxUsedApduLength - 2 < knxConnectLen && connectionManagement.DeviceManagement.MaxUsedApduLength != 0)
                 {
-                    knxDataLen = connectionManagement.DeviceManagement.MaxApduLength - 2;
+                    knxDataLen = connectionManagement.DeviceManagement.MaxUsedApduLength - 2;
                 }
 
                 var loopbyte = new byte[knxDataLen];

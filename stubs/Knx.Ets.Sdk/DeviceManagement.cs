@@ -1,6 +1,6 @@
 // Stand-in for the ETS SDK: the bus link to the gateway device. It plays a plain gateway that
 // answers each complete request with "cmd=C;fun=F;pst=2;ack=1*", refuses frames longer than
-// MaxApduLength, and does nothing more.
+// MaxUsedApduLength, and does nothing more.
 using System;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -42,10 +42,10 @@ namespace Knx.Ets.Sdk.Network
         /// </summary>
         public byte ReadFunctionProperty(int objectIndex, int propertyId, byte[] data, ref byte[] result)
         {
-            // A frame longer than the link's APDU is refused, as the bus refuses it.
-            if (data.Length > MaxApduLength)
+            // A frame longer than the APDU length in use is refused, as the device refuses it.
+            if (MaxUsedApduLength > 0 && data.Length > MaxUsedApduLength)
             {
-                throw new InvalidOperationException($"A frame of {data.Length} bytes exceeds the maximum APDU length {MaxApduLength}.");
+                throw new InvalidOperationException($"A frame of {data.Length} bytes exceeds the APDU length {MaxUsedApduLength}.");
             }
             if (data.Length > 2)
             {

@@ -28,7 +28,7 @@ namespace DaliGatewayConfiguration.Tests
         public void RequestIsCutIntoFramesWithinTheGatewaysApduLength()
         {
             // the link that ConnectionManagement.Connect would have made, to a gateway with a short APDU
-            var link = new Knx.Ets.Sdk.Network.DeviceManagement { MaxApduLength = 20 };
+            var link = new Knx.Ets.Sdk.Network.DeviceManagement { MaxUsedApduLength = 20 };
             var connection = ConnectionManagement.Instance;
             typeof(ConnectionManagement).GetField("Management", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connection, link);
             connection.IsConnected = true;
