@@ -185,7 +185,7 @@ namespace DaliGatewayConfiguration.Views
                 viewModel.AmperiteFaultCount++;
                 model.AmperiteFault = DeviceFaultStatusEnum.AmperiteFault.ToDescriptionString();
             }
-            // Every reply adds one lamp and one ballast, so Total is always twice the device
+            // Every listed device counts one lamp and one ballast, so Total is twice the device
             // count. Example: 4 devices with one fault of type 3 give FaultCount 2, Total 8,
             // TotalPercen 25.
             viewModel.LampTotal += 1;
