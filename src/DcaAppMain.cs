@@ -32,7 +32,7 @@ namespace DaliGatewayConfiguration
             // The last constructed instance is what Instance returns; earlier instances are no
             // longer reachable through it.
             _mInstance = this;
-            Title = "Dali Gateway App";
+            Title = DcaConfiguration.Title;
         }
 
         public static void SetNowDevice(Device pDevice)
@@ -46,7 +46,7 @@ namespace DaliGatewayConfiguration
         }
 
         #region Properties
-        public static string Id => "M0085-A0218";
+        public static string Id => DcaConfiguration.AppId;
 
         public static string ProjectNotesId => DcaConfiguration.ProjectNotesId;
 

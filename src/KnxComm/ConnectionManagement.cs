@@ -109,7 +109,7 @@ namespace DaliGatewayConfiguration.KnxComm
                 var maxApduLength = (ushort)Math.Min(device.ReadMaxApduLength, Management.MaxApduLength);
                 if(maxApduLength > 0)
                 {
-                    Management.MaxUsedApduLength = (int)maxApduLength;
+                    Management.MaxUsedApduLength = maxApduLength;
                 }
 
                 LogUtil.Info($"【SDK支持最大长度】max:{Management?.MaxApduLength};use:{Management.MaxUsedApduLength}");
@@ -166,8 +166,8 @@ namespace DaliGatewayConfiguration.KnxComm
                 // loading overlay is hidden.
                 Thread.Sleep(5000);
                 GlobalDataViewModel.Instance.LoadingText = "Loading...";
-                // This runs after the failure branch, so the overlay shown at line 681 is hidden
-                // again here.
+                // This runs after the failure branch, so the overlay shown there is hidden again
+                // here.
                 GlobalDataViewModel.Instance.LoadingView = System.Windows.Visibility.Collapsed;
             }
         }

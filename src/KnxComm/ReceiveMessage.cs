@@ -8,7 +8,6 @@ using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Models.Model;
 using System;
 using System.Linq;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace DaliGatewayConfiguration.KnxComm
@@ -31,7 +30,7 @@ namespace DaliGatewayConfiguration.KnxComm
         /// </summary>
         public static void StartReceive()
         {
-            var temp = new ReceiveMessage();
+            new ReceiveMessage();
         }
 
         static Task taskInfo;
@@ -46,8 +45,8 @@ namespace DaliGatewayConfiguration.KnxComm
                 receiveGroupManage = new ReceiveGroupManage();
                 receiveSceneManage = new ReceiveSceneManage();
                 receiveUpgradationManage = new ReceiveUpgradeManage();
-                // When a loop already exists, the return leaves this try block and execution
-                // continues at line 788, so the check does not stop a second loop from starting.
+                // When a loop already exists, the constructor returns here and no second loop
+                // starts.
                 if(taskInfo != null)
                 {
                     LogUtil.Info($"【接收线程已存在-TaskID】{taskInfo?.Id}");
@@ -125,18 +124,18 @@ namespace DaliGatewayConfiguration.KnxComm
             string cmd = "";
             string fun = "";
 
-            foreach(string var in splitRxData)
+            foreach(string field in splitRxData)
             {
                 // The match uses Contains, so any field whose text includes "cmd" or "fun"
                 // matches. A later match overwrites an earlier one, and a field with no "="
                 // throws.
-                if(var.Contains("cmd"))
+                if(field.Contains("cmd"))
                 {
-                    cmd = var.Split('=')[1];
+                    cmd = field.Split('=')[1];
                 }
-                if(var.Contains("fun"))
+                if(field.Contains("fun"))
                 {
-                    fun = var.Split('=')[1];
+                    fun = field.Split('=')[1];
                 }
             }
 

@@ -1,14 +1,12 @@
 using Knx.Ets.Common.Types;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
-using DaliGatewayConfiguration.Models;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;
 using static DaliGatewayConfiguration.Views.Upgrade;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -31,10 +29,10 @@ namespace DaliGatewayConfiguration.KnxComm
         static Task taskInfo;
         static SendMessage sendMessage;
         static ConnectionManagement connectionManagement;
-        static DateTime SendElevolTime;
+        static DateTime SendVoltageTime;
         static Business.SystemManage.ISendSystemManage sendSystemManage;
         private static object lockObject = new object(); // 静态锁对象
-        private static int elevolSpanTime = 2;
+        private static int voltageSpanTime = 2;
         private static bool isKnxHeartbeat = true;
         public static bool IsFlashing = false;
         public static void StartSend()
@@ -42,16 +40,16 @@ namespace DaliGatewayConfiguration.KnxComm
 
             connectionManagement = ConnectionManagement.Instance;
             GlobalDataModel.HeartbeatFailNumber = 0;
-            DaliGatewayConfiguration.Common.LogUtil.Info("【DCA版本】2.1.3.6");
+            LogUtil.Info("【DCA版本】2.1.3.6");
             // 检查是否已启动
             if (taskInfo != null)
             {
-                DaliGatewayConfiguration.Common.LogUtil.Info($"【发送线程已存在TaskID】{taskInfo?.Id}");
+                LogUtil.Info($"【发送线程已存在TaskID】{taskInfo?.Id}");
                 if (connectionManagement?.IsConnected ?? false)
                 {
-                    DaliGatewayConfiguration.Common.LogUtil.Info($"【连接已存在修改连接状态】");
+                    LogUtil.Info($"【连接已存在修改连接状态】");
                     GlobalDataModel.SendQueue = new ConcurrentQueue<KnxMessageModel<string>>();
-                    GlobalDataViewModel.Instance.ConnectStatus = DaliGatewayConfiguration.Common.LangHelper.Lang("lang2024071502");
+                    GlobalDataViewModel.Instance.ConnectStatus = LangHelper.Lang("lang2024071502");
                 }
 
 
@@ -131,10 +129,10 @@ namespace DaliGatewayConfiguration.KnxComm
                             {
                                 DateTime now = DateTime.Now;
                                 // While idle and connected, the voltage query is sent at most
-                                // every elevolSpanTime (2) seconds. It acts as the keep-alive.
-                                if (SendElevolTime.AddSeconds(elevolSpanTime) < now)
+                                // every voltageSpanTime (2) seconds. It acts as the keep-alive.
+                                if (SendVoltageTime.AddSeconds(voltageSpanTime) < now)
                                 {
-                                    SendElevolTime = now;
+                                    SendVoltageTime = now;
                                     string spanText = GlobalDataViewModel.Instance.ChannelValue?.ToString() ?? "0";
                                     var message = sendSystemManage?.CurrentVoltag(spanText);
                                     sendMessage?.KnxHeartbeat(message);
@@ -146,11 +144,11 @@ namespace DaliGatewayConfiguration.KnxComm
                     }
                     catch (Exception e)
                     {
-                        DaliGatewayConfiguration.Common.LogUtil.Error($"【指令发送错误】{e}");
+                        LogUtil.Error($"【指令发送错误】{e}");
                     }
                 }
             });
-            DaliGatewayConfiguration.Common.LogUtil.Info($"【发送线程启动-TaskID】{taskInfo?.Id}");
+            LogUtil.Info($"【发送线程启动-TaskID】{taskInfo?.Id}");
         }
         readonly static int knxHeartbeatTimeSpace = 20;
         /// <summary>
@@ -161,7 +159,7 @@ namespace DaliGatewayConfiguration.KnxComm
         {
             try
             {
-                DaliGatewayConfiguration.Common.LogUtil.Info($"【指令>>>发送】{msg.Data}");
+                LogUtil.Info($"【指令>>>发送】{msg.Data}");
 
                 // Empty data clears the queue, shows an error and is not sent.
                 if (string.IsNullOrEmpty(msg.Data))
@@ -174,7 +172,7 @@ namespace DaliGatewayConfiguration.KnxComm
                 // reset so no heartbeat error summary is shown.
                 if (connectionManagement?.IsConnected == false)
                 {
-                    DaliGatewayConfiguration.Common.LogUtil.Info($"【连接状态】connect={connectionManagement?.IsConnected}");
+                    LogUtil.Info($"【连接状态】connect={connectionManagement?.IsConnected}");
                     MessageBoxHelper.Error(LangHelper.Lang("lang2024042003"));
                     GlobalDataModel.SendQueue = new ConcurrentQueue<KnxMessageModel<string>>();
                     GlobalDataModel.HeartbeatFailNumber = 0;
@@ -187,19 +185,19 @@ namespace DaliGatewayConfiguration.KnxComm
             {
                 // Up to sendRepeate retries, waiting 1, 2 and then 3 seconds; the caller gets the
                 // result of the retry.
-                DaliGatewayConfiguration.Common.LogUtil.Error($"【协议发送错误】{e}");
+                LogUtil.Error($"【协议发送错误】{e}");
                 if (msg.RepeateCount < sendRepeate)
                 {
                     msg.RepeateCount++;
                     Thread.Sleep(1000 * msg.RepeateCount);// 按顺序暂停发送
-                    DaliGatewayConfiguration.Common.LogUtil.Error($"【第{msg.RepeateCount}重发送数据】{msg.Data}");
+                    LogUtil.Error($"【第{msg.RepeateCount}重发送数据】{msg.Data}");
                     return KnxCmdFunc(msg);// 重发送
                 }
                 return false;
             }
             finally
             {
-                DaliGatewayConfiguration.Common.LogUtil.Info($"---------------------业务{msg.SessionId}结束---------------------");
+                LogUtil.Info($"---------------------业务{msg.SessionId}结束---------------------");
             }
 
         }
@@ -226,7 +224,7 @@ namespace DaliGatewayConfiguration.KnxComm
                 var b = LockKnxReadFunction(msg);
                 if (b == false)
                 {
-                    DaliGatewayConfiguration.Common.LogUtil.Error($"【心跳调用发送返回异常】{b}");
+                    LogUtil.Error($"【心跳调用发送返回异常】{b}");
                     GlobalDataModel.HeartbeatFailNumber = GlobalDataModel.HeartbeatFailNumber + 1;
                     return b;
                 }
@@ -236,8 +234,8 @@ namespace DaliGatewayConfiguration.KnxComm
             catch (Exception e)
             {
                 GlobalDataModel.HeartbeatFailNumber = GlobalDataModel.HeartbeatFailNumber + 1;
-                DaliGatewayConfiguration.Common.LogUtil.Error($"【心跳发送错误】{e}");
-                DaliGatewayConfiguration.Common.LogUtil.Error($"【心跳发送错误次数和超时时间】：{GlobalDataModel.HeartbeatFailNumber}-{total0}");
+                LogUtil.Error($"【心跳发送错误】{e}");
+                LogUtil.Error($"【心跳发送错误次数和超时时间】：{GlobalDataModel.HeartbeatFailNumber}-{total0}");
                 return false;
             }
             finally
@@ -246,7 +244,7 @@ namespace DaliGatewayConfiguration.KnxComm
                 if (GlobalDataModel.HeartbeatFailNumber > 10 || total0 > knxHeartbeatTimeSpace)
                 {
                     connectionManagement?.Disconnect();
-                    DaliGatewayConfiguration.Common.LogUtil.Error($"【心跳断开连接】：{GlobalDataModel.HeartbeatFailNumber}-{total0}-{GlobalDataModel.KnxHeartbeatTime}");
+                    LogUtil.Error($"【心跳断开连接】：{GlobalDataModel.HeartbeatFailNumber}-{total0}-{GlobalDataModel.KnxHeartbeatTime}");
                 }
             }
 
@@ -299,7 +297,7 @@ namespace DaliGatewayConfiguration.KnxComm
             catch (Exception e)
             {
 
-                DaliGatewayConfiguration.Common.LogUtil.Error($"【公共指令发送错误】：{e}{msg.Data}");
+                LogUtil.Error($"【公共指令发送错误】：{e}{msg.Data}");
                 return isSuccess;
             }
             finally
@@ -331,22 +329,22 @@ namespace DaliGatewayConfiguration.KnxComm
 
                 var loopbyte = new byte[knxDataLen];
 
-                int blickCount = 0;
+                int blockCount = 0;
                 // Ceiling division. 65 bytes with 30-byte chunks gives 3 frames of 30, 30 and 5
                 // payload bytes.
                 if (dataBytes.Length % knxDataLen == 0)
                 {
-                    blickCount = dataBytes.Length / knxDataLen;
+                    blockCount = dataBytes.Length / knxDataLen;
                 }
                 else
                 {
-                    blickCount = dataBytes.Length / knxDataLen + 1;
+                    blockCount = dataBytes.Length / knxDataLen + 1;
                 }
-                msg.SendCount = blickCount;
+                msg.SendCount = blockCount;
                 bool hasFlag = false;
                 bool isFlag = false;
                 List<byte> ress = new List<byte>();
-                for (int i = 0; i < blickCount; i++)
+                for (int i = 0; i < blockCount; i++)
                 {
                     msg.SendTimeStamp = DateTime.Now.Ticks;
                     msg.Schedule += 1;
@@ -362,13 +360,13 @@ namespace DaliGatewayConfiguration.KnxComm
                     // frame has the Subcontract and Query bits set.
                     bool isCur = i == 0;
                     by = ByteHelper.SetBitValueByStartLow(by, (int)CmdSendResultStateBitEnum.Current, isCur);
-                    bool isTail = i + 1 == blickCount;
+                    bool isTail = i + 1 == blockCount;
                     by = ByteHelper.SetBitValueByStartLow(by, (int)CmdSendResultStateBitEnum.Tail, isTail);
                     by = ByteHelper.SetBitValueByStartLow(by, (int)CmdSendResultStateBitEnum.Subcontract, true);
                     by = ByteHelper.SetBitValueByStartLow(by, (int)CmdSendResultStateBitEnum.Query, true);
                     copybyte[1] = by;
                     var res = connectionManagement.DeviceManagement.ReadFunctionProperty(
-          Knx.Ets.Common.Types.ObjectType.None, 208, copybyte, ref loopbyte);
+          ObjectType.None, 208, copybyte, ref loopbyte);
                     // Each successful bus read refreshes the time that the heartbeat uses to
                     // detect a silent link.
                     GlobalDataModel.KnxHeartbeatTime = DateTime.Now;
@@ -405,7 +403,7 @@ namespace DaliGatewayConfiguration.KnxComm
                     // queued below.
                     if (GlobalDataModel.StopCode)
                     {
-                        DaliGatewayConfiguration.Common.LogUtil.Info($"【中途终止】{msg.Cmd}-{msg.Fun}");
+                        LogUtil.Info($"【中途终止】{msg.Cmd}-{msg.Fun}");
                         break;                      
                     }
                     var copybyte = new byte[2];
@@ -418,7 +416,7 @@ namespace DaliGatewayConfiguration.KnxComm
                     copybyte[1] = by;
                     loopbyte = new byte[knxDataLen];
                     var res = connectionManagement.DeviceManagement.ReadFunctionProperty(
-         Knx.Ets.Common.Types.ObjectType.None, 208, copybyte, ref loopbyte);
+         ObjectType.None, 208, copybyte, ref loopbyte);
                     GlobalDataModel.KnxHeartbeatTime = DateTime.Now;
                     var sRes = loopbyte[0];// 帧头标识
 
@@ -449,7 +447,7 @@ namespace DaliGatewayConfiguration.KnxComm
                     // 是否超时
                     if (TimeSpan.FromTicks(span).TotalSeconds > msg.TimeOut)
                     {
-                        DaliGatewayConfiguration.Common.LogUtil.Info($"【接收<=>超时】{msg.SessionId}超时时间: {msg.TimeOut}秒");
+                        LogUtil.Info($"【接收<=>超时】{msg.SessionId}超时时间: {msg.TimeOut}秒");
                         // 特殊逻辑
                         if (msg.Data.Contains("cmd=3;fun=1"))
                         {
@@ -474,7 +472,7 @@ namespace DaliGatewayConfiguration.KnxComm
                         // readable.
                         if (!rsitemStr.Contains("cmd=" + CmdEnum.System.IntToString() + ";fun=" + SystemManageFunEnum.CurrentVoltag.IntToString()))
                         {
-                            DaliGatewayConfiguration.Common.LogUtil.Info($"【数据<<<接收】{msg.SessionId}{rsitemStr}");
+                            LogUtil.Info($"【数据<<<接收】{msg.SessionId}{rsitemStr}");
                         }
                         // Any segment with "ack=0" makes the whole call return false. That segment
                         // is still queued like the others.
@@ -499,7 +497,7 @@ namespace DaliGatewayConfiguration.KnxComm
             }
             catch (Exception e)
             {
-                DaliGatewayConfiguration.Common.LogUtil.Error($"【ReadFunction错误】{e}");
+                LogUtil.Error($"【ReadFunction错误】{e}");
                 return false;
             }
         }
@@ -520,7 +518,7 @@ namespace DaliGatewayConfiguration.KnxComm
                 upgradeCount = 0;
                 if (connectionManagement?.IsConnected == false)
                 {
-                    DaliGatewayConfiguration.Common.LogUtil.Info($"【连接状态】connect={connectionManagement?.IsConnected}");
+                    LogUtil.Info($"【连接状态】connect={connectionManagement?.IsConnected}");
                     return;
                 }
 
@@ -528,7 +526,7 @@ namespace DaliGatewayConfiguration.KnxComm
                 // blockNum 3, with blocks of 512, 512 and 276 bytes.
                 int knxBlockLen = 512;// 升级数据块固定512长
                 long blockNum = totalLen % knxBlockLen == 0 ? totalLen / knxBlockLen : totalLen / knxBlockLen + 1;
-                DaliGatewayConfiguration.Common.LogUtil.Info($"【升级分包】totalLen={totalLen}  blockNum={blockNum} ");
+                LogUtil.Info($"【升级分包】totalLen={totalLen}  blockNum={blockNum} ");
                 for (int i = 0; i < blockNum; i++)
                 {
                     long copyLen = knxBlockLen;
@@ -573,15 +571,15 @@ namespace DaliGatewayConfiguration.KnxComm
                     }
                     var ress = SendUpgradeSegmentKnx(len, sid, i, deviceId, chunkBytes);
                     bool hasFlag = false;
-                    var resObj1 = "";
+                    var replies = "";
                     foreach (var resItem in ress)
                     {
-                        resObj1 += resItem;
+                        replies += resItem;
                     }
-                    var resArr = resObj1.Split('*');
+                    var resArr = replies.Split('*');
                     foreach (var resItem in resArr)
                     {
-                        DaliGatewayConfiguration.Common.LogUtil.Info($"【升级<<<接收】{resItem}");
+                        LogUtil.Info($"【升级<<<接收】{resItem}");
                         // A block counts as delivered only if some reply segment contains
                         // "slaveack" with SUCCESS. A non-SUCCESS ack ends the upgrade below.
                         if (resItem.Contains("slaveack"))
@@ -595,26 +593,26 @@ namespace DaliGatewayConfiguration.KnxComm
                                 hasFlag = false;
                                 break;
                             }
-                            DaliGatewayConfiguration.Common.LogUtil.Info($"【升级<<<接收】{resItem}");
+                            LogUtil.Info($"【升级<<<接收】{resItem}");
                         }
                     }
                     if (!hasFlag)
                     {
-                        DaliGatewayConfiguration.Common.LogUtil.Error($"【升级异常】没有接收到成功的slaveack应答，跳出传输固件循环");
+                        LogUtil.Error($"【升级异常】没有接收到成功的slaveack应答，跳出传输固件循环");
                         break;
                     }
                     // The repeat counter is shared with SendUpgradeKnx. Once it reaches
                     // sendRepeate, no more blocks are sent.
                     if (upgradeModel.UpgradeRepeateCount >= sendRepeate)
                     {
-                        DaliGatewayConfiguration.Common.LogUtil.Error($"【升级异常】跳出传输固件循环");
+                        LogUtil.Error($"【升级异常】跳出传输固件循环");
                         break;
                     }
                 }
             }
             catch (Exception e)
             {
-                DaliGatewayConfiguration.Common.LogUtil.Error($"【升级异常】{e}");
+                LogUtil.Error($"【升级异常】{e}");
             }
         }
         /// <summary>
@@ -636,10 +634,10 @@ namespace DaliGatewayConfiguration.KnxComm
         /// </summary>
         /// <param name="dataLen">帧结构长度</param>
         /// <param name="sid"></param>
-        /// <param name="blickCount"></param>
+        /// <param name="blockIndex"></param>
         /// <param name="deviceId"></param>
         /// <param name="chunkBytes">待分配的数据</param>
-        static List<string> SendUpgradeSegmentKnx(int dataLen, int sid, int blickCount, string deviceId, byte[] chunkBytes)
+        static List<string> SendUpgradeSegmentKnx(int dataLen, int sid, int blockIndex, string deviceId, byte[] chunkBytes)
         {
             string chunk = ByteArrayToHex(chunkBytes);// 待分配数据
             int chunkLen = chunk.Length;
@@ -680,17 +678,17 @@ namespace DaliGatewayConfiguration.KnxComm
                     dc = chunk.Substring(i * dataLen, cLen);
                 }
 
-                var origion =
-                      $"{sid};cmd={(int)CmdEnum.Update};fun={(int)UpgradationManageFunEnum.FirmwareData};pst=0;deviceid={deviceId},fn={blickCount},fg={(int)flag},fl={cLen},fd={dc};";
+                var content =
+                      $"{sid};cmd={(int)CmdEnum.Update};fun={(int)UpgradationManageFunEnum.FirmwareData};pst=0;deviceid={deviceId},fn={blockIndex},fg={(int)flag},fl={cLen},fd={dc};";
                 // Frame layout is '#', the text, the CRC8 of the text's ASCII bytes, then '*'. The
                 // '*' is also what replies are split on.
-                var origionEdit = "#" + origion + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(origion)) + "*"; //开始符+EDC+结束符
-                var res = SendUpgradeKnx(Encoding.ASCII.GetBytes(origionEdit), sid);// 发送类型转换
+                var frame = "#" + content + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(content)) + "*"; //开始符+EDC+结束符
+                var res = SendUpgradeKnx(Encoding.ASCII.GetBytes(frame), sid);// 发送类型转换
                 // A piece that ran out of retries is not added to the result or to the progress
                 // counters.
                 if (upgradeModel.UpgradeRepeateCount >= sendRepeate)
                 {
-                    DaliGatewayConfiguration.Common.LogUtil.Error($"【升级异常】跳出数据块循环");
+                    LogUtil.Error($"【升级异常】跳出数据块循环");
                     break;
                 }
                 resList.Add(res);
@@ -708,25 +706,25 @@ namespace DaliGatewayConfiguration.KnxComm
             while (!string.IsNullOrEmpty(resString) || queryCount < 60) // 轮询接受转格式,升级固件5分钟
             {
 
-                var origion = new byte[2];
-                origion[0] = (byte)sid;
+                var queryFrame = new byte[2];
+                queryFrame[0] = (byte)sid;
                 byte by = 0;
                 by = ByteHelper.SetBitValueByStartLow(by, (int)CmdSendResultStateBitEnum.Current, false);
                 by = ByteHelper.SetBitValueByStartLow(by, (int)CmdSendResultStateBitEnum.Tail, true);
                 by = ByteHelper.SetBitValueByStartLow(by, (int)CmdSendResultStateBitEnum.Subcontract, false);
                 by = ByteHelper.SetBitValueByStartLow(by, (int)CmdSendResultStateBitEnum.Query, false);
-                origion[1] = by;
-                DaliGatewayConfiguration.Common.LogUtil.Info("【升级>>>询问】" + Encoding.ASCII.GetString(origion));
+                queryFrame[1] = by;
+                LogUtil.Info("【升级>>>询问】" + Encoding.ASCII.GetString(queryFrame));
                 // The reply buffer is knxConnectLen long; byte 0 is the status byte and is dropped
                 // below.
                 var loopbyte = new byte[knxConnectLen];// 缓存读取
                 connectionManagement?.DeviceManagement?.
-                    ReadFunctionProperty(ObjectType.None, 208, origion, ref loopbyte);
+                    ReadFunctionProperty(ObjectType.None, 208, queryFrame, ref loopbyte);
                 Thread.Sleep(50);
                 var resBytes = new byte[loopbyte.Length - 1];
                 Array.Copy(loopbyte, 1, resBytes, 0, resBytes.Length);
                 resString = Encoding.ASCII.GetString(resBytes).Replace("\0", "");
-                DaliGatewayConfiguration.Common.LogUtil.Info($"【询问>>>应答】{queryCount}-{resString} ");
+                LogUtil.Info($"【询问>>>应答】{queryCount}-{resString} ");
 
                 if (string.IsNullOrEmpty(resString))
                 {
@@ -827,7 +825,7 @@ namespace DaliGatewayConfiguration.KnxComm
 
 
             var loopbyte = new byte[knxConnectLen];// 缓存读取
-            DaliGatewayConfiguration.Common.LogUtil.Info($"【发送>>>升级{upgradeCount++}】{Encoding.ASCII.GetString(copybyte)}");
+            LogUtil.Info($"【发送>>>升级{upgradeCount++}】{Encoding.ASCII.GetString(copybyte)}");
             // Bus traffic during upgrade counts as link activity for the heartbeat timeout.
             GlobalDataModel.KnxHeartbeatTime = DateTime.Now;
             try
@@ -837,7 +835,7 @@ ReadFunctionProperty(ObjectType.None, 208, copybyte, ref loopbyte);
             }
             catch (Exception e)
             {
-                DaliGatewayConfiguration.Common.LogUtil.Error($"【升级异常】{e}");
+                LogUtil.Error($"【升级异常】{e}");
                 return null;
             }
 

@@ -1,11 +1,5 @@
-using DaliGatewayConfiguration.Business.SceneManage;
-using DaliGatewayConfiguration.Common;
-using DaliGatewayConfiguration.Models.ViewModel;
-
 namespace DaliGatewayConfiguration.Business.DeviceManage
 {
-    using DaliGatewayConfiguration.Models.Model;
-
     /// <summary>
     /// 设备管理界面命令
     /// </summary>

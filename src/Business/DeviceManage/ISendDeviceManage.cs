@@ -1,8 +1,4 @@
-using DaliGatewayConfiguration.Business.GroupManage;
-using DaliGatewayConfiguration.Business.SceneManage;
-using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;
-using System.Windows.Controls.Primitives;
 
 namespace DaliGatewayConfiguration.Business.DeviceManage
 {

@@ -5,8 +5,6 @@ using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.KnxComm;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;
-using System;
-using System.Windows.Controls.Primitives;
 
 namespace DaliGatewayConfiguration.Business.DeviceManage
 {

@@ -1,6 +1,4 @@
 using DaliGatewayConfiguration.Common;
-using DaliGatewayConfiguration.Models.ViewModel;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 

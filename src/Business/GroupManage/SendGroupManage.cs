@@ -1,4 +1,5 @@
 using DaliGatewayConfiguration.Common;
+using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.KnxComm;
 using System.Collections.Generic;
@@ -20,9 +21,9 @@ namespace DaliGatewayConfiguration.Business.GroupManage
             string gs1 = string.Join("|", gs); ;
             // grps always starts with "|"; an empty list sends "grps=|".
             string devstr = "chal=" + chal + ",adr=" + adr + ",no=" + ecgadr + ",grps=|" + gs1;
-            string value = string.Format("{0};cmd={1};fun={2};pst=0;{3};", sid, 4, 3, devstr);
+            string value = string.Format("{0};cmd={1};fun={2};pst=0;{3};", sid, (int)CmdEnum.GroupManage, (int)GroupManageFunEnum.DeviceGroupConfig, devstr);
             var sendString = "#" + value + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(value)) + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 4, 3, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.GroupManage, (int)GroupManageFunEnum.DeviceGroupConfig, 0);
         }
 
         /// <summary>
@@ -30,9 +31,9 @@ namespace DaliGatewayConfiguration.Business.GroupManage
         /// </summary>
         public void AskDeviceGroupConfig(int sid, string chal, string adr, string cft)
         {
-            string value = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},adr={4},cft={5};", sid, 4, 4, chal, adr, cft);
+            string value = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},adr={4},cft={5};", sid, (int)CmdEnum.GroupManage, (int)GroupManageFunEnum.AskDeviceGroupConfig, chal, adr, cft);
             var sendString = "#" + value + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(value)) + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 4, 4, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.GroupManage, (int)GroupManageFunEnum.AskDeviceGroupConfig, 0);
         }
 
         public void GroupDeviceControl(string chal, string gno, string cmdtype, string val)
@@ -53,9 +54,9 @@ namespace DaliGatewayConfiguration.Business.GroupManage
                 val = string.Format("|{0}|{1}", (int)x, (int)y);
             }
             int sid = GlobalDataModel.GetSessionId;
-            string value = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},gno={4},{5}={6};", sid, 4, 5, chal, gno, cmdtype, val);
+            string value = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},gno={4},{5}={6};", sid, (int)CmdEnum.GroupManage, (int)GroupManageFunEnum.GroupControl, chal, gno, cmdtype, val);
             var sendString = "#" + value + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(value)) + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 4, 5, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.GroupManage, (int)GroupManageFunEnum.GroupControl, 0);
         }
     }
 }

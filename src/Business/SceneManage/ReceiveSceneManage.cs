@@ -1,10 +1,7 @@
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
-using DaliGatewayConfiguration.Models;
 using DaliGatewayConfiguration.Models.Model;
-using DaliGatewayConfiguration.Models.ViewModel;
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace DaliGatewayConfiguration.Business.SceneManage
@@ -78,8 +75,8 @@ namespace DaliGatewayConfiguration.Business.SceneManage
                                     // rounds to 46 and becomes 4600. A value of 4550 also becomes
                                     // 4600. If the text is not numeric, the raw string assigned
                                     // above is kept.
-                                    int sorctie = (int)(Math.Round(ct / 100.0, MidpointRounding.AwayFromZero)) * 100; //处理前端使用CT DIMMING，没有100倍
-                                    smodel.ColourTemperature = sorctie.ToString();
+                                    int roundedColourTemperature = (int)(Math.Round(ct / 100.0, MidpointRounding.AwayFromZero)) * 100; //处理前端使用CT DIMMING，没有100倍
+                                    smodel.ColourTemperature = roundedColourTemperature.ToString();
                                 }
                                     break;
                             // Colour values start with '|', so element 0 of the split is empty and
@@ -225,10 +222,10 @@ namespace DaliGatewayConfiguration.Business.SceneManage
                         var subArray = SplitHelper.KeyValueSplit(v);
                         switch (subArray[0])
                         {
-                            case "chal": var a = subArray[1]; break;
-                            case "scsno": var b = subArray[1]; break;
-                            case "ecg": var c = subArray[1]; break;
-                            case "grps": var d = subArray[1]; break;
+                            case "chal": var chal = subArray[1]; break;
+                            case "scsno": var scsno = subArray[1]; break;
+                            case "ecg": var ecg = subArray[1]; break;
+                            case "grps": var grps = subArray[1]; break;
                         }
                     }
                 }
@@ -297,8 +294,8 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             {
                 if (SplitHelper.ParameterContains(item))
                 {
-                    var paramter = SplitHelper.ParameterSplit(item);
-                    foreach (var v in paramter)
+                    var parameters = SplitHelper.ParameterSplit(item);
+                    foreach (var v in parameters)
                     {
                         var keyValueItem = SplitHelper.KeyValueSplit(v);
                         switch (keyValueItem[0])
@@ -341,8 +338,8 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             {
                 if (SplitHelper.ParameterContains(item))
                 {
-                    var paramter = SplitHelper.ParameterSplit(item);
-                    foreach (var v in paramter)
+                    var parameters = SplitHelper.ParameterSplit(item);
+                    foreach (var v in parameters)
                     {
                         var keyValueItem = SplitHelper.KeyValueSplit(v);
                         switch (keyValueItem[0])
@@ -385,8 +382,8 @@ namespace DaliGatewayConfiguration.Business.SceneManage
                 // once.
                 if (item.Contains("val"))
                 {
-                    var paramter = SplitHelper.ParameterSplit(item);
-                    foreach (var v in paramter)
+                    var parameters = SplitHelper.ParameterSplit(item);
+                    foreach (var v in parameters)
                     {
                         var vals = v.Split(new string[] { "val=" }, StringSplitOptions.None);
                         if (vals.Length == 2)
@@ -412,8 +409,8 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             {
                 if (SplitHelper.ParameterContains(item))
                 {
-                    var paramter = SplitHelper.ParameterSplit(item);
-                    foreach (var v in paramter)
+                    var parameters = SplitHelper.ParameterSplit(item);
+                    foreach (var v in parameters)
                     {
                         var keyValueItem = SplitHelper.KeyValueSplit(v);
                         switch (keyValueItem[0])
@@ -451,21 +448,21 @@ namespace DaliGatewayConfiguration.Business.SceneManage
 
             for (int i = 0; i < quantity; i++)
             {
-                byte[] itersm = resultBytes.Skip(i * splitBlock).Take(splitBlock).ToArray();
+                byte[] record = resultBytes.Skip(i * splitBlock).Take(splitBlock).ToArray();
 
-                int scsno = itersm[0];
+                int scsno = record[0];
 
-                int enb = GetBit(itersm[1], 0);
-                int kb = GetBit(itersm[1], 1);
-                int kct = GetBit(itersm[1], 2);
-                int kc = GetBit(itersm[1], 3);
+                int enb = GetBit(record[1], 0);
+                int kb = GetBit(record[1], 1);
+                int kct = GetBit(record[1], 2);
+                int kc = GetBit(record[1], 3);
 
-                int nub = itersm[2];
-                int fadetime = itersm[3];
-                int type = itersm[9];
+                int nub = record[2];
+                int fadetime = record[3];
+                int type = record[9];
 
                 //场景颜色温度
-                byte[] arrCT = itersm.Skip(4).Take(2).ToArray();
+                byte[] arrCT = record.Skip(4).Take(2).ToArray();
                 int ct = 0;
 
                 // Colour temperature is read big-endian from bytes 4 and 5, and only for the CW
@@ -483,16 +480,16 @@ namespace DaliGatewayConfiguration.Business.SceneManage
                 {
                     // The colour string starts with '|' so that it matches the format parsed in
                     // ReceiveDeviceScene.
-                    colour = $"|{itersm[4]}|{itersm[5]}|{itersm[6]}";
+                    colour = $"|{record[4]}|{record[5]}|{record[6]}";
                 }
                 if (type == EnumExtensions.ToInt(UniqueTypeEnum.RGBW)) //RGBW
                 {
-                    colour = $"|{itersm[4]}|{itersm[5]}|{itersm[6]}|{itersm[7]}";
+                    colour = $"|{record[4]}|{record[5]}|{record[6]}|{record[7]}";
                 }
                 if (type == EnumExtensions.ToInt(UniqueTypeEnum.XY)) //XYZ
                 {
-                    byte[] arr_x = itersm.Skip(4).Take(2).ToArray();
-                    byte[] arr_y = itersm.Skip(6).Take(2).ToArray();
+                    byte[] arr_x = record.Skip(4).Take(2).ToArray();
+                    byte[] arr_y = record.Skip(6).Take(2).ToArray();
 
                     // X and Y are 16-bit big-endian values, each divided by XyConvertValue. If
                     // they were not scaled by this value, the screens would show raw integers.

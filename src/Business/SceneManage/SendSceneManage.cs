@@ -3,7 +3,6 @@ using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;
 using DaliGatewayConfiguration.KnxComm;
-using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -59,7 +58,7 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             // Encoding.ASCII turns non-ASCII characters into "?", so the checksum only matches
             // text that is plain ASCII.
             var sendString = "#" + value + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(value)) + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 1, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.GlobalSceneControl, 0);
         }
         /// <summary>
         /// Config方式时候的设备配置
@@ -105,7 +104,7 @@ namespace DaliGatewayConfiguration.Business.SceneManage
                 int sid = GlobalDataModel.GetSessionId;
                 string value = string.Format("{0};cmd=5;fun=2;pst=0;{1};", sid, deviceInfo);
                 var sendString = "#" + value + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(value)) + "*";
-                SendMessage.EnqueueSendQueue(sid, sendString, 5, 2, 0);
+                SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.DeviceSceneConfig, 0);
             }
 
         }
@@ -141,7 +140,7 @@ namespace DaliGatewayConfiguration.Business.SceneManage
                   string.Format(",enb={0},type={1},bt={2},ct={3},{4},xy={5},kb={6},kct={7},kc={8};", model.IsEnable, model.Type, model.Brightness, model.ColourTemperature, RgbWValue,
                   colourXy, model.KeepBrightness, model.KeepColourTemperature, model.KeepColour);
             var sendString = "#" + value + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(value)) + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 4, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.GlobalSceneConfig, 0);
         }
         /// <summary>
         /// 查询场景配置信息
@@ -155,7 +154,7 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             var sendString = "#" + value + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(value)) + "*";
             // The last queue argument here is 60 where most others pass 0; this query differs only
             // in that value.
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 5, 60);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.AskGlobalSceneConfig, 60);
         }
         /// <summary>
         /// The caller supplies the session id, so it must be one the caller also uses to match the
@@ -165,7 +164,7 @@ namespace DaliGatewayConfiguration.Business.SceneManage
         {
             string value = string.Format("{0};cmd=5;fun=3;pst=0;chal={1},adr={2},cft={3},type={4},cty={5},scsno={6};", sid, chal, adr, cft, type, colourType, scsno);
             var sendString = "#" + value + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(value)) + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 3, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.AskDeviceSceneConfig, 0);
         }
 
         /// <summary>
@@ -178,7 +177,7 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             int sid = GlobalDataModel.GetSessionId;
             string value = string.Format("{0};cmd=5;fun=6;pst=0;chal={1},scsno={2};", sid, chal, scsno);
             var sendString = "#" + value + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(value)) + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 6, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.AskGlobalSceneKnxConfig, 0);
         }
 
         /// <summary>
@@ -192,7 +191,7 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             int sid = GlobalDataModel.GetSessionId;
             string value = string.Format("{0};cmd=5;fun=7;pst=0;chal={1},scsno={2},ecg={3},grps={4};", sid, chal, scsno, ecg, grps);
             var sendString = "#" + value + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(value)) + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 7, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.GlobalSceneKnxConfig, 0);
         }
         /// <summary>
         /// 查询全局场景配置序列
@@ -208,7 +207,7 @@ namespace DaliGatewayConfiguration.Business.SceneManage
                 int sid = GlobalDataModel.GetSessionId;
                 string value = string.Format("{0};cmd=5;fun=8;pst=0;chal={1},nub={2},scsno={3};", sid, chal, i, scsno);
                 var sendString = "#" + value + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(value)) + "*";
-                SendMessage.EnqueueSendQueue(sid, sendString, 5, 8, 0);
+                SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.AskGlobalSceneKnxSeq, 0);
             }
         }
         /// <summary>
@@ -264,7 +263,7 @@ namespace DaliGatewayConfiguration.Business.SceneManage
                 string value = string.Format("{0};cmd=5;fun=9;pst=0;chal={1},nub={2},scsno={3},devno={4};", sid, chal, i, scsno, gs);
                 var sendString = "#" + value + Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(value)) + "*";
                 // Frames go out as nub=0 then nub=1, in that order.
-                SendMessage.EnqueueSendQueue(sid, sendString, 5, 9, 20);
+                SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.GlobalSceneKnxSeq, 20);
             }
 
 
@@ -282,12 +281,12 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             int sid = GlobalDataModel.GetSessionId;
 
 
-            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},nos={4};", sid, 5, 10, chal, nos);
+            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},nos={4};", sid, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.KnxNo, chal, nos);
 
-            string crc = Common.Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
+            string crc = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
 
             string sendString = "#" + values + crc + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 10, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.KnxNo, 0);
         }
 
         /// <summary>
@@ -301,12 +300,12 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             int sid = GlobalDataModel.GetSessionId;
 
 
-            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3};", sid, 5, 11, chal);
+            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3};", sid, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.AskKnxNo, chal);
 
-            string crc = Common.Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
+            string crc = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
 
             string sendString = "#" + values + crc + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 11, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.AskKnxNo, 0);
         }
         public void SendSceneFadeTime(string chal, string ts)
         {
@@ -315,12 +314,12 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             int sid = GlobalDataModel.GetSessionId;
 
 
-            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},ts={4};", sid, 5, 12, chal, ts);
+            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},ts={4};", sid, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.FadeTime, chal, ts);
 
-            string crc = Common.Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
+            string crc = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
 
             string sendString = "#" + values + crc + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 12, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.FadeTime, 0);
         }
         public void AskSceneFadeTime(string chal)
         {
@@ -329,12 +328,12 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             int sid = GlobalDataModel.GetSessionId;
 
 
-            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3};", sid, 5, 13, chal);
+            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3};", sid, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.AskFadeTime, chal);
 
-            string crc = Common.Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
+            string crc = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
 
             string sendString = "#" + values + crc + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 13, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.AskFadeTime, 0);
         }
 
 
@@ -346,12 +345,12 @@ namespace DaliGatewayConfiguration.Business.SceneManage
 
             // The value is sent unchanged, with no chal. Base64 text is pure ASCII, so the CRC
             // holds; "=" padding in it sits inside val.
-            string values = string.Format("{0};cmd={1};fun={2};pst=0;val={3};", sid, 5, 14, base64Str);
+            string values = string.Format("{0};cmd={1};fun={2};pst=0;val={3};", sid, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.ConfigValue, base64Str);
 
-            string crc = Common.Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
+            string crc = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
 
             string sendString = "#" + values + crc + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 14, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.ConfigValue, 0);
 
         }
 
@@ -361,12 +360,12 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             int sid = GlobalDataModel.GetSessionId;
 
 
-            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},sno={4};", sid, 5, 15, chal, sno);
+            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},sno={4};", sid, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.AskConfigValue, chal, sno);
 
-            string crc = Common.Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
+            string crc = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
 
             string sendString = "#" + values + crc + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 15, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.AskConfigValue, 0);
         }
 
         public void SendSceneConfigValueOrder(string chal, string sno, string base64Str)
@@ -377,12 +376,12 @@ namespace DaliGatewayConfiguration.Business.SceneManage
 
             // The order data travels in dno as given; the caller must supply text without ";" or
             // "," so the frame can be split.
-            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},sno={4},dno={5};", sid, 5, 16, chal, sno, base64Str);
+            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},sno={4},dno={5};", sid, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.ConfigValueOrder, chal, sno, base64Str);
 
-            string crc = Common.Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
+            string crc = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
 
             string sendString = "#" + values + crc + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 16, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.ConfigValueOrder, 0);
         }
 
         public void AskSceneConfigValueOrder(string chal, string sno)
@@ -391,12 +390,12 @@ namespace DaliGatewayConfiguration.Business.SceneManage
             int sid = GlobalDataModel.GetSessionId;
 
 
-            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},sno={4};", sid, 5, 17, chal, sno);
+            string values = string.Format("{0};cmd={1};fun={2};pst=0;chal={3},sno={4};", sid, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.AskConfigValueOrder, chal, sno);
 
-            string crc = Common.Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
+            string crc = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(values));
 
             string sendString = "#" + values + crc + "*";
-            SendMessage.EnqueueSendQueue(sid, sendString, 5, 17, 0);
+            SendMessage.EnqueueSendQueue(sid, sendString, (int)CmdEnum.SceneManage, (int)SceneManageFunEnum.AskConfigValueOrder, 0);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace DaliGatewayConfiguration.Business.SystemManage
         public void StopOperate()
         {
             int sessionId = GlobalDataModel.GetSessionId;
-            string data = $"{sessionId};cmd={(byte)CmdEnum.System};fun={1};pst=0;chal={GlobalDataViewModel.Instance.ChannelValue};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.System};fun={(int)SystemManageFunEnum.StopOperate};pst=0;chal={GlobalDataViewModel.Instance.ChannelValue};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
             // The flag is cleared and the pending queue replaced before the stop frame is queued,
@@ -41,7 +41,7 @@ namespace DaliGatewayConfiguration.Business.SystemManage
             // Builds the message and returns it without queueing it; the caller decides when to
             // send it.
             int sessionId = GlobalDataModel.GetSessionId;
-            string data = $"{sessionId};cmd={(byte)CmdEnum.System};fun={2};pst=0;chal={chal};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.System};fun={(int)SystemManageFunEnum.CurrentVoltag};pst=0;chal={chal};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
 

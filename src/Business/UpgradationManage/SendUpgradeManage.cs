@@ -3,7 +3,6 @@ using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.KnxComm;
 using DaliGatewayConfiguration.Models.Model;
-using Knx.Ets.Sdk;
 
 namespace DaliGatewayConfiguration.Business.UpgradationManage
 {
@@ -23,7 +22,7 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
             // Frame layout is "#" + payload + CRC-8 of the ASCII payload + "*"; the checksum
             // covers everything between the delimiters, so any payload change must happen before
             // it is computed.
-            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={1};pst=0;deviceid={id};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={(int)UpgradationManageFunEnum.HostType};pst=0;deviceid={id};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
             SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.Update, (int)UpgradationManageFunEnum.HostType);
@@ -36,7 +35,7 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
         public void QueryHostInfo(string id)
         {
             int sessionId = GlobalDataModel.GetSessionId;
-            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={2};pst=0;deviceid={id};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={(int)UpgradationManageFunEnum.HostInfo};pst=0;deviceid={id};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
             SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.Update, (int)UpgradationManageFunEnum.HostInfo);
@@ -52,7 +51,7 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
             int sessionId = GlobalDataModel.GetSessionId;
             // Parameters after deviceid are joined with ',' inside the same ';' segment, and the
             // receive side splits on that comma.
-            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={3};pst=0;deviceid={id},firewarelen={len};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={(int)UpgradationManageFunEnum.FirmwareLen};pst=0;deviceid={id},firewarelen={len};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
             SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.Update, (int)UpgradationManageFunEnum.FirmwareLen);
@@ -67,7 +66,7 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
             int sessionId = GlobalDataModel.GetSessionId;
             // The key names differ from the values they carry: firefirewaredata holds len and
             // firedatalen holds the data string, and the receiver expects these key names.
-            string dataInfo = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={4};pst=0;deviceid={id},framenum={num},fireflag={flag},firefirewaredata={len},firedatalen={data};";
+            string dataInfo = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={(int)UpgradationManageFunEnum.FirmwareData};pst=0;deviceid={id},framenum={num},fireflag={flag},firefirewaredata={len},firedatalen={data};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(dataInfo));
             string msgBuilder = "#" + dataInfo + receiveSumCheck + "*";
             SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.Update, (int)UpgradationManageFunEnum.FirmwareData);
@@ -81,7 +80,7 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
         public void UpdateFinish(string id, long len)
         {
             int sessionId = GlobalDataModel.GetSessionId;
-            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={5};pst=0;deviceid={id},firewarelen={len};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={(int)UpgradationManageFunEnum.FirmwareFinish};pst=0;deviceid={id},firewarelen={len};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
             SendMessage.EnqueueSendQueue(sessionId, msgBuilder, (int)CmdEnum.Update, (int)UpgradationManageFunEnum.FirmwareFinish);
@@ -94,7 +93,7 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
         public void UpdateFirmwareStart(string id)
         {
             int sessionId = GlobalDataModel.GetSessionId;
-            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={6};pst=0;deviceid={id};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={(int)UpgradationManageFunEnum.FirmwareStart};pst=0;deviceid={id};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
             // The trailing 20 is an extra argument to the send queue that the status requests do
@@ -109,7 +108,7 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
         public void CheckUpdate(string id)
         {
             int sessionId = GlobalDataModel.GetSessionId;
-            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={7};pst=0;deviceid={id};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.Update};fun={(int)UpgradationManageFunEnum.Check};pst=0;deviceid={id};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
             // Sent about once a second from the polling loop; the extra argument 60 matches its 60
