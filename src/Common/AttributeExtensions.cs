@@ -1,17 +1,7 @@
-using DaliGatewayConfiguration.Enums;
-using DaliGatewayConfiguration.Models.Model;
-using DaliGatewayConfiguration.Models.Model.EtsData;
-using DaliGatewayConfiguration.Models.ViewModel;
-using DaliGatewayConfiguration.Views;
-using Knx.Ets.Sdk.Project;
-using System;
-using System.Web.Script.Serialization;
-
 namespace DaliGatewayConfiguration.Common
 {
     public static class AttributeExtensions
     {
-        #region ?????вдг??
         public static string ColourViewFormat(this string colour)
         {
             // Input is '|'-separated with a leading tag; the part count picks the format: 3 parts
@@ -36,6 +26,5 @@ namespace DaliGatewayConfiguration.Common
 
             return viewStr;
         }
-        #endregion
     }
 }

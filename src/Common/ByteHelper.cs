@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 
 namespace DaliGatewayConfiguration.Common
 {
@@ -56,13 +55,7 @@ namespace DaliGatewayConfiguration.Common
         /// </summary>
         public static string GetByteToBase64(byte[] bytes)
         {
-
-            // The string returned is the Base64 encoding; the decode and UTF-8 step after it does
-            // not change the result.
-            var ba = System.Convert.ToBase64String(bytes);
-            byte[] outputb = Convert.FromBase64String(ba);
-            _ = Encoding.UTF8.GetString(outputb);
-            return ba;
+            return Convert.ToBase64String(bytes);
         }
     }
 

@@ -1,9 +1,7 @@
 using DaliGatewayConfiguration.Enums;
-using DaliGatewayConfiguration.Models;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.Model.EtsData;
 using DaliGatewayConfiguration.Models.ViewModel;
-using Microsoft.Win32;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -57,8 +55,6 @@ namespace DaliGatewayConfiguration.Common
         }
         public static void RemoveDeviceInfo(string adr)
         {
-            var devices = GlobalDataModel.DeviceControllers;
-
             // Throws NullReferenceException when no device on the current channel has this No,
             // because the result is used without a null check.
             var _base = DeviceInfo(adr);

@@ -1,16 +1,10 @@
 using DaliGatewayConfiguration.Models.Model;
-using DaliGatewayConfiguration.Models.ViewModel;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Web.UI;
-using System.Windows.Controls;
 using Knx.Ets.Sdk.Project;
 using DaliGatewayConfiguration.Models.Model.EtsData;
 using DaliGatewayConfiguration.Enums;
-using Microsoft.Win32;
 
 namespace DaliGatewayConfiguration.Common
 {
@@ -26,17 +20,12 @@ namespace DaliGatewayConfiguration.Common
         [Obsolete]
         public const string PublicDate = "2026-08-11";
 
-        //DCA ?вдённ?
         public static string ProjectNotesId = "ProjectNotes";
 
-        //??????
         public static string Language = "en_US";
-        //??????????
         public static string DLLPath = "/JALRATIX KNX DALI2 Gateway Confguration";
 
-        //???????·??
         public static string LanguagePath = $"{DLLPath};component/Resources/Language/{{0}}.xaml";
-        //??????¦Е?????
         public static int SceneNumber = 16;
 
         /// <summary>
@@ -45,27 +34,16 @@ namespace DaliGatewayConfiguration.Common
         /// </summary>
         public static int GroupNumber = 16;
         public static int EcgNumber = 64;
-        //xy??????
         public static int XyConvertValue = 10000;
 
-        //?Й?????????©г?????
         public static int MinColourTemperatureValue = 1000;
-        //?Й?????????©к??С
         public static int MaxColourTemperatureValue = 12000;
 
-        //???????????????
         public static string OpenColourTemperature = "Value before failure";
-        //?¤С?????????????
         public static string OfflineColourTemperature = "Unchange";
     }
     public class CommonMap
     {
-        #region ??????????????????
-        /// <summary>
-        /// ???????????????
-        /// 255Ух?????бд
-        /// </summary>
-        /// <returns></returns>
         public static Dictionary<int, string> PowerFailBrightness()
         {
             // Keys 0 to 100 are percentages; 255 is a marker for "leave brightness unchanged" on
@@ -79,11 +57,6 @@ namespace DaliGatewayConfiguration.Common
             return keyValues;
         }
 
-        /// <summary>
-        /// ????????????????
-        /// 255Ух?????бд
-        /// </summary>
-        /// <returns></returns>
         public static Dictionary<int, string> PowerOnBrightness()
         {
             // Key 255 here means "restore the level from before the failure", not a percentage.
@@ -96,10 +69,6 @@ namespace DaliGatewayConfiguration.Common
             return keyValues;
         }
 
-        /// <summary>
-        /// ?????????
-        /// </summary>
-        /// <returns></returns>
         public static Dictionary<int, string> Brightness()
         {
             Dictionary<int, string> keyValues = new Dictionary<int, string>();
@@ -111,9 +80,6 @@ namespace DaliGatewayConfiguration.Common
 
         }
 
-        /// <summary>
-        /// ???????????
-        /// </summary>
         public static Dictionary<int, string> DimmingCurve
         {
             get
@@ -128,9 +94,6 @@ namespace DaliGatewayConfiguration.Common
             }
         }
 
-        /// <summary>
-        /// ???????????
-        /// </summary>
         public static Dictionary<int, string> FadeTime = new Dictionary<int, string>()
         {
             { 0,"0s" },
@@ -150,7 +113,6 @@ namespace DaliGatewayConfiguration.Common
             { 14,"64s" },
             { 15,"90.5s" }
         };
-        #endregion
     }
 
     /// <summary>
@@ -159,20 +121,9 @@ namespace DaliGatewayConfiguration.Common
     /// </summary>
     public class EtsCommonMethod
     {
-        /// <summary>
-        /// ???????????????д¦И??
-        /// </summary>
-        /// <param name="list"></param>
         public delegate void DelegateChannelCombView(List<string> list);
         public static DelegateChannelCombView delegateChannelCombView;
 
-        /// <summary>
-        /// ??ets???????
-        /// </summary>
-        /// <param name="devices"></param>
-        /// <param name="isCard">?????¦Л????????</param>
-        /// <param name="isSensor">?????¦Л?????д?</param>
-        /// <param name="isDrive">?????¦Л??????</param>
         public static void QueryEtsDataInfos(IEnumerable<Device> devices, bool isCard, bool isSensor, bool isDrive)
         {
             try
@@ -186,17 +137,15 @@ namespace DaliGatewayConfiguration.Common
                 foreach (Device device in devices)
                 {
                     LogUtil.Info(device.Name + "=" + device.Id);
-                    //??
                     for (ushort i = 0; i < device.ModuleInstances.Count; i++)
                     {
                         ModuleInstance channel = device.ModuleInstances[i];
                         EtsModule infoModule = new EtsModule();
                         infoModule.Name = channel.ModuleDef.Name;
                         infoModule.ModuleInstance = new EtsModuleInstanceModel();
-                        //?????
                         for (int k = 0; k < channel.ModuleArguments.Count; k++)
                         {
-                            ModuleArgument elementry = channel.ModuleArguments[k];
+                            ModuleArgument argument = channel.ModuleArguments[k];
                             // Module arguments are read by position: 0 is the parameter offset
                             // base, 1 is the object number base, 2 is the 1-based instance number,
                             // stored 0-based. For example, an argument value of "5" becomes No
@@ -204,14 +153,14 @@ namespace DaliGatewayConfiguration.Common
                             switch (k)
                             {
                                 case 0:
-                                    infoModule.ModuleInstance.ParamOffsBase = elementry.Value?.ToString();
+                                    infoModule.ModuleInstance.ParamOffsBase = argument.Value?.ToString();
                                     break;
                                 case 1:
-                                    infoModule.ModuleInstance.ObjNumberBase = elementry.Value?.ToString();
+                                    infoModule.ModuleInstance.ObjNumberBase = argument.Value?.ToString();
                                     break;
                                 case 2:
-                                    infoModule.ModuleInstance.No = (int.Parse(elementry.Value?.ToString()) - 1).ToString();
-                                    infoModule.ModuleInstance.Name = elementry.Name?.ToString();
+                                    infoModule.ModuleInstance.No = (int.Parse(argument.Value?.ToString()) - 1).ToString();
+                                    infoModule.ModuleInstance.Name = argument.Name?.ToString();
                                     break;
                             }
 
@@ -239,61 +188,58 @@ namespace DaliGatewayConfiguration.Common
                         {
                             for (ushort j = 0; j < channel.ParameterInstanceRefs.Count; j++)
                             {
-                                ParameterInstanceRef elementrey = channel.ParameterInstanceRefs[j];
-                                //???????
+                                ParameterInstanceRef parameterRef = channel.ParameterInstanceRefs[j];
                                 if (infoModule.ModuleInstance.Name == "GRP_NO")
                                 {
                                     switch (j)
                                     {
                                         case 0:
-                                            if (!string.IsNullOrEmpty(elementrey.Value?.ToString()))
+                                            if (!string.IsNullOrEmpty(parameterRef.Value?.ToString()))
                                             {
-                                                infoModule.ModuleInstance.Description = elementrey.Value?.ToString();
+                                                infoModule.ModuleInstance.Description = parameterRef.Value?.ToString();
                                             }
 
                                             break;
                                         case 9:
-                                            infoModule.ModuleInstance.Type = TypeToDcaType(elementrey.Value);
+                                            infoModule.ModuleInstance.Type = TypeToDcaType(parameterRef.Value);
                                             break;
                                         case 10:
-                                            infoModule.ModuleInstance.ColourType = elementrey.Value.ObjectToEnum<ColourTypeEnum>();
+                                            infoModule.ModuleInstance.ColourType = parameterRef.Value.ObjectToEnum<ColourTypeEnum>();
                                             break;
                                     }
                                 }
-                                //?????????????
                                 if (infoModule.ModuleInstance.Name == "ECG_NO")
                                 {
                                     switch (j)
                                     {
                                         case 0:
-                                            if (!string.IsNullOrEmpty(elementrey.Value?.ToString()))
+                                            if (!string.IsNullOrEmpty(parameterRef.Value?.ToString()))
                                             {
-                                                infoModule.ModuleInstance.Description = elementrey.Value?.ToString();
+                                                infoModule.ModuleInstance.Description = parameterRef.Value?.ToString();
                                             }
 
                                             break;
                                         case 2:
-                                            infoModule.ModuleInstance.Type = TypeToDcaType(elementrey.Value);
+                                            infoModule.ModuleInstance.Type = TypeToDcaType(parameterRef.Value);
                                             break;
                                         case 14:
-                                            infoModule.ModuleInstance.ColourType = elementrey.Value.ObjectToEnum<ColourTypeEnum>();
+                                            infoModule.ModuleInstance.ColourType = parameterRef.Value.ObjectToEnum<ColourTypeEnum>();
                                             break;
                                         case 41:
                                             // Only the exact value "1" turns the DCA configuration
                                             // on; a null or any other value reads as off.
-                                            infoModule.ModuleInstance.IsActionDcaConfig = elementrey.Value?.ToString() == "1";
+                                            infoModule.ModuleInstance.IsActionDcaConfig = parameterRef.Value?.ToString() == "1";
                                             break;
                                     }
                                 }
-                                //?д?????
                                 if (infoModule.ModuleInstance.Name == "Sensor_NO")
                                 {
                                     switch (j)
                                     {
                                         case 0:
-                                            if (!string.IsNullOrEmpty(elementrey.Value?.ToString()))
+                                            if (!string.IsNullOrEmpty(parameterRef.Value?.ToString()))
                                             {
-                                                infoModule.ModuleInstance.Description = elementrey.Value?.ToString();
+                                                infoModule.ModuleInstance.Description = parameterRef.Value?.ToString();
                                             }
                                             infoModule.ModuleInstance.Type = DeviceTypeEnum.DT;
                                             infoModule.ModuleInstance.ColourType = ColourTypeEnum.Unknown;
@@ -302,7 +248,7 @@ namespace DaliGatewayConfiguration.Common
                                             // Parameter 18 value "0" means presence only; any
                                             // other value, including null, means presence with
                                             // brightness.
-                                            if (elementrey.Value?.ToString() == "0")
+                                            if (parameterRef.Value?.ToString() == "0")
                                             {
                                                 infoModule.ModuleInstance.SensorType = SensorTypeEnum.Exist;
                                             }
@@ -320,13 +266,10 @@ namespace DaliGatewayConfiguration.Common
 
                 }
 
-                //???????
                 var channels = infos.GroupBy(p => p.Channel).Select(g => g.First().Channel).ToList();
 
-                //Х└????????????????
                 delegateChannelCombView?.Invoke(channels);
 
-                //??????????
                 if (isCard)
                 {
                     UpdateCardView(infos, isSensor, isDrive);
@@ -338,10 +281,6 @@ namespace DaliGatewayConfiguration.Common
             }
         }
 
-        /// <summary>
-        /// ????????
-        /// </summary>
-        /// <param name="modules"></param>
         private static void UpdateCardView(List<EtsModule> modules, bool isSensor, bool isDrive)
         {
             // The global module list is replaced before the caches are queried, because the
@@ -354,8 +293,6 @@ namespace DaliGatewayConfiguration.Common
                 foreach (var deviceInfo in driveInfos)
                 {
                     var ecg = CommonCacheMethod.EtsDataEcgInfo(deviceInfo.Channel, deviceInfo.EcgAddress);
-                    //?????????
-                    //????????????????
                     deviceInfo.EcgUniqueType = UniqueTypeEnum.Unknown;
                     deviceInfo.EcgType = DeviceTypeEnum.DT;
                     deviceInfo.EcgcColourType = ColourTypeEnum.Unknown;
@@ -397,11 +334,6 @@ namespace DaliGatewayConfiguration.Common
 
         }
 
-        /// <summary>
-        /// ets?????dca????
-        /// </summary>
-        /// <param name="type"></param>
-        /// <returns></returns>
         private static DeviceTypeEnum TypeToDcaType(object type)
         {
             // ETS type codes: "0" maps to DT6, "1" to DT8, "2" to DT7. Null or any other code

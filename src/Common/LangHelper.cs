@@ -1,6 +1,4 @@
 using DaliGatewayConfiguration.Models.ViewModel;
-using System;
-using System.Linq;
 
 namespace DaliGatewayConfiguration.Common
 {
@@ -8,21 +6,14 @@ namespace DaliGatewayConfiguration.Common
   {
 
 
-        /// <summary>
-        /// ???OrderKey????????
-        /// </summary>
-        /// <param name="key"></param>
-        /// <returns></returns>
         public static string Lang(string key)
         {
-            //???????
             if (GlobalDataViewModel.Instance?.LanguageResources == null)
             {
                 // Before any resources are loaded, or for an unknown key, the key itself is
                 // returned, so missing translations show as the raw key instead of failing.
                 return key;
             }
-            //??????????????§Х?????????????
             if (!GlobalDataViewModel.Instance.LanguageResources.Contains(key))
             {
                 return key;

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace DaliGatewayConfiguration.Common
 {
@@ -14,10 +13,6 @@ namespace DaliGatewayConfiguration.Common
     {
         
         
-        /// <summary>
-        /// ???
-        /// </summary>
-        /// <param name="val"></param>
         public static void Info(string val)
         {
             // Besides the toast, these helpers store the text and colour on the shared view model
@@ -29,10 +24,6 @@ namespace DaliGatewayConfiguration.Common
                 ToastMessage.ShowMsg(val, ToastMessage.MsgState.Info);
         }
 
-        /// <summary>
-        /// ??????????????
-        /// </summary>
-        /// <param name="val"></param>
         public static void ErrorPrint(string val)
         {
             GlobalDataViewModel.Instance.MessageBoxText = val;
@@ -41,10 +32,6 @@ namespace DaliGatewayConfiguration.Common
         }
 
 
-        /// <summary>
-        /// ???????????
-        /// </summary>
-        /// <param name="val"></param>
         public static void ErrorToast(string val)
         {
             GlobalDataViewModel.Instance.MessageBoxText = val;
@@ -52,10 +39,6 @@ namespace DaliGatewayConfiguration.Common
             ToastMessage.ShowMsg(val, ToastMessage.MsgState.Error);
         }
 
-        /// <summary>
-        /// ???
-        /// </summary>
-        /// <param name="val"></param>
         public static void Error(string val) {
             GlobalDataViewModel.Instance.MessageBoxText = val;
             GlobalDataViewModel.Instance.MessageBoxTextColor = "#B62222";
@@ -63,7 +46,7 @@ namespace DaliGatewayConfiguration.Common
             // until the dialog is closed.
             Application.Current.Dispatcher.Invoke(() =>
                    {
-                       System.Windows.Window mainFormWindow = Application.Current.MainWindow;
+                       Window mainFormWindow = Application.Current.MainWindow;
                        MyMessageBox myMessageBox = new MyMessageBox
                        {
                            WindowStartupLocation = WindowStartupLocation.CenterScreen
@@ -78,10 +61,6 @@ namespace DaliGatewayConfiguration.Common
             );
         }
 
-        /// <summary>
-        /// ???
-        /// </summary>
-        /// <param name="val"></param>
         public static void Warn(string val)
         {
             GlobalDataViewModel.Instance.MessageBoxText = val;
@@ -89,9 +68,6 @@ namespace DaliGatewayConfiguration.Common
             ToastMessage.ShowMsg(val, ToastMessage.MsgState.Warn);
         }
 
-        /// <summary>
-        /// ???????
-        /// </summary>
         public static void DetailErrorInfo(List<KnxMessageModel<string>> errorInfos)
         {
             try
@@ -112,14 +88,13 @@ namespace DaliGatewayConfiguration.Common
                     {
                         switch (errorInfo.Cmd.StringToEnum<CmdEnum>())
                         {
-                            //????????
                             case CmdEnum.DeviceManage:
                                 funMsg = LangHelper.Lang("lang2023112902");
-                                var fun1 = errorInfo.Fun.StringToEnum<DeviceManageFunEnum>();
-                                switch (fun1)
+                                var deviceFun = errorInfo.Fun.StringToEnum<DeviceManageFunEnum>();
+                                switch (deviceFun)
                                 {
                                     case DeviceManageFunEnum.DeviceBack:
-                                        deviceManageFun = fun1;
+                                        deviceManageFun = deviceFun;
                                         var val = DeviceManageError(errorInfo.Data);
                                         items.Add(val);
                                         break;
@@ -131,11 +106,10 @@ namespace DaliGatewayConfiguration.Common
                                         return;
                                 }
                                 break;
-                            //?????
                             case CmdEnum.SceneManage:
                                 funMsg = LangHelper.Lang("lang2023112509");
-                                var fun2 = errorInfo.Fun.StringToEnum<SceneManageFunEnum>();
-                                switch (fun2)
+                                var sceneFun = errorInfo.Fun.StringToEnum<SceneManageFunEnum>();
+                                switch (sceneFun)
                                 {
                                     case SceneManageFunEnum.GlobalSceneControl:
                                     case SceneManageFunEnum.DeviceSceneConfig:
@@ -146,15 +120,15 @@ namespace DaliGatewayConfiguration.Common
                                     case SceneManageFunEnum.GlobalSceneKnxConfig:
                                     case SceneManageFunEnum.AskGlobalSceneKnxSeq:
                                     case SceneManageFunEnum.GlobalSceneKnxSeq:
-                                        var val1 = ScenManageError(errorInfo.Data);
-                                        if (val1 == 0)
+                                        var sceneNo = SceneManageError(errorInfo.Data);
+                                        if (sceneNo == 0)
                                         {
                                             // A reply with no scene number is skipped.
                                             continue;
                                         }
                                         else
                                         {
-                                            items.Add(val1);
+                                            items.Add(sceneNo);
                                         }
 
                                         break;
@@ -164,7 +138,6 @@ namespace DaliGatewayConfiguration.Common
                                     case SceneManageFunEnum.AskFadeTime:
                                         Error($"{LangHelper.Lang("lang2025073001")}{LangHelper.Lang("lang2024011902")}");
                                         return;
-                                        //????????
                                     case SceneManageFunEnum.ConfigValue:
                                     case SceneManageFunEnum.AskConfigValue:
                                         var pre = "val=";
@@ -174,31 +147,30 @@ namespace DaliGatewayConfiguration.Common
                                         // whole record are ignored.
                                         byte[] values = Convert.FromBase64String(SplitHelper.DataFrameSplit(errorInfo.Data.Split(new string[] { pre }, StringSplitOptions.RemoveEmptyEntries)[1])[0]);
                                         int valueBuffLen = 10;
-                                        var big = values.Length / valueBuffLen;
+                                        var recordCount = values.Length / valueBuffLen;
 
-                                        for (int i = 0; i < big; i++)
+                                        for (int i = 0; i < recordCount; i++)
                                         {
-                                            var val3 = values.Skip(i * valueBuffLen).Take(valueBuffLen).ToArray()[0];
-                                            items.Add(val3 + 1);
+                                            var recordSceneNo = values.Skip(i * valueBuffLen).Take(valueBuffLen).ToArray()[0];
+                                            items.Add(recordSceneNo + 1);
                                         }
 
                                         break;
                                     case SceneManageFunEnum.ConfigValueOrder:
                                     case SceneManageFunEnum.AskConfigValueOrder:
-                                        var val4 = ScenManageError(errorInfo.Data);
-                                        if (val4 != 0)
+                                        var orderSceneNo = SceneManageError(errorInfo.Data);
+                                        if (orderSceneNo != 0)
                                         {
-                                            items.Add(val4);
+                                            items.Add(orderSceneNo);
                                         }
                                         break;
                                 }
 
                                 break;
-                            //???
                             case CmdEnum.GroupManage:
                                 funMsg = LangHelper.Lang("lang2025012004");
-                                var fun3 = errorInfo.Fun.StringToEnum<GroupManageFunEnum>();
-                                switch (fun3)
+                                var groupFun = errorInfo.Fun.StringToEnum<GroupManageFunEnum>();
+                                switch (groupFun)
                                 {
                                     case GroupManageFunEnum.AskDeviceGroupConfig:
                                     case GroupManageFunEnum.DeviceGroupConfig:
@@ -207,8 +179,6 @@ namespace DaliGatewayConfiguration.Common
                                         break;
                                 }
                                 break;
-                            //????
-                            //д????
                             case CmdEnum.Test:
                                 break;
                             case CmdEnum.Update:
@@ -216,7 +186,6 @@ namespace DaliGatewayConfiguration.Common
                         }
                     }
                 }
-                //????????????
                 var models = items.GroupBy(x => x).Select(g => g.First()).ToList();
                 if (items.Count == 0)
                 {
@@ -250,12 +219,7 @@ namespace DaliGatewayConfiguration.Common
 
         }
 
-        /// <summary>
-        /// ???????
-        /// </summary>
-        /// <param name="data"></param>
-        /// <returns></returns>
-        private static int ScenManageError(string data)
+        private static int SceneManageError(string data)
         {
             var pre = "scsno=";
             var datas = data.Split(new string[] { pre }, StringSplitOptions.RemoveEmptyEntries);
@@ -272,11 +236,6 @@ namespace DaliGatewayConfiguration.Common
         }
 
 
-        /// <summary>
-        /// ??????????
-        /// </summary>
-        /// <param name="data"></param>
-        /// <returns></returns>
         private static int DeviceManageError(string data)
         {
             var pre = "adr=";

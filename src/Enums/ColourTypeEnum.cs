@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using DaliGatewayConfiguration.Common;
 
 namespace DaliGatewayConfiguration.Enums
 {

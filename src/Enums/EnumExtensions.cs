@@ -1,5 +1,4 @@
 using DaliGatewayConfiguration.Common;
-using DaliGatewayConfiguration.Enums;
 using System;
 using System.ComponentModel;
 

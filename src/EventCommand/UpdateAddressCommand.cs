@@ -2,7 +2,6 @@ using DaliGatewayConfiguration.Business.DeviceManage;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.ViewModel;
-using System;
 using System.Windows.Input;
 
 namespace DaliGatewayConfiguration.EventCommand;
@@ -46,7 +45,7 @@ public class UpdateAddressCommand : UpdateAddressViewModel
     /// <summary>
     /// 确定
     /// </summary>
-    private void ConfirmClick(object? obj)
+    private void ConfirmClick(object obj)
     {
         // SelectFunction "0" means change (swap the two addresses); any other value, including
         // null, falls through to overwrite.
@@ -78,7 +77,7 @@ public class UpdateAddressCommand : UpdateAddressViewModel
     /// <summary>
     /// 覆盖
     /// </summary>
-    private void CoverClick(object? obj)
+    private void CoverClick(object obj)
     {
         // Overwrite: the gear at CurrentAddress is moved onto UpdateAddress, and any gear already
         // there is deleted first.
@@ -178,7 +177,7 @@ public class UpdateAddressCommand : UpdateAddressViewModel
     /// <summary>
     /// 更改
     /// </summary>
-    private void ChangeClick(object? obj)
+    private void ChangeClick(object obj)
     {
         // Change: swaps the gear at the two addresses, using a free address as a parking place
         // when the target is occupied.
@@ -329,7 +328,7 @@ public class UpdateAddressCommand : UpdateAddressViewModel
     /// <summary>
     /// 测试开关
     /// </summary>
-    private void SwitchClick(object? obj)
+    private void SwitchClick(object obj)
     {
         var comId = GlobalDataViewModel.Instance.ChannelValue;//获取单个通道
         string address = "", data;
@@ -391,7 +390,7 @@ public class UpdateAddressCommand : UpdateAddressViewModel
     /// <summary>
     /// 单选发生变化
     /// </summary>
-    private void RadioButtonChecked(object? obj)
+    private void RadioButtonChecked(object obj)
     {
         SelectFunction = obj.ToString();
     }

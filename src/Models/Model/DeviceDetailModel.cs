@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Windows.Media.Animation;
 
 namespace DaliGatewayConfiguration.Models.Model
 {

@@ -64,12 +64,12 @@ namespace DaliGatewayConfiguration.Models.Model
         /// <summary>
         /// 控制器设备列表
         /// </summary>
-        public static ConcurrentBag<DaliGatewayConfiguration.Models.ViewModel.DeviceInfoViewModel> DeviceControllers = new ConcurrentBag<DaliGatewayConfiguration.Models.ViewModel.DeviceInfoViewModel>();
+        public static ConcurrentBag<DeviceInfoViewModel> DeviceControllers = new ConcurrentBag<DeviceInfoViewModel>();
 
         /// <summary>
         /// 传感器设备列表
         /// </summary>
-        public static ConcurrentBag<DaliGatewayConfiguration.Models.ViewModel.DeviceSensorInfoViewModel> DeviceSensorInfos = new ConcurrentBag<DaliGatewayConfiguration.Models.ViewModel.DeviceSensorInfoViewModel>();
+        public static ConcurrentBag<DeviceSensorInfoViewModel> DeviceSensorInfos = new ConcurrentBag<DeviceSensorInfoViewModel>();
 
         /// <summary>
         /// 当前DCA的所有场景列表

@@ -1,5 +1,4 @@
 using DaliGatewayConfiguration.Enums;
-using System;
 
 namespace DaliGatewayConfiguration.Models.Model
 {

@@ -1,7 +1,3 @@
-using DaliGatewayConfiguration.Models.Model.EtsData;
-using DaliGatewayConfiguration.Common;
-using DaliGatewayConfiguration.Enums;
-
 namespace DaliGatewayConfiguration.Models.Model
 {
     /// <summary>

@@ -8,10 +8,10 @@ namespace DaliGatewayConfiguration.Models.Model
     {
         /// <summary>
         /// The colour temperature limits are read from DcaConfiguration when each instance is
-        /// created and cast to int, which drops any fraction.
+        /// created.
         /// </summary>
-        public int MinColorTemperatureVal = (int)DcaConfiguration.MinColourTemperatureValue;
-        public int MaxColorTemperatureVal = (int)DcaConfiguration.MaxColourTemperatureValue;
+        public int MinColorTemperatureVal = DcaConfiguration.MinColourTemperatureValue;
+        public int MaxColorTemperatureVal = DcaConfiguration.MaxColourTemperatureValue;
 
 
         public string Chl { get; set; }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using System.Windows.Data;
-using Knx.Ets.Sdk.AddIns.AddInViews;
 using Knx.Ets.Sdk.Project;
 using System.Text;
 

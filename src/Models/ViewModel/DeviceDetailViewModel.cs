@@ -90,8 +90,8 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                     // Rounds to the nearest multiple of 100 with halves away from zero, e.g.
                     // "2749" becomes "2700" and "2750" becomes "2800". Text that does not parse as
                     // an integer is stored unchanged.
-                    int tempValue1 = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
-                    colourTemperatureControl = tempValue1.ToString();
+                    int roundedValue = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
+                    colourTemperatureControl = roundedValue.ToString();
                 }
 
                 OnPropertyChanged("ColourTemperatureControl");
@@ -242,8 +242,8 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                     {
                         // Same rounding as the other colour temperature setters, e.g. "4050"
                         // becomes "4100".
-                        int tempValue1 = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
-                        openColourTemperature = tempValue1.ToString();
+                        int roundedValue = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
+                        openColourTemperature = roundedValue.ToString();
                     }
                 }
                 OnPropertyChanged("OpenColourTemperature");
@@ -273,8 +273,8 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                 {
                     // Rounded to the nearest 100 with halves away from zero, e.g. "6550" becomes
                     // "6600". Non-numeric text is kept as entered.
-                    int tempValue1 = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
-                    maxColourTemperature = tempValue1.ToString();
+                    int roundedValue = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
+                    maxColourTemperature = roundedValue.ToString();
                 }
                 OnPropertyChanged("MaxColourTemperature");
             }
@@ -303,8 +303,8 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                 {
                     // Rounded to the nearest 100, e.g. "2649" becomes "2600". Non-numeric text is
                     // kept as entered.
-                    int tempValue1 = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
-                    minColourTemperature = tempValue1.ToString();
+                    int roundedValue = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
+                    minColourTemperature = roundedValue.ToString();
                 }
                 OnPropertyChanged("MinColourTemperature");
             }
@@ -333,8 +333,8 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                 {
                     // Rounded to the nearest 100, e.g. "6549" becomes "6500". Non-numeric text is
                     // kept as entered.
-                    int tempValue1 = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
-                    maxPhyColourTemperature = tempValue1.ToString();
+                    int roundedValue = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
+                    maxPhyColourTemperature = roundedValue.ToString();
                 }
                 OnPropertyChanged("MaxPhyColourTemperature");
             }
@@ -363,8 +363,8 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                 {
                     // Rounded to the nearest 100, e.g. "2750" becomes "2800". Non-numeric text is
                     // kept as entered.
-                    int tempValue1 = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
-                    minPhyColourTemperature = tempValue1.ToString();
+                    int roundedValue = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
+                    minPhyColourTemperature = roundedValue.ToString();
                 }
 
                 OnPropertyChanged("MinPhyColourTemperature");
@@ -411,8 +411,8 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                     int tempValue = 0;
                     if (int.TryParse(value, out tempValue))
                     {
-                        int tempValue1 = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
-                        offlineColourTemperature = tempValue1.ToString();
+                        int roundedValue = (int)(System.Math.Round(((1.0 * tempValue) / 100), System.MidpointRounding.AwayFromZero)) * 100;
+                        offlineColourTemperature = roundedValue.ToString();
                     }
                 }
 
@@ -522,7 +522,7 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                 deviceUniqueType = value;
                 // DeviceUniqueTypeName is recomputed on every set. Assigning null here fails
                 // before OnPropertyChanged is raised.
-                DeviceUniqueTypeName = ((UniqueTypeEnum)deviceUniqueType.StringToEnum<UniqueTypeEnum>()).ToDescriptionString();
+                DeviceUniqueTypeName = deviceUniqueType.StringToEnum<UniqueTypeEnum>().ToDescriptionString();
                 OnPropertyChanged("DeviceUniqueType");
             }
         }

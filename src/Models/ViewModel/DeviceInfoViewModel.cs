@@ -2,7 +2,6 @@ using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.Model;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using System.Windows;
 
 namespace DaliGatewayConfiguration.Models.ViewModel
@@ -446,8 +445,8 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                 // Non-numeric text throws.
                 if (!string.IsNullOrEmpty(value))
                 {
-                    var vv = int.Parse(value);
-                    minPhysicalBrightness = (vv / 1000).ToString();
+                    var thousandths = int.Parse(value);
+                    minPhysicalBrightness = (thousandths / 1000).ToString();
                 }
                 else
                 {
@@ -540,10 +539,10 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                 // 100%. Non-numeric text and negative numbers are kept as given, and no change
                 // notice is raised.
                 currentBrightness = value;
-                int nn = 0;
-                if (int.TryParse(currentBrightness, out nn))
+                int brightness = 0;
+                if (int.TryParse(currentBrightness, out brightness))
                 {
-                    if (nn > 100)
+                    if (brightness > 100)
                     {
                         currentBrightness = "--";
                     }

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using Knx.Ets.Sdk.MasterData;
 using Knx.Ets.Sdk.Project;
-using DaliGatewayConfiguration.Common;
 using Knx.Ets.Sdk;
 using Knx.Ets.Common.Types.Enumerations;
 using System.Windows.Data;

@@ -1,5 +1,3 @@
-using DaliGatewayConfiguration.Models.ViewModel.DeviceManage;
-
 namespace DaliGatewayConfiguration.Models.ViewModel
 {
     /// <summary>

@@ -1,5 +1,3 @@
-using DaliGatewayConfiguration.Common;
-
 namespace DaliGatewayConfiguration.Models.ViewModel.DeviceManage
 {
     /// <summary>
