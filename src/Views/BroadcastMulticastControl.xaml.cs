@@ -28,19 +28,19 @@ namespace DaliGatewayConfiguration.Views
         /// <summary>
         /// 广播类型
         /// </summary>
-        private string broadcastMethed = "1";
+        private string broadcastMethod = "1";
         /// <summary>
         /// 组类型
         /// </summary>
-        private string groupMethed = "2";
+        private string groupMethod = "2";
         /// <summary>
         /// 单台类型
         /// </summary>
-        private string singleMethed = "3";
+        private string singleMethod = "3";
         /// <summary>
         /// 选择广播方式
         /// </summary>
-        private string selectBroadMethed = "0";
+        private string selectBroadMethod = "0";
         /// <summary>
         /// 选择的值
         /// </summary>
@@ -68,20 +68,20 @@ namespace DaliGatewayConfiguration.Views
             BrightnessControlComb.ItemsSource = CommonMap.Brightness();
             BrightnessControlComb.SelectedIndex = 0;
 
-            Dictionary<string, string> broadMethedDictionary = new Dictionary<string, string>();
+            Dictionary<string, string> broadMethodDictionary = new Dictionary<string, string>();
             // In group mode only the group option is offered, so broadcast and single control
             // cannot be chosen.
             if(!isGroup)
             {
-                broadMethedDictionary.Add(broadcastMethed, LangHelper.Lang("lang2024080204"));
-                broadMethedDictionary.Add(groupMethed, LangHelper.Lang("lang2025030301"));
-                broadMethedDictionary.Add(singleMethed, LangHelper.Lang("lang2025030302"));
+                broadMethodDictionary.Add(broadcastMethod, LangHelper.Lang("lang2024080204"));
+                broadMethodDictionary.Add(groupMethod, LangHelper.Lang("lang2025030301"));
+                broadMethodDictionary.Add(singleMethod, LangHelper.Lang("lang2025030302"));
             }
             else
             {
-                broadMethedDictionary.Add(groupMethed, LangHelper.Lang("lang2025030301"));
+                broadMethodDictionary.Add(groupMethod, LangHelper.Lang("lang2025030301"));
             }
-            SelectBroadMethed.ItemsSource = broadMethedDictionary;
+            SelectBroadMethod.ItemsSource = broadMethodDictionary;
 
             //颜色温度
             viewModel.ColourTemperatureControl = "3500";
@@ -96,24 +96,24 @@ namespace DaliGatewayConfiguration.Views
         /// <summary>
         /// 广播方式选择
         /// </summary>
-        private void SelectBroadMethed_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void SelectBroadMethod_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // SelectedValue is the dictionary key, "1", "2" or "3", which BroadMethedControl
+            // SelectedValue is the dictionary key, "1", "2" or "3", which BroadMethodControl
             // compares against the mode fields.
             var selectValue = (sender as ComboBox).SelectedValue.ToString();
-            selectBroadMethed = selectValue;
+            selectBroadMethod = selectValue;
 
             Dictionary<string, string> valueDictionary = new Dictionary<string, string>();
-            BroadMethed.Visibility = Visibility.Visible;
+            BroadMethod.Visibility = Visibility.Visible;
             // Broadcast needs no target, so the target list is emptied and hidden;
-            // selectBroadValue then becomes null through BroadMethed_SelectionChanged.
-            if (broadcastMethed == selectValue)
+            // selectBroadValue then becomes null through BroadMethod_SelectionChanged.
+            if (broadcastMethod == selectValue)
             {
                 //广播
-                BroadMethed.ItemsSource = valueDictionary;
-                BroadMethed.Visibility = Visibility.Hidden;
+                BroadMethod.ItemsSource = valueDictionary;
+                BroadMethod.Visibility = Visibility.Hidden;
             }
-            else if (groupMethed == selectValue)
+            else if (groupMethod == selectValue)
             {
                 //组播
                 for (int i = 0; i < DcaConfiguration.GroupNumber; i++)
@@ -122,10 +122,10 @@ namespace DaliGatewayConfiguration.Views
                     // 1, so key "0" is shown as "Group 1".
                     valueDictionary.Add(i.ToString(), "Group " + (i + 1));
                 }
-                BroadMethed.ItemsSource = valueDictionary;
-                BroadMethed.SelectedIndex = 0;
+                BroadMethod.ItemsSource = valueDictionary;
+                BroadMethod.SelectedIndex = 0;
             }
-            else if (singleMethed == selectValue)
+            else if (singleMethod == selectValue)
             {
                 //单台
                 for (int i = 0; i < DcaConfiguration.EcgNumber; i++)
@@ -133,14 +133,14 @@ namespace DaliGatewayConfiguration.Views
                     // Fixture keys and labels both start at 0, so key "5" is shown as "A5".
                     valueDictionary.Add(i.ToString(), "A" + i.ToString());
                 }
-                BroadMethed.ItemsSource = valueDictionary;
-                BroadMethed.SelectedIndex = 0;
+                BroadMethod.ItemsSource = valueDictionary;
+                BroadMethod.SelectedIndex = 0;
             }
         }
         /// <summary>
         /// 广播方式值选择
         /// </summary>
-        private void BroadMethed_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void BroadMethod_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             //颜色温度
             viewModel.ColourTemperatureControl = "3500";
@@ -152,27 +152,27 @@ namespace DaliGatewayConfiguration.Views
             // assigned before this call.
             ColourTypeValue(viewModel.ColourControlModel);
             //值
-            selectBroadValue = BroadMethed.SelectedValue?.ToString();
+            selectBroadValue = BroadMethod.SelectedValue?.ToString();
         }
         /// <summary>
         /// 广播、组播、单台控制
         /// </summary>
         /// <param name="cmdType">方式</param>
         /// <param name="value">值</param>
-        private void BroadMethedControl(string cmdType,string value)
+        private void BroadMethodControl(string cmdType,string value)
         {
             // The mode is copied once so that a selection change in the middle of a call cannot
             // switch it between the comparisons below.
-            var methed = selectBroadMethed;
-            if (methed == broadcastMethed)
+            var method = selectBroadMethod;
+            if (method == broadcastMethod)
             {
                 sendDeviceManage.BroadcastDeviceControl(GlobalDataViewModel.Instance.ChannelValue, cmdType, value);
             }
-            else if (methed == groupMethed)
+            else if (method == groupMethod)
             {
                 sendGroupManage.GroupDeviceControl(GlobalDataViewModel.Instance.ChannelValue, selectBroadValue, cmdType, value);
             }
-            else if (methed == singleMethed)
+            else if (method == singleMethod)
             {
                 // Single-fixture commands are always sent with the LAM colour type, whatever
                 // colour type is selected in this window.
@@ -190,13 +190,13 @@ namespace DaliGatewayConfiguration.Views
             {
                 viewModel.SwitchStatus = LangHelper.Lang("lang2024010401");
                 OpenAndOff.Content = LangHelper.Lang("lang2024010402");
-                BroadMethedControl("swh", "1");
+                BroadMethodControl("swh", "1");
             }
             else
             {
                 viewModel.SwitchStatus = LangHelper.Lang("lang2024010402");
                 OpenAndOff.Content = LangHelper.Lang("lang2024010401");
-                BroadMethedControl("swh", "0");
+                BroadMethodControl("swh", "0");
             }
         }
         /// <summary>
@@ -205,7 +205,7 @@ namespace DaliGatewayConfiguration.Views
         private void BrightnessControlBtn_Click(object sender, RoutedEventArgs e)
         {
             var val = BrightnessControlComb.SelectedValue?.ToString();
-            BroadMethedControl("bt", val);
+            BroadMethodControl("bt", val);
         }
         /// <summary>
         /// 色温调节
@@ -231,21 +231,21 @@ namespace DaliGatewayConfiguration.Views
         /// </summary>
         private void GetColourTemperature(Action<string, Color> func, int currentVal, int min, int max)
         {
-            // Without a control mode there is no target, as in BroadMethedControl: no dialog opens.
-            if (SelectBroadMethed.SelectedValue == null)
+            // Without a control mode there is no target, as in BroadMethodControl: no dialog opens.
+            if (SelectBroadMethod.SelectedValue == null)
             {
                 return;
             }
             ShowDialogModel model = new ShowDialogModel
             {
-                SendType = int.Parse(SelectBroadMethed.SelectedValue?.ToString()),
-                No= BroadMethed.SelectedIndex,
+                SendType = int.Parse(SelectBroadMethod.SelectedValue?.ToString()),
+                No= BroadMethod.SelectedIndex,
                 Chl = GlobalDataViewModel.Instance.ChannelValue,
                 IsVisibility = Visibility.Visible,
                 LastTimeColorTemperatureVal = currentVal.ToString(),
                 MinColorTemperatureVal = min,
                 MaxColorTemperatureVal = max,
-                Adr = BroadMethed.SelectedValue?.ToString(),
+                Adr = BroadMethod.SelectedValue?.ToString(),
             };
             ColourTemperature colourTemperature = new ColourTemperature(model);
             colourTemperature.colorTemperatureChanged = (v, color) => func.Invoke(v, color);
@@ -269,7 +269,7 @@ namespace DaliGatewayConfiguration.Views
         /// </summary>
         private void SendColourTemperature_Click(object sender, RoutedEventArgs e)
         {
-            BroadMethedControl("ct", viewModel.ColourTemperatureControl);
+            BroadMethodControl("ct", viewModel.ColourTemperatureControl);
         }
         /// <summary>
         /// 颜色选择
@@ -297,19 +297,19 @@ namespace DaliGatewayConfiguration.Views
         /// </summary>
         private void GetColorXy(Action<ColourModel> func, ColourModel colour)
         {
-            if (SelectBroadMethed.SelectedValue == null)
+            if (SelectBroadMethod.SelectedValue == null)
             {
                 return;
             }
             ShowDialogModel model = new ShowDialogModel
             {
-                SendType = int.Parse(SelectBroadMethed.SelectedValue?.ToString()),
-                No = BroadMethed.SelectedIndex,
+                SendType = int.Parse(SelectBroadMethod.SelectedValue?.ToString()),
+                No = BroadMethod.SelectedIndex,
                 Chl = GlobalDataViewModel.Instance.ChannelValue,
                 IsVisibility = Visibility.Visible,
                 DeviceType = UniqueTypeEnum.XY,
                 LastTimeColourVal = colour,
-                Adr = BroadMethed.SelectedValue?.ToString(),
+                Adr = BroadMethod.SelectedValue?.ToString(),
             };
             ColorPickerXY colorPicker = new ColorPickerXY(model);
             colorPicker.colorValueChanged += (color) => func.Invoke(color);
@@ -327,19 +327,19 @@ namespace DaliGatewayConfiguration.Views
         }
         private void GetColor(Action<ColourModel> func, ColourModel colour)
         {
-            if (SelectBroadMethed.SelectedValue == null)
+            if (SelectBroadMethod.SelectedValue == null)
             {
                 return;
             }
             ShowDialogModel model = new ShowDialogModel
             {
-                SendType = int.Parse(SelectBroadMethed.SelectedValue?.ToString()),
-                No = BroadMethed.SelectedIndex,
+                SendType = int.Parse(SelectBroadMethod.SelectedValue?.ToString()),
+                No = BroadMethod.SelectedIndex,
                 Chl = GlobalDataViewModel.Instance.ChannelValue,
                 IsVisibility = Visibility.Visible,
                 DeviceType = colourType.ToString().StringToEnum<UniqueTypeEnum>(),
                 LastTimeColourVal = colour,
-                Adr = BroadMethed.SelectedValue?.ToString(),
+                Adr = BroadMethod.SelectedValue?.ToString(),
             };
             ColorPickerRgb colorPicker = new ColorPickerRgb(model);
             colorPicker.colorValueChanged += (color) => func.Invoke(color);
@@ -371,7 +371,7 @@ namespace DaliGatewayConfiguration.Views
             }
             // Colour commands always send viewModel.ColourControl, so ColourTypeValue must have
             // run for the current colour type first.
-            BroadMethedControl(type, CommonMethod.ColourParameter(viewModel.ColourControl));
+            BroadMethodControl(type, CommonMethod.ColourParameter(viewModel.ColourControl));
 
         }
         /// <summary>
@@ -421,7 +421,7 @@ namespace DaliGatewayConfiguration.Views
             {
                 isOn = false;
                 SendMessage.IsFlashing = false;
-                BroadMethedControl("swh", "0");
+                BroadMethodControl("swh", "0");
                 FlashingLightsControlBtn.Content = LangHelper.Lang("lang2024102103");
                 return;
             }
@@ -440,14 +440,14 @@ namespace DaliGatewayConfiguration.Views
                 {
                     if (isOn && run == flashRun)
                     {
-                        BroadMethedControl("swh", "1");
+                        BroadMethodControl("swh", "1");
                     }
                     System.Threading.Thread.Sleep(3000);
                     // isOn is checked again after each sleep so that a stop during the wait does
                     // not send a further command.
                     if (isOn && run == flashRun)
                     {
-                        BroadMethedControl("swh", "0");
+                        BroadMethodControl("swh", "0");
                     }
                     System.Threading.Thread.Sleep(3000);
                 }
@@ -470,7 +470,7 @@ namespace DaliGatewayConfiguration.Views
             // compared with the language string rather than with isOn.
             if (FlashingLightsControlBtn.Content.ToString() == LangHelper.Lang("lang2024102104"))
             {
-                BroadMethedControl("swh", "0");
+                BroadMethodControl("swh", "0");
                 FlashingLightsControlBtn.Content = LangHelper.Lang("lang2024102103");
             }
         }

@@ -15,9 +15,6 @@ using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.KnxComm;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;
-using DaliGatewayConfiguration.Models.ViewModel.DeviceManage;
-using DaliGatewayConfiguration.Views;
-using Knx.Ets.Sdk.Project;
 using System.IO.Compression;
 using System.IO;
 
@@ -275,7 +272,7 @@ namespace DaliGatewayConfiguration.Views
                 data = "|0|1";
             }
             var chals = data.Split('|');
-            var dicChal = new Dictionary<string, int>();
+            Dictionary<string, int> dicChal;
             if (chals.Length > 2)
             {
                 dicChal = new Dictionary<string, int>()
@@ -558,7 +555,7 @@ namespace DaliGatewayConfiguration.Views
             {
                 // The JSON files stay in the folder after zipping, and the archive holds copies
                 // named by file name only.
-                using (ZipArchive archive = System.IO.Compression.ZipFile.Open(zipPath, ZipArchiveMode.Create))
+                using (ZipArchive archive = ZipFile.Open(zipPath, ZipArchiveMode.Create))
                 {
                     foreach (string filePath in filePaths)
                     {

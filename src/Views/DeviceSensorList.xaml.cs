@@ -36,7 +36,7 @@ namespace DaliGatewayConfiguration.Views
         private readonly ISendDeviceManage sendDeviceManage;
 
         private readonly ISendSystemManage sendSystemManage;
-        private UIElement ultUE;//始终保持选中的控件
+        private UIElement draggedElement;//始终保持选中的控件
         private Popup tmpPopup;
 
         /// <summary>
@@ -96,12 +96,12 @@ namespace DaliGatewayConfiguration.Views
         {
             // Cached sensor lists for both channels are read first. Any channel other than the
             // selected one keeps its cached cards, added in descending No order.
-            var allSensorInfos = CommonCacheMethod.SensorInfos(DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan1.IntToString());
-            var allSensorInfos2 = CommonCacheMethod.SensorInfos(DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan2.IntToString());
+            var allSensorInfos = CommonCacheMethod.SensorInfos(ChannelNumberEnum.Chan1.IntToString());
+            var allSensorInfos2 = CommonCacheMethod.SensorInfos(ChannelNumberEnum.Chan2.IntToString());
             // The bag is replaced, not cleared, so the cards for both channels are rebuilt from
             // scratch on every call, including the resync from SynchronismGateway_Click.
             GlobalDataModel.DeviceSensorInfos = new ConcurrentBag<DeviceSensorInfoViewModel>();
-            if (DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan1.IntToString() != GlobalDataViewModel.Instance.ChannelValue)
+            if (ChannelNumberEnum.Chan1.IntToString() != GlobalDataViewModel.Instance.ChannelValue)
             {
                 allSensorInfos = allSensorInfos.OrderByDescending(o => o.No);
                 foreach (var sensor in allSensorInfos)
@@ -109,7 +109,7 @@ namespace DaliGatewayConfiguration.Views
                     GlobalDataModel.DeviceSensorInfos.Add(sensor);
                 }
             }
-            if (DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan2.IntToString() != GlobalDataViewModel.Instance.ChannelValue)
+            if (ChannelNumberEnum.Chan2.IntToString() != GlobalDataViewModel.Instance.ChannelValue)
             {
                 allSensorInfos2 = allSensorInfos2.OrderByDescending(o => o.No);
                 foreach (var sensor in allSensorInfos2)
@@ -125,15 +125,15 @@ namespace DaliGatewayConfiguration.Views
             {
                 for (int j = 7; j >= 0; j--)
                 {
-                    var module1 = CommonCacheMethod.EtsDataSensorInfo(DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan1.IntToString(), no.ToString());
+                    var module1 = CommonCacheMethod.EtsDataSensorInfo(ChannelNumberEnum.Chan1.IntToString(), no.ToString());
                     var sensor1 = new DeviceSensorInfoViewModel()
                     {
                         No = no,
                         Column = j,
                         Row = i,
-                        DeviceType = Enums.SensorTypeEnum.Unknown,
-                        DeviceStatus = Enums.SensorStatusEnum.Unknown,
-                        EcgType = module1 == null || module1.ModuleInstance == null ? Enums.SensorTypeEnum.Unknown : module1.ModuleInstance.SensorType,
+                        DeviceType = SensorTypeEnum.Unknown,
+                        DeviceStatus = SensorStatusEnum.Unknown,
+                        EcgType = module1 == null || module1.ModuleInstance == null ? SensorTypeEnum.Unknown : module1.ModuleInstance.SensorType,
                         EcgAddress = module1 == null || module1.ModuleInstance == null ? no.ToString() : module1.ModuleInstance.No,
 
                     }.Clone();
@@ -142,25 +142,25 @@ namespace DaliGatewayConfiguration.Views
                     // Default cards are added only for the selected channel, or when that channel
                     // has no cached cards. This stops cached cards and default cards from being
                     // duplicated.
-                    if (DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan1.IntToString() == GlobalDataViewModel.Instance.ChannelValue || !allSensorInfos.Any())
+                    if (ChannelNumberEnum.Chan1.IntToString() == GlobalDataViewModel.Instance.ChannelValue || !allSensorInfos.Any())
                     {
                         GlobalDataModel.DeviceSensorInfos.Add(sensor1);
                     }
-                    var module2 = CommonCacheMethod.EtsDataSensorInfo(DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan2.IntToString(), no.ToString());
+                    var module2 = CommonCacheMethod.EtsDataSensorInfo(ChannelNumberEnum.Chan2.IntToString(), no.ToString());
                     var sensor2 = new DeviceSensorInfoViewModel()
                     {
                         No = no,
                         Column = j,
                         Row = i,
-                        DeviceType = Enums.SensorTypeEnum.Unknown,
-                        DeviceStatus = Enums.SensorStatusEnum.Unknown,
-                        EcgType = module2 == null || module2.ModuleInstance == null ? Enums.SensorTypeEnum.Unknown : module2.ModuleInstance.SensorType,
+                        DeviceType = SensorTypeEnum.Unknown,
+                        DeviceStatus = SensorStatusEnum.Unknown,
+                        EcgType = module2 == null || module2.ModuleInstance == null ? SensorTypeEnum.Unknown : module2.ModuleInstance.SensorType,
                          EcgAddress = module2 == null || module2.ModuleInstance == null ? no.ToString() : module2.ModuleInstance.No,
 
                     }.Clone();
                     sensor2.Channel = 1.ToString();
                     sensor2.ViewCardStatus();
-                    if (DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan2.IntToString() == GlobalDataViewModel.Instance.ChannelValue || !allSensorInfos2.Any())
+                    if (ChannelNumberEnum.Chan2.IntToString() == GlobalDataViewModel.Instance.ChannelValue || !allSensorInfos2.Any())
                     {
                         GlobalDataModel.DeviceSensorInfos.Add(sensor2);
                     }
@@ -176,10 +176,10 @@ namespace DaliGatewayConfiguration.Views
         /// <param name="opacity"></param>
         private void SetOpacity(double opacity)
         {
-            // ultUE holds the card element grabbed on mouse down; before any drag it is null and
+            // draggedElement holds the card element grabbed on mouse down; before any drag it is null and
             // nothing is dimmed.
-            Grid temp = ultUE as Grid;
-            if (ultUE == null || temp == null) return;
+            Grid temp = draggedElement as Grid;
+            if (draggedElement == null || temp == null) return;
             DeviceSensorInfoViewModel tempData = temp.DataContext as DeviceSensorInfoViewModel;
             var groups = ItemsControlCard.ItemContainerGenerator;
             foreach (var item in ItemsControlCard.Items)
@@ -223,14 +223,14 @@ namespace DaliGatewayConfiguration.Views
         {
             Border temp = sender as Border;
             var childTemp = (temp.Child as Grid);
-            ultUE = (UIElement)e.Source;
+            draggedElement = (UIElement)e.Source;
             //UI控件捕获鼠标对象
-            ultUE.CaptureMouse();
+            draggedElement.CaptureMouse();
             //构建popup
             DeviceSensorInfoViewModel info = childTemp.DataContext as DeviceSensorInfoViewModel;
             //如果有设置透明度的话就改变
             SetOpacity(moveOpacity);
-            CreatePopup(ultUE, e);
+            CreatePopup(draggedElement, e);
             isDown = true;
             downPosition = e.GetPosition(temp);
             downY = temp.ActualHeight;
@@ -249,7 +249,7 @@ namespace DaliGatewayConfiguration.Views
         {
             if (!isDown) return;
             if (tmpPopup == null) return;
-            var menuscreen = ItemsControlCard.PointToScreen(new Point(0, 0));
+            var screenPosition = ItemsControlCard.PointToScreen(new Point(0, 0));
             //编辑区的屏幕坐标
             var mousePoint = e.GetPosition(this);
             //当前鼠标的位置基于editorCanvas
@@ -261,10 +261,10 @@ namespace DaliGatewayConfiguration.Views
             //编辑区的宽
             double parentHeight = ItemsControlCard.ActualHeight;
             double mouseRealY = mouseAbsolutelyPoint.Y - downPosition.Y;
-            double parentRealY = menuscreen.Y;
+            double parentRealY = screenPosition.Y;
             // This is the lowest screen Y where the popup still fits inside the grid: the grid top
             // plus its height, minus the card height.
-            double parentRealY1 = menuscreen.Y + parentHeight - downY;
+            double parentRealY1 = screenPosition.Y + parentHeight - downY;
             //将移动的控件限制在编辑区
             if (parentRealY < mouseRealY && mouseRealY < parentRealY1)
             {
@@ -283,8 +283,8 @@ namespace DaliGatewayConfiguration.Views
             // The same clamping applies horizontally, so the floating card never leaves the grid's
             // screen rectangle.
             double mouseRealX = mouseAbsolutelyPoint.X - downPosition.X;
-            double parentRealX = menuscreen.X;
-            double parentRealX1 = menuscreen.X + parentWidth - downX;
+            double parentRealX = screenPosition.X;
+            double parentRealX1 = screenPosition.X + parentWidth - downX;
             if (parentRealX < mouseRealX && mouseRealX < parentRealX1)
             {
                 tmpPopup.HorizontalOffset = mouseRealX;
@@ -360,7 +360,7 @@ namespace DaliGatewayConfiguration.Views
         {
             // With no grabbed card there is nothing to release. This covers a mouse-up that had no
             // matching mouse-down.
-            if (ultUE == null) return;
+            if (draggedElement == null) return;
             isDown = false;
             if (tmpPopup != null)
             {
@@ -372,9 +372,9 @@ namespace DaliGatewayConfiguration.Views
             }
             SetOpacity(1);
             //去除鼠标捕获到的对象
-            ultUE.ReleaseMouseCapture();
+            draggedElement.ReleaseMouseCapture();
             // The drag has ended: a later release without a press on a card does nothing.
-            ultUE = null;
+            draggedElement = null;
             var tempBorder = (sender as Border);
             //当前放置的对象
             DeviceSensorInfoViewModel curSensorInfo = tempBorder.DataContext as DeviceSensorInfoViewModel;
@@ -387,17 +387,17 @@ namespace DaliGatewayConfiguration.Views
                 return;
             }
             //与拖拽后的对象进行交换
-            DeviceSensorInfoViewModel Lowerck = GlobalDataModel.DeviceSensorInfos.FirstOrDefault(f => f.Channel == GlobalDataViewModel.Instance.ChannelValue && f.Row == upRow && f.Column == upColumn);
+            DeviceSensorInfoViewModel dropSensor = GlobalDataModel.DeviceSensorInfos.FirstOrDefault(f => f.Channel == GlobalDataViewModel.Instance.ChannelValue && f.Row == upRow && f.Column == upColumn);
             // Only the ECG name, type and address move between slots. No, position and the device
             // fields stay with the slot, so a drag remaps which ECG address a bus slot reports to.
-            curSensorInfo.EcgName = Lowerck.EcgName;
-            curSensorInfo.EcgType = Lowerck.EcgType;
-            curSensorInfo.EcgAddress = Lowerck.EcgAddress;
+            curSensorInfo.EcgName = dropSensor.EcgName;
+            curSensorInfo.EcgType = dropSensor.EcgType;
+            curSensorInfo.EcgAddress = dropSensor.EcgAddress;
             curSensorInfo.ViewCardStatus();
-            Lowerck.EcgName = tempSensorInfo.EcgName;
-            Lowerck.EcgType = tempSensorInfo.EcgType;
-            Lowerck.EcgAddress = tempSensorInfo.EcgAddress;
-            Lowerck.ViewCardStatus();
+            dropSensor.EcgName = tempSensorInfo.EcgName;
+            dropSensor.EcgType = tempSensorInfo.EcgType;
+            dropSensor.EcgAddress = tempSensorInfo.EcgAddress;
+            dropSensor.ViewCardStatus();
         }
 
         /// <summary>
@@ -415,7 +415,7 @@ namespace DaliGatewayConfiguration.Views
             //右边栏占据8的位置
             DropShadowEffect mDropShadowEffect = new DropShadowEffect();
             mDropShadowEffect.Opacity = 1;
-            mDropShadowEffect.Color = Color.FromArgb((byte)(100), 0, 0, 0);
+            mDropShadowEffect.Color = Color.FromArgb(100, 0, 0, 0);
             border.Effect = mDropShadowEffect;
             Rectangle rectangle = new Rectangle();
             rectangle.Width = ((FrameworkElement)dragElement).ActualWidth;
@@ -427,16 +427,16 @@ namespace DaliGatewayConfiguration.Views
             border.Child = rectangle;
             tmpPopup.Child = border;
             //设置popup显示在鼠标按下绝对位置
-            Point menuscreen = dragElement.PointToScreen(new Point(0, 0));
+            Point screenPosition = dragElement.PointToScreen(new Point(0, 0));
             // Transparency has to be allowed for the margin and shadow to show through instead of
             // a solid background.
             tmpPopup.AllowsTransparency = true;
-            tmpPopup.HorizontalOffset = menuscreen.X;
-            tmpPopup.VerticalOffset = menuscreen.Y;
+            tmpPopup.HorizontalOffset = screenPosition.X;
+            tmpPopup.VerticalOffset = screenPosition.Y;
             tmpPopup.IsOpen = true;
         }
 
-        private void DeviceClashAddress(ObservableCollection<Models.Model.EtsEcgModel> value, bool isFlashing)
+        private void DeviceClashAddress(ObservableCollection<EtsEcgModel> value, bool isFlashing)
         {
             try
             {
@@ -473,10 +473,10 @@ namespace DaliGatewayConfiguration.Views
                 sendDeviceManage.EtsDatabaseEcgType(DeviceStaticType.Sensor);
                 sendDeviceManage.EtsDatabaseGroupType();
                 //设备列表
-                sendDeviceManage.AskDeviceList(GlobalDataViewModel.Instance.ChannelValue, "0", Enums.DeviceStaticType.Sensor);
+                sendDeviceManage.AskDeviceList(GlobalDataViewModel.Instance.ChannelValue, "0", DeviceStaticType.Sensor);
 
                 //发起地址映射查询
-                sendDeviceManage.AskEcgAddressMap(GlobalDataViewModel.Instance.ChannelValue, Enums.DeviceStaticType.Sensor);
+                sendDeviceManage.AskEcgAddressMap(GlobalDataViewModel.Instance.ChannelValue, DeviceStaticType.Sensor);
             }
             catch (Exception ex)
             {
@@ -502,11 +502,11 @@ namespace DaliGatewayConfiguration.Views
             {
                 r.DeviceAddress = null;
                 r.DeviceName = null;
-                r.DeviceStatus = Enums.SensorStatusEnum.Unknown;
-                r.DeviceType = Enums.SensorTypeEnum.Unknown;
+                r.DeviceStatus = SensorStatusEnum.Unknown;
+                r.DeviceType = SensorTypeEnum.Unknown;
                 r.ViewCardStatus();
             }
-            sendDeviceManage.SynDeviceBaseInfo(GlobalDataViewModel.Instance.ChannelValue, Enums.DeviceStaticType.Sensor);
+            sendDeviceManage.SynDeviceBaseInfo(GlobalDataViewModel.Instance.ChannelValue, DeviceStaticType.Sensor);
         }
 
         /// <summary>
@@ -520,7 +520,7 @@ namespace DaliGatewayConfiguration.Views
                 // happens only when the gateway accepts it.
                 Task.Run(() =>
                 {
-                    var result = sendDeviceManage.InitAskDeviceAddress(GlobalDataViewModel.Instance.ChannelValue, Enums.DeviceStaticType.DeviceInitBus, Enums.DeviceStaticType.Sensor);
+                    var result = sendDeviceManage.InitAskDeviceAddress(GlobalDataViewModel.Instance.ChannelValue, DeviceStaticType.DeviceInitBus, DeviceStaticType.Sensor);
                     if (result)
                     {
                         GlobalDataViewModel.Instance.SynLoadingView = true;
@@ -544,7 +544,7 @@ namespace DaliGatewayConfiguration.Views
             {
                 Task.Run(() =>
                 {
-                    var result = sendDeviceManage.InitAskDeviceAddress(GlobalDataViewModel.Instance.ChannelValue, Enums.DeviceStaticType.DeviceInitNoAddress, Enums.DeviceStaticType.Sensor);
+                    var result = sendDeviceManage.InitAskDeviceAddress(GlobalDataViewModel.Instance.ChannelValue, DeviceStaticType.DeviceInitNoAddress, DeviceStaticType.Sensor);
                     if (result)
                     {
                         GlobalDataViewModel.Instance.SynLoadingView = true;
@@ -603,7 +603,7 @@ namespace DaliGatewayConfiguration.Views
             // Both lists are built as "|"-prefixed strings. For example, three slots mapped to 5,
             // 3 and 9 give "|5|3|9".
             string daliAddress = "";
-            string ececAddress = "";
+            string ecgAddress = "";
             foreach (var r in CommonCacheMethod.SensorInfos())
             {
                 // Slots without a device are skipped, so the device list can be shorter than the
@@ -612,24 +612,24 @@ namespace DaliGatewayConfiguration.Views
                 // An empty mapping is sent as the slot's own number, so every slot contributes
                 // exactly one entry.
                 var temp = string.IsNullOrEmpty(r.EcgAddress) ? r.No.ToString() : r.EcgAddress;
-                ececAddress += "|" + temp;
+                ecgAddress += "|" + temp;
             }
             // The leading "|" yields one empty element, which occurs only once and so never counts
             // as a duplicate by itself.
-            bool hasDuplicates = ececAddress.Split('|').GroupBy(x => x).Any(g => g.Count() > 1);
+            bool hasDuplicates = ecgAddress.Split('|').GroupBy(x => x).Any(g => g.Count() > 1);
             if (hasDuplicates)
             {
-                ececAddress = "";
+                ecgAddress = "";
                 // If any address repeats, the whole mapping is replaced with the identity sequence
                 // 0 to EcgNumber - 1.
                 for (int i = 0; i < DcaConfiguration.EcgNumber; i++)
                 {
-                    ececAddress += "|" + i;
+                    ecgAddress += "|" + i;
                 }
             }
 
             // The address map is sent before the device address list.
-            sendDeviceManage.EcgAddressMap(GlobalDataViewModel.Instance.ChannelValue, ececAddress, DeviceStaticType.Sensor);
+            sendDeviceManage.EcgAddressMap(GlobalDataViewModel.Instance.ChannelValue, ecgAddress, DeviceStaticType.Sensor);
             sendDeviceManage.DeviceAddressListConfig(GlobalDataViewModel.Instance.ChannelValue, daliAddress, DeviceStaticType.Sensor);
         }
 

@@ -1,7 +1,6 @@
 using DaliGatewayConfiguration.Business.DeviceManage;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
-using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;
 using DaliGatewayConfiguration.Models.ViewModel.DeviceManage;
 using System;
@@ -147,8 +146,8 @@ namespace DaliGatewayConfiguration.Views
 
             #region 数据赋值
             model.RefreshTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            var deviceCla = CommonCacheMethod.DeviceInfo(chal, adr);
-            model.Description = (deviceCla?.DeviceUniqueType).ToDescriptionString();
+            var cachedDevice = CommonCacheMethod.DeviceInfo(chal, adr);
+            model.Description = (cachedDevice?.DeviceUniqueType).ToDescriptionString();
             model.DeviceName = "A" + adr;
             model.Channel = chal;
             model.ChannelName = chal == "0" ? LangHelper.Lang("lang2024010201") : LangHelper.Lang("lang2024010202");
@@ -208,18 +207,18 @@ namespace DaliGatewayConfiguration.Views
                 }
                 // Keeps one snapshot per channel, copied from the running totals, so a snapshot
                 // holds the totals accumulated so far for all channels.
-                var extViewModel = viewModels.FirstOrDefault(f => f.Channel == chal);
-                if (extViewModel != null)
+                var existingViewModel = viewModels.FirstOrDefault(f => f.Channel == chal);
+                if (existingViewModel != null)
                 {
-                    extViewModel.Total = viewModel.Total;
-                    extViewModel.FaultCount = viewModel.FaultCount;
-                    extViewModel.TotalPercen = viewModel.TotalPercen;
-                    extViewModel.LampTotal = viewModel.LampTotal;
-                    extViewModel.LampFaultCount = viewModel.LampFaultCount;
-                    extViewModel.LampPercen = viewModel.LampPercen;
-                    extViewModel.AmperiteTotal = viewModel.AmperiteTotal;
-                    extViewModel.AmperiteFaultCount = viewModel.AmperiteFaultCount;
-                    extViewModel.AmperiteFaultPercen = viewModel.AmperiteFaultPercen;
+                    existingViewModel.Total = viewModel.Total;
+                    existingViewModel.FaultCount = viewModel.FaultCount;
+                    existingViewModel.TotalPercen = viewModel.TotalPercen;
+                    existingViewModel.LampTotal = viewModel.LampTotal;
+                    existingViewModel.LampFaultCount = viewModel.LampFaultCount;
+                    existingViewModel.LampPercen = viewModel.LampPercen;
+                    existingViewModel.AmperiteTotal = viewModel.AmperiteTotal;
+                    existingViewModel.AmperiteFaultCount = viewModel.AmperiteFaultCount;
+                    existingViewModel.AmperiteFaultPercen = viewModel.AmperiteFaultPercen;
                 }
                 else
                 {

@@ -6,13 +6,9 @@ using DaliGatewayConfiguration.Models.Model.EtsData;
 using DaliGatewayConfiguration.Models.ViewModel;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
-using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
@@ -305,7 +301,7 @@ namespace DaliGatewayConfiguration.Views
             {
                 var wheel = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta)
                 {
-                    RoutedEvent = UIElement.MouseWheelEvent
+                    RoutedEvent = MouseWheelEvent
                 };
                 scrollViewer.RaiseEvent(wheel);
             }

@@ -1,4 +1,3 @@
-using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Models.ViewModel;
 using System.Windows;
 using System.Windows.Input;

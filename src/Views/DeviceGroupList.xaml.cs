@@ -3,7 +3,6 @@ using DaliGatewayConfiguration.Business.SystemManage;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.Model;
-using DaliGatewayConfiguration.Models.Model.EtsData;
 using DaliGatewayConfiguration.Models.ViewModel;
 using DaliGatewayConfiguration.Views.DeviceDetail;
 using DaliGatewayConfiguration.Views.Selector;
@@ -48,8 +47,8 @@ namespace DaliGatewayConfiguration.Views
         /// </summary>
         private void CreateCardTemplate()
         {
-            var viewData1 = DaliGatewayConfiguration.Common.CommonCacheMethod.DeviceInfos(DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan1.IntToString());
-            var viewData2 = DaliGatewayConfiguration.Common.CommonCacheMethod.DeviceInfos(DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan2.IntToString());
+            var viewData1 = CommonCacheMethod.DeviceInfos(ChannelNumberEnum.Chan1.IntToString());
+            var viewData2 = CommonCacheMethod.DeviceInfos(ChannelNumberEnum.Chan2.IntToString());
 
 
             // Replacing the bag drops every card of both channels. The cached sequences read above
@@ -57,7 +56,7 @@ namespace DaliGatewayConfiguration.Views
             GlobalDataModel.DeviceControllers = new ConcurrentBag<DeviceInfoViewModel>();
             // The cached cards of a channel that isn't selected are carried over in descending No
             // order, so they are added in the same order as the template cards (63 down to 0).
-            if (DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan1.IntToString() != GlobalDataViewModel.Instance.ChannelValue)
+            if (ChannelNumberEnum.Chan1.IntToString() != GlobalDataViewModel.Instance.ChannelValue)
             {
                 viewData1 = viewData1.OrderByDescending(o => o.No);
                 foreach (var data in viewData1)
@@ -65,7 +64,7 @@ namespace DaliGatewayConfiguration.Views
                     GlobalDataModel.DeviceControllers.Add(data);
                 }
             }
-            if (DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan2.IntToString() != GlobalDataViewModel.Instance.ChannelValue)
+            if (ChannelNumberEnum.Chan2.IntToString() != GlobalDataViewModel.Instance.ChannelValue)
             {
                 viewData2 = viewData2.OrderByDescending(o => o.No);
                 foreach (var data in viewData2)
@@ -82,7 +81,7 @@ namespace DaliGatewayConfiguration.Views
                 {
                     // Project ECG data for this slot on channel 1. Without a module instance the
                     // card falls back to the default type and uses its own No as the ECG address.
-                    var etsData = DaliGatewayConfiguration.Common.CommonCacheMethod.EtsDataEcgInfo(DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan1.IntToString(), no.ToString());
+                    var etsData = CommonCacheMethod.EtsDataEcgInfo(ChannelNumberEnum.Chan1.IntToString(), no.ToString());
 
                     var temp = new DeviceInfoViewModel
                     {
@@ -100,18 +99,18 @@ namespace DaliGatewayConfiguration.Views
                     // The card is cloned before Channel is set, so only the copy added below
                     // carries the channel.
                     temp = temp.Clone();
-                    temp.Channel = DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan1.IntToString();
+                    temp.Channel = ChannelNumberEnum.Chan1.IntToString();
                     temp.ViewCardStatus();
                     // Only the selected channel, or a channel with no cached cards, receives the
                     // template card. Otherwise the cached card for that slot stays in place.
-                    if (DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan1.IntToString() == GlobalDataViewModel.Instance.ChannelValue || !viewData1.Any())
+                    if (ChannelNumberEnum.Chan1.IntToString() == GlobalDataViewModel.Instance.ChannelValue || !viewData1.Any())
                     {
                         GlobalDataModel.DeviceControllers.Add(temp);
 
                     }
 
                     // The same lookup is repeated for the same slot on channel 2.
-                    etsData = DaliGatewayConfiguration.Common.CommonCacheMethod.EtsDataEcgInfo(DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan2.IntToString(), no.ToString());
+                    etsData = CommonCacheMethod.EtsDataEcgInfo(ChannelNumberEnum.Chan2.IntToString(), no.ToString());
 
 
                     var temp1 = new DeviceInfoViewModel
@@ -130,9 +129,9 @@ namespace DaliGatewayConfiguration.Views
                     };
 
                     temp1 = temp1.Clone();
-                    temp1.Channel = DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan2.IntToString();
+                    temp1.Channel = ChannelNumberEnum.Chan2.IntToString();
                     temp1.ViewCardStatus();
-                    if (DaliGatewayConfiguration.Enums.ChannelNumberEnum.Chan2.IntToString() == GlobalDataViewModel.Instance.ChannelValue || !viewData2.Any())
+                    if (ChannelNumberEnum.Chan2.IntToString() == GlobalDataViewModel.Instance.ChannelValue || !viewData2.Any())
                     {
                         GlobalDataModel.DeviceControllers.Add(temp1);
                     }
@@ -142,7 +141,7 @@ namespace DaliGatewayConfiguration.Views
 
             // The grid is bound to the cache query, not to the bag itself, so it has to be
             // reassigned whenever the bag is replaced.
-            this.ItemsControlCard.ItemsSource = DaliGatewayConfiguration.Common.CommonCacheMethod.DeviceInfos();
+            this.ItemsControlCard.ItemsSource = CommonCacheMethod.DeviceInfos();
         }
 
         /// <summary>
@@ -186,7 +185,7 @@ namespace DaliGatewayConfiguration.Views
         private void MenuItem_Colour_Click(object sender, RoutedEventArgs e)
         {
             var tag = (sender as MenuItem).Tag;
-            var device = DaliGatewayConfiguration.Common.CommonCacheMethod.DeviceInfo(tag?.ToString());
+            var device = CommonCacheMethod.DeviceInfo(tag?.ToString());
             if (device == null)
             {
                 return;
@@ -229,8 +228,8 @@ namespace DaliGatewayConfiguration.Views
             {
                 // Stored XY values are scaled integers. Dividing by XyConvertValue turns them into
                 // the fractional coordinates the XY picker shows.
-                colourData.LastTimeColourVal.ColorX = ColourData.ColorX / DaliGatewayConfiguration.Common.DcaConfiguration.XyConvertValue;
-                colourData.LastTimeColourVal.ColorY = ColourData.ColorY / DaliGatewayConfiguration.Common.DcaConfiguration.XyConvertValue;
+                colourData.LastTimeColourVal.ColorX = ColourData.ColorX / DcaConfiguration.XyConvertValue;
+                colourData.LastTimeColourVal.ColorY = ColourData.ColorY / DcaConfiguration.XyConvertValue;
                 var ColorPickerXY = new ColorPickerXY(colourData);
                 window.Content = ColorPickerXY;
                 ColorPickerXY.colorValueChanged += (ColourModel color) =>
@@ -246,7 +245,7 @@ namespace DaliGatewayConfiguration.Views
         private void MenuItem_ColourTemperature_Click(object sender, RoutedEventArgs e)
         {
             var tag = (sender as MenuItem).Tag;
-            var device = DaliGatewayConfiguration.Common.CommonCacheMethod.DeviceInfo(tag.ToString());
+            var device = CommonCacheMethod.DeviceInfo(tag.ToString());
             var ColourTemperatureData = new ShowDialogModel()
             {
                 IsVisibility = Visibility.Visible,
@@ -254,8 +253,8 @@ namespace DaliGatewayConfiguration.Views
                 Adr = tag.ToString(),
                 LastTimeColorTemperatureVal = device?.CurrentColourTemperature,
                 // A card missing from the cache, or a limit that is not a number, takes the default.
-                MinColorTemperatureVal = int.TryParse(device?.MinPhyColourTemperature, out int minPhy) ? minPhy : DaliGatewayConfiguration.Common.DcaConfiguration.MinColourTemperatureValue,
-                MaxColorTemperatureVal = int.TryParse(device?.MaxPhyColourTemperature, out int maxPhy) ? maxPhy : DaliGatewayConfiguration.Common.DcaConfiguration.MaxColourTemperatureValue
+                MinColorTemperatureVal = int.TryParse(device?.MinPhyColourTemperature, out int minPhy) ? minPhy : DcaConfiguration.MinColourTemperatureValue,
+                MaxColorTemperatureVal = int.TryParse(device?.MaxPhyColourTemperature, out int maxPhy) ? maxPhy : DcaConfiguration.MaxColourTemperatureValue
             };
             var ColourTemperature = new ColourTemperature(ColourTemperatureData);
             var window = new Window();
@@ -280,8 +279,7 @@ namespace DaliGatewayConfiguration.Views
         {
             var menuItem = sender as MenuItem;
             var tag = menuItem.Tag;
-            var panel = menuItem.Parent;
-            var device = DaliGatewayConfiguration.Common.CommonCacheMethod.DeviceInfo(tag.ToString());
+            var device = CommonCacheMethod.DeviceInfo(tag.ToString());
             var BrightnessData = new ShowDialogModel()
             {
                 IsVisibility = Visibility.Visible,
@@ -304,7 +302,7 @@ namespace DaliGatewayConfiguration.Views
             window.ShowDialog();
         }
 
-        private void MenuItem_Modeify_Click(object sender, RoutedEventArgs e)
+        private void MenuItem_Modify_Click(object sender, RoutedEventArgs e)
         {
             var window = new UpdateAddressWindow(CommonCacheMethod.DeviceInfo((sender as MenuItem).Tag.ToString())?.DeviceAddress)
             {
@@ -321,7 +319,7 @@ namespace DaliGatewayConfiguration.Views
         /// <summary>
         /// 正在拖动的元素
         /// </summary>
-        UIElement ultUE;
+        UIElement draggedElement;
 
         double moveOpacity = 0.3; //移动单位
                                   //弹出框对象
@@ -347,8 +345,8 @@ namespace DaliGatewayConfiguration.Views
         //设置所有辅助控件的透明度
         private void SetOpacity(double opacity)
         {
-            Grid draggedGrid = ultUE as Grid;
-            if ((ultUE == null) || (draggedGrid == null))
+            Grid draggedGrid = draggedElement as Grid;
+            if ((draggedElement == null) || (draggedGrid == null))
             {
                 return;
             }
@@ -358,7 +356,7 @@ namespace DaliGatewayConfiguration.Views
             {
                 UIElement _element = container.ContainerFromItem(_item) as UIElement;
 
-                if ((_item as DeviceInfoViewModel).No != _deviceEntity?.No)
+                if (_item.No != _deviceEntity?.No)
                 {
                     _element.Opacity = opacity;
                 }
@@ -379,9 +377,8 @@ namespace DaliGatewayConfiguration.Views
             foreach (DeviceInfoViewModel _item in ItemsControlCard.Items)
             {
                 UIElement _element = container.ContainerFromItem(_item) as UIElement;
-                var tempItem = _item as DeviceInfoViewModel;
 
-                if (tempItem.No == oldNo || (tempItem.Row == row && tempItem.Column == column))
+                if (_item.No == oldNo || (_item.Row == row && _item.Column == column))
                 {
                     _element.Opacity = 1;
                 }
@@ -407,7 +404,7 @@ namespace DaliGatewayConfiguration.Views
 
                 var temp = (sender as Border).DataContext as DeviceInfoViewModel;
                 var No = temp.No;
-                var widgetData = DaliGatewayConfiguration.Common.CommonCacheMethod.DeviceInfo(No.ToString());
+                var widgetData = CommonCacheMethod.DeviceInfo(No.ToString());
 
                 //鼠标拖动结束
                 if (tmpPopup != null)
@@ -523,16 +520,16 @@ namespace DaliGatewayConfiguration.Views
 
             Border currentCard = sender as Border;
             Grid currentGrid = currentCard.Child as Grid;
-            ultUE = e.Source as UIElement;
+            draggedElement = e.Source as UIElement;
             // Capturing the mouse keeps move and release events going to the dragged card even
             // when the pointer is over another card.
-            ultUE.CaptureMouse();
+            draggedElement.CaptureMouse();
             //数据
             DeviceInfoViewModel _entity = currentGrid.DataContext as DeviceInfoViewModel;
             SetOpacity(moveOpacity); //设置辅助元素透明度
 
             //创建拖放对象显示轮廓
-            CreatePopup(ultUE, e);
+            CreatePopup(draggedElement, e);
             // The up cell starts equal to the down cell, so a press and release without moving
             // counts as no swap.
             isDown = true;
@@ -674,7 +671,7 @@ namespace DaliGatewayConfiguration.Views
         private void Element_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             //当拖拽结束后移除已经拖拽的轮廓  
-            if (ultUE == null)
+            if (draggedElement == null)
             {
                 return;
             }
@@ -699,9 +696,9 @@ namespace DaliGatewayConfiguration.Views
             // Full opacity comes back and the capture is released before any swap check, so every
             // early return below still leaves the grid usable.
             SetOpacity(1);
-            ultUE.ReleaseMouseCapture(); //释放鼠标
+            draggedElement.ReleaseMouseCapture(); //释放鼠标
             // The drag has ended: a later release without a press on a card does nothing.
-            ultUE = null;
+            draggedElement = null;
             //处理鼠标左键拖动部分end
 
 
@@ -783,7 +780,7 @@ namespace DaliGatewayConfiguration.Views
             tmpPopup.Child = border;
 
 
-            var sources = ((System.Windows.Point)dragElement.PointToScreen(new Point(0, 0)));
+            var sources = dragElement.PointToScreen(new Point(0, 0));
 
             // Transparency is required for the shadow margin to show through.
             tmpPopup.AllowsTransparency = true;
@@ -942,7 +939,7 @@ namespace DaliGatewayConfiguration.Views
                     // Any malformed piece cancels the whole request before anything is sent.
                     if (!int.TryParse(v[0], out number) || !int.TryParse(v[1], out number))
                     {
-                        DaliGatewayConfiguration.Common.MessageBoxHelper.Info(DaliGatewayConfiguration.Common.LangHelper.Lang("lang2024111202"));
+                        MessageBoxHelper.Info(LangHelper.Lang("lang2024111202"));
                         return;
                     }
                     for (int i = int.Parse(v[0]); i <= int.Parse(v[1]); i++)
@@ -954,7 +951,7 @@ namespace DaliGatewayConfiguration.Views
                 {
                     if (!int.TryParse(item, out number))
                     {
-                        DaliGatewayConfiguration.Common.MessageBoxHelper.Info(DaliGatewayConfiguration.Common.LangHelper.Lang("lang2024111202"));
+                        MessageBoxHelper.Info(LangHelper.Lang("lang2024111202"));
                         return;
                     }
                     address.Add(number.ToString());
@@ -1026,7 +1023,7 @@ namespace DaliGatewayConfiguration.Views
             // Only files whose path contains DeviceConfiguration.json are accepted.
             if (!chooseFileName.Contains("DeviceConfiguration.json"))
             {
-                MessageBoxHelper.Warn(DaliGatewayConfiguration.Common.LangHelper.Lang("lang2024112001"));
+                MessageBoxHelper.Warn(LangHelper.Lang("lang2024112001"));
                 return;
             }
             try
@@ -1041,8 +1038,8 @@ namespace DaliGatewayConfiguration.Views
                     item.ViewCardStatus();
                 }
 
-                ItemsControlCard.ItemsSource = DaliGatewayConfiguration.Common.CommonCacheMethod.DeviceInfos();
-                DaliGatewayConfiguration.Common.MessageBoxHelper.Info(LangHelper.Lang("lang2024050501"));
+                ItemsControlCard.ItemsSource = CommonCacheMethod.DeviceInfos();
+                MessageBoxHelper.Info(LangHelper.Lang("lang2024050501"));
             }
             catch (Exception ex)
             {
@@ -1133,7 +1130,7 @@ namespace DaliGatewayConfiguration.Views
                 return;
             }
 
-            var deviceData = DaliGatewayConfiguration.Common.CommonCacheMethod.DeviceInfo(tag);
+            var deviceData = CommonCacheMethod.DeviceInfo(tag);
             if (deviceData == null)
             {
                 return;

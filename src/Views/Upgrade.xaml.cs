@@ -10,7 +10,6 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 
 namespace DaliGatewayConfiguration.Views
 {

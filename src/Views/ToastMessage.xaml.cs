@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
 
 namespace DaliGatewayConfiguration.Views
@@ -62,7 +61,7 @@ namespace DaliGatewayConfiguration.Views
             Info = 0, Warn = 1, Error = 2
         }
 
-        public static void ShowMsg(string msg, MsgState msgState = ToastMessage.MsgState.Info)
+        public static void ShowMsg(string msg, MsgState msgState = MsgState.Info)
         {
             // Invoke runs this on the UI thread, so ShowMsg can be called from worker threads. The
             // caller is blocked until the toast is shown.
