@@ -1,25 +1,21 @@
 using DaliGatewayConfiguration.Business.SceneManage;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
-using DaliGatewayConfiguration.Models;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.Model.EtsData;
 using DaliGatewayConfiguration.Models.ViewModel;
 using DaliGatewayConfiguration.Views.Selector;
-using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using TreeView = System.Windows.Controls.TreeView;
 
 namespace DaliGatewayConfiguration.Views
 {
@@ -85,7 +81,7 @@ namespace DaliGatewayConfiguration.Views
         /// <summary>
         /// 未分配Knx场景编号
         /// </summary>
-        private int noAssignm = 70;
+        private int noAssignment = 70;
 
         /// <summary>
         /// 每次下发场景数量，MCU的场景设置数量为16
@@ -118,7 +114,7 @@ namespace DaliGatewayConfiguration.Views
             Dictionary<string, int> knxSceneKeys = new Dictionary<string, int>();
             // 70 marks a scene with no KNX number; sends refuse or skip it. It sits outside
             // 0..EcgNumber-1 only while EcgNumber is 70 or less.
-            knxSceneKeys.Add("No assignm", noAssignm);
+            knxSceneKeys.Add("No assignm", noAssignment);
             for (int i = 0; i < DcaConfiguration.EcgNumber; i++)
             {
                 knxSceneKeys.Add(("No." + (i + 1)), i);
@@ -307,7 +303,7 @@ namespace DaliGatewayConfiguration.Views
         /// <param name="e"></param>
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            var chk = (System.Windows.Controls.CheckBox)sender;
+            var chk = (CheckBox)sender;
             var model = chk.DataContext as SceneTreeNodeModel;
             // NodeNo "-1" marks the root node, which stands for no device and is never added.
             if (model.NodeNo == "-1")
@@ -403,7 +399,7 @@ namespace DaliGatewayConfiguration.Views
         /// <param name="e"></param>
         private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
-            var chk = (System.Windows.Controls.CheckBox)sender;
+            var chk = (CheckBox)sender;
             var model = chk.DataContext as SceneTreeNodeModel;
             if (model.NodeNo == "-1")
             {
@@ -904,7 +900,7 @@ namespace DaliGatewayConfiguration.Views
             // SelectedValue.ToString() is called without a null guard, so it throws when nothing
             // is selected. A failed parse gives 0, which is the "No.1" entry and not "No assignm".
             int.TryParse(KnxSceneComb?.SelectedValue.ToString(), out int temp);
-            if (temp == noAssignm)
+            if (temp == noAssignment)
             {
                 MessageBox.Show(LangHelper.Lang("lang2026090801"));
                 return;
@@ -986,11 +982,9 @@ namespace DaliGatewayConfiguration.Views
             // Bit 0 is set only when the channel value is exactly "1"; any other channel leaves it
             // clear.
             data[1] = SetBit(data[1], 0, GlobalDataViewModel.Instance.ChannelValue == "1");
-            // The casts throw if a Keep flag is null, so every entry must have all three flags
-            // set.
-            data[1] = SetBit(data[1], 1, (bool)scene.KeepBrightness);
-            data[1] = SetBit(data[1], 2, (bool)scene.KeepColourTemperature);
-            data[1] = SetBit(data[1], 3, (bool)scene.KeepColour);
+            data[1] = SetBit(data[1], 1, scene.KeepBrightness);
+            data[1] = SetBit(data[1], 2, scene.KeepColourTemperature);
+            data[1] = SetBit(data[1], 3, scene.KeepColour);
             data[2] = Convert.ToByte(scene.Id);
             if (scene.Type == groupType)
             {
@@ -1128,7 +1122,7 @@ namespace DaliGatewayConfiguration.Views
             }
 
             // Nothing at all is sent when every entry is still "No assignm" (70).
-            if (!channelScenes.Where(w => w.KnxSceneId != noAssignm.ToString()).Any())
+            if (!channelScenes.Where(w => w.KnxSceneId != noAssignment.ToString()).Any())
             {
                 return;
             }
@@ -1143,12 +1137,12 @@ namespace DaliGatewayConfiguration.Views
                 var allScenes = channelScenes.Where(w => w.SceneId == i.ToString());
                 // Scenes with no entries, or whose entries are all unassigned, are skipped
                 // entirely.
-                var exisScenes = allScenes.Where(f => f.KnxSceneId != noAssignm.ToString());
+                var existingScenes = allScenes.Where(f => f.KnxSceneId != noAssignment.ToString());
                 if (allScenes == null || !allScenes.Any())
                 {
                     continue;
                 }
-                if (exisScenes == null || !exisScenes.Any())
+                if (existingScenes == null || !existingScenes.Any())
                 {
                     continue;
                 }
@@ -1186,8 +1180,8 @@ namespace DaliGatewayConfiguration.Views
         private void DataGridCell_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var dataGridCell = sender as DataGridCell;
-            var conten = dataGridCell.Content as ContentPresenter;
-            var data = (SceneManageViewModel)conten.DataContext;
+            var content = dataGridCell.Content as ContentPresenter;
+            var data = (SceneManageViewModel)content.DataContext;
             var chl = GlobalDataViewModel.Instance.ChannelValue;
             
             // The column is recognised by the TabIndex set in the cell styles: -2 is brightness, 4
@@ -1252,7 +1246,7 @@ namespace DaliGatewayConfiguration.Views
                 window.ResizeMode = ResizeMode.NoResize;
                 window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 window.Tag = $"{chl},{data.Id}";
-                colorTemperature.colorTemperatureChanged = (string v, System.Windows.Media.Color color) =>
+                colorTemperature.colorTemperatureChanged = (string v, Color color) =>
                 {
                     data.ColourTemperature = v + "K";
                     data.ColourTemperatureBackground = color.ToString();
@@ -1414,7 +1408,7 @@ namespace DaliGatewayConfiguration.Views
                     sceneId = SceneComb.SelectedIndex.ToString();
                     var allScene = info.AllSceneList.Where(w => w.SceneId == sceneId && w.Channel == GlobalDataViewModel.Instance.ChannelValue).ToList();
                     // With no entry for this scene and channel the KNX combo shows "No assignm".
-                    int knxSceneId = noAssignm;
+                    int knxSceneId = noAssignment;
                     int gradientTime = 0;
                     string display = "";
                     foreach (var item in allScene)
@@ -1461,7 +1455,7 @@ namespace DaliGatewayConfiguration.Views
             {
                 //手动出发MouseWheel事件
                 MouseWheelEventArgs args = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta);
-                args.RoutedEvent = ScrollViewer.MouseWheelEvent;
+                args.RoutedEvent = MouseWheelEvent;
                 scrollViewer.RaiseEvent(args);
             }
             //阻止或者关闭默认事件
@@ -1507,7 +1501,7 @@ namespace DaliGatewayConfiguration.Views
                             }
                         }
                     }
-                }), System.Windows.Threading.DispatcherPriority.Render);
+                }), DispatcherPriority.Render);
             }
         }
     }

@@ -5,7 +5,6 @@ using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.KnxComm;
 using DaliGatewayConfiguration.Models.Model;
-using DaliGatewayConfiguration.Models.Model.EtsData;
 using DaliGatewayConfiguration.Models.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -125,7 +124,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                         combo.SelectedIndex = int.Parse(device?.Brightness);
                     }
                     wrap.Children.Add(combo);
-                    ScenarioCnfigGrid.Children.Add(wrap);
+                    ScenarioConfigGrid.Children.Add(wrap);
                     columnIndex++;
                     index++;
                 }
@@ -153,12 +152,12 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
 
         private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
-            FindChildControls(ScenarioCnfigGrid);
+            FindChildControls(ScenarioConfigGrid);
         }
 
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            FindChildControls(ScenarioCnfigGrid);
+            FindChildControls(ScenarioConfigGrid);
         }
 
         /// <summary>
@@ -291,7 +290,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                                         // enb in a record.
                                         case "enb":
                                             string wrap = "SceneWrapPanelBri" + scsno;
-                                            var panels = ScenarioCnfigGrid.Children.OfType<WrapPanel>()?.FirstOrDefault(b => b.Name == wrap);
+                                            var panels = ScenarioConfigGrid.Children.OfType<WrapPanel>()?.FirstOrDefault(b => b.Name == wrap);
                                             string check = "SceneCheckBox" + scsno;
                                             var checkBox = panels?.Children?.OfType<CheckBox>()?.FirstOrDefault(b => b.Name == check);
                                             checkBox.IsChecked = int.Parse(item[1].ToString()) == 1;
@@ -315,7 +314,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                                     if (enb == "1")
                                     {
                                         string wrap = "SceneWrapPanelBri" + scsno;
-                                        var panels = ScenarioCnfigGrid.Children.OfType<WrapPanel>()?.FirstOrDefault(b => b.Name == wrap);
+                                        var panels = ScenarioConfigGrid.Children.OfType<WrapPanel>()?.FirstOrDefault(b => b.Name == wrap);
                                         string brightness = "SceneBrightness" + scsno;
                                         var combo = panels?.Children.OfType<ComboBox>().FirstOrDefault(b => b.Name == brightness);
                                         combo.SelectedIndex = int.Parse(bt);
@@ -364,10 +363,9 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
             {
                 return;
             }
-            DeviceInfoViewModel deviceSave = new DeviceInfoViewModel();
             // Starts from the cached model, so fields this page does not edit keep their cached
             // values.
-            deviceSave = model.Clone();
+            DeviceInfoViewModel deviceSave = model.Clone();
             deviceSave.Channel = chl.ToString();
             deviceSave.DeviceAddress = viewModel.DeviceAddress;
             deviceSave.DeviceType = viewModel.DeviceType.StringToEnum<DeviceTypeEnum>();
@@ -383,7 +381,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
             deviceSave.Groups = viewModel.Groups.ToList();
 
             // Must run before Scenes is copied, so that scene edits made in the grid are included.
-            FindChildControls(ScenarioCnfigGrid);
+            FindChildControls(ScenarioConfigGrid);
             // Shares the view model's list rather than copying it.
             deviceSave.Scenes = viewModel.Scenes;
             deviceSave.DimmingCurve = viewModel.DimmingCurve;
@@ -460,7 +458,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         private static int flashRun;
         private void CloseDeviceDetail_Click(object sender, RoutedEventArgs e)
         {
-            FindChildControls(ScenarioCnfigGrid);
+            FindChildControls(ScenarioConfigGrid);
             // Asks for confirmation if the scene and group state differs from the cache, or if a
             // scene panel was clicked.
             if (!CommonMethod.IsUpateModelCacheModel(viewModel, viewModel.Groups.ToList(), viewModel.Scenes))
@@ -561,7 +559,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         }
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
-            FindChildControls(ScenarioCnfigGrid);
+            FindChildControls(ScenarioConfigGrid);
             var model = CommonCacheMethod.DeviceInfo(viewModel.Channel, viewModel.DeviceAddress);
             // The cached model now shares the page's scene list.
             model.Scenes = viewModel.Scenes;

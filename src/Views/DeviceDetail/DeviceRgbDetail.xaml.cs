@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Web.Script.Serialization;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using System.Windows.Media;
 
 
@@ -15,7 +14,6 @@ using DaliGatewayConfiguration.Business.GroupManage;
 using DaliGatewayConfiguration.Business.SceneManage;
 using System.Threading;
 using DaliGatewayConfiguration.Views.Selector;
-using System.Windows.Markup;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;
@@ -106,22 +104,22 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
 
             // Keys run 0 to 100 and equal the list index, which lets SelectedIndex serve as the
             // brightness percent everywhere below (101 entries).
-            var bcodick = new Dictionary<int, string>();
+            var brightnessOptions = new Dictionary<int, string>();
             for (int index = 0; index <= 100; index++)
             {
-                bcodick.Add(index, index.ToString() + " %");
+                brightnessOptions.Add(index, index.ToString() + " %");
             }
 
-            viewModel.BrightnessControl = bcodick;
+            viewModel.BrightnessControl = brightnessOptions;
             var scno = 0;
 
             for (int i = 1; i < 5; i++)
             {
-                var cn = 1;
+                var column = 1;
                 for (int j = 0; j < 4; j++)
                 {
 
-                    var scena = deviceInfo != null ? deviceInfo.Scenes.FirstOrDefault(f => f.No == scno.ToString()) : null;
+                    var scene = deviceInfo != null ? deviceInfo.Scenes.FirstOrDefault(f => f.No == scno.ToString()) : null;
 
 
                     var wrapPanel = new WrapPanel();
@@ -130,7 +128,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                     // FindChildControls use to find a row and its controls.
                     wrapPanel.Name = "SceneWrapPanelTempe" + scno.ToString();
                     Grid.SetRow(wrapPanel, i);
-                    Grid.SetColumn(wrapPanel, cn);
+                    Grid.SetColumn(wrapPanel, column);
                     // Any click in a scene row marks the page as possibly edited, so closing asks
                     // for confirmation even when the cache comparison finds no change.
                     wrapPanel.MouseDown += (sender, e) =>
@@ -142,7 +140,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                     checkbox.Tag = scno;
                     checkbox.Name = "SceneCheckBox" + scno.ToString();
                     checkbox.VerticalAlignment = VerticalAlignment.Center;
-                    if (scena?.IsEnabled == 1)
+                    if (scene?.IsEnabled == 1)
                     {
                         checkbox.IsChecked = true;
 
@@ -162,24 +160,24 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
 
 
                     //sce
-                    var bcombox = new ComboBox();
-                    bcombox.HorizontalAlignment = HorizontalAlignment.Left;
-                    bcombox.Width = 75;
-                    bcombox.Height = 25;
-                    bcombox.Name = "SceneBrightness" + scno.ToString();
-                    bcombox.Tag = scno;
-                    bcombox.ItemsSource = bcodick;
-                    bcombox.DisplayMemberPath = "Value";
+                    var brightnessComboBox = new ComboBox();
+                    brightnessComboBox.HorizontalAlignment = HorizontalAlignment.Left;
+                    brightnessComboBox.Width = 75;
+                    brightnessComboBox.Height = 25;
+                    brightnessComboBox.Name = "SceneBrightness" + scno.ToString();
+                    brightnessComboBox.Tag = scno;
+                    brightnessComboBox.ItemsSource = brightnessOptions;
+                    brightnessComboBox.DisplayMemberPath = "Value";
                     // Index 0 (0 %) is the default; an enabled scene selects its stored percent,
                     // e.g. "50" selects "50 %". int.Parse throws on a non-numeric value.
-                    bcombox.SelectedIndex = 0;
-                    if (!string.IsNullOrEmpty(scena?.Brightness) && scena?.IsEnabled == 1)
+                    brightnessComboBox.SelectedIndex = 0;
+                    if (!string.IsNullOrEmpty(scene?.Brightness) && scene?.IsEnabled == 1)
                     {
-                        bcombox.SelectedIndex = int.Parse(scena?.Brightness);
+                        brightnessComboBox.SelectedIndex = int.Parse(scene?.Brightness);
                     }
 
-                    bcombox.SetValue(ScrollViewer.CanContentScrollProperty, false);
-                    wrapPanel.Children.Add(bcombox);
+                    brightnessComboBox.SetValue(ScrollViewer.CanContentScrollProperty, false);
+                    wrapPanel.Children.Add(brightnessComboBox);
                     //rgb
                     var colourbutton = new Button();
                     colourbutton.Height = 25;
@@ -188,15 +186,15 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                     colourbutton.Tag = scno;
                     colourbutton.Name = "SceneButtonColour" + scno.ToString();
                     colourbutton.Click += ColorButton_Click;
-                    if (!string.IsNullOrEmpty(scena?.ColourB) && scena?.IsEnabled == 1)
+                    if (!string.IsNullOrEmpty(scene?.ColourB) && scene?.IsEnabled == 1)
                     {
-                        var color = new System.Windows.Media.Color();
-                        color.R = (byte)int.Parse(scena?.ColourR);
-                        color.G = (byte)int.Parse(scena?.ColourG);
-                        color.B = (byte)int.Parse(scena?.ColourB);
+                        var color = new Color();
+                        color.R = (byte)int.Parse(scene?.ColourR);
+                        color.G = (byte)int.Parse(scene?.ColourG);
+                        color.B = (byte)int.Parse(scene?.ColourB);
                         // Every scene model starts with ColourA 255, so a stored colour shows opaque.
-                        color.A = (byte)(scena?.ColourA ?? 0);
-                        colourbutton.Background = new System.Windows.Media.SolidColorBrush(color);
+                        color.A = (byte)(scene?.ColourA ?? 0);
+                        colourbutton.Background = new SolidColorBrush(color);
                     }
 
                     wrapPanel.Children.Add(colourbutton);
@@ -212,22 +210,22 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                     // This text is the only place the page keeps a scene's colour:
                     // FindChildControls splits it on ';' then ':' and keeps what follows the first
                     // colon, so ColourGRB and ColourGRBW output must keep that shape.
-                    if (!string.IsNullOrEmpty(scena?.ColourB) && scena?.IsEnabled == 1)
+                    if (!string.IsNullOrEmpty(scene?.ColourB) && scene?.IsEnabled == 1)
                     {
-                        textBlock.Text = CommonMethod.ColourGRB(scena?.ColourR, scena?.ColourG, scena?.ColourB);  // 设置文本内容
+                        textBlock.Text = CommonMethod.ColourGRB(scene?.ColourR, scene?.ColourG, scene?.ColourB);  // 设置文本内容
                         // DeviceColourType "3" switches the label to the four-channel form
                         // including W.
                         if (viewModel.DeviceColourType == 3.ToString())
                         {
-                            textBlock.Text = CommonMethod.ColourGRBW(scena?.ColourR, scena?.ColourG, scena?.ColourB, scena?.ColourW);  // 设置文本内容
+                            textBlock.Text = CommonMethod.ColourGRBW(scene?.ColourR, scene?.ColourG, scene?.ColourB, scene?.ColourW);  // 设置文本内容
                         }
                     }
 
                     wrapPanel.Children.Add(textBlock); // 将Text1添加到WrapPanel中
 
-                    ScenarioCnfigGrid.Children.Add(wrapPanel);
+                    ScenarioConfigGrid.Children.Add(wrapPanel);
 
-                    cn++;
+                    column++;
                     scno++;
                 }
             }
@@ -236,16 +234,16 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
             //开灯亮度
             PowerOnBrightnessComb.ItemsSource = CommonMap.PowerOnBrightness();
             //最亮亮度
-            MaxBrightnessComb.ItemsSource = bcodick;
+            MaxBrightnessComb.ItemsSource = brightnessOptions;
             //最低亮度
-            MinBrightnessComb.ItemsSource = bcodick;
+            MinBrightnessComb.ItemsSource = brightnessOptions;
             //关灯亮度
             PowerOffBrightnessComb.ItemsSource = CommonMap.PowerFailBrightness();
             #endregion
 
             #region 调色控制
             //亮度控制
-            BrightnessControlComb.ItemsSource = bcodick;
+            BrightnessControlComb.ItemsSource = brightnessOptions;
             // A missing or non-numeric brightness leaves 0, so 0 % is selected.
             int.TryParse(deviceInfo.CurrentBrightness, out int currentBrightness);
             BrightnessControlComb.SelectedIndex = currentBrightness;
@@ -281,12 +279,12 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         /// </summary>
         private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
-            FindChildControls(ScenarioCnfigGrid);
+            FindChildControls(ScenarioConfigGrid);
         }
 
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            FindChildControls(ScenarioCnfigGrid);
+            FindChildControls(ScenarioConfigGrid);
         }
         /// <summary>
         /// 按钮组点击
@@ -296,12 +294,12 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         private void ButtonGroup_Click(object sender, RoutedEventArgs e)
         {
             // 获取按钮控件
-            var button = sender as System.Windows.Controls.Button;
+            var button = sender as Button;
             if (CommonCacheMethod.EtsDataGroupInfo(button.Tag?.ToString())?.ModuleInstance?.UniqueType.IntToString() != viewModel.DeviceUniqueType)
             {
-                if (button.Background.ToString() == new SolidColorBrush(System.Windows.Media.Colors.DeepSkyBlue).ToString())
+                if (button.Background.ToString() == new SolidColorBrush(Colors.DeepSkyBlue).ToString())
                 {
-                    button.Background = new SolidColorBrush(System.Windows.Media.Colors.LightGray);
+                    button.Background = new SolidColorBrush(Colors.LightGray);
                     viewModel.Groups.Remove(viewModel.Groups.FirstOrDefault(f => f.ToString() == button.Tag.ToString()));
                     return;
                 }
@@ -312,13 +310,13 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                 }
             }
 
-            if (button.Background.ToString() == new SolidColorBrush(System.Windows.Media.Colors.DeepSkyBlue).ToString())
+            if (button.Background.ToString() == new SolidColorBrush(Colors.DeepSkyBlue).ToString())
             {
-                button.Background = new SolidColorBrush(System.Windows.Media.Colors.LightGray);
+                button.Background = new SolidColorBrush(Colors.LightGray);
                 viewModel.Groups.Remove(viewModel.Groups.FirstOrDefault(f => f.ToString() == button.Tag.ToString()));
                 return;
             }
-            button.Background = new SolidColorBrush(System.Windows.Media.Colors.DeepSkyBlue);
+            button.Background = new SolidColorBrush(Colors.DeepSkyBlue);
             viewModel.Groups.Add(button.Tag.ToString());
 
         }
@@ -416,7 +414,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
 
             Application.Current.Dispatcher.Invoke(() =>
             {
-                var childrens = ScenarioCnfigGrid.Children;
+                var children = ScenarioConfigGrid.Children;
                 var sceneInfos = scenes.Split('*');
                 // These values live for the whole feed, so a record that lacks a key reuses the
                 // previous record's value, and the cache update after the loops uses whatever the
@@ -461,11 +459,11 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                                     case "enb":
                                         {
                                             var wrap = "SceneWrapPanelTempe" + scsno;
-                                            //panle
+                                            //panel
                                             //ch
-                                            var panle = childrens.OfType<WrapPanel>().FirstOrDefault(b => b.Name == wrap);
+                                            var panel = children.OfType<WrapPanel>().FirstOrDefault(b => b.Name == wrap);
                                             var check = "SceneCheckBox" + scsno;
-                                            var checkBox = panle?.Children?.OfType<CheckBox>()?.FirstOrDefault(b => b.Name == check);
+                                            var checkBox = panel?.Children?.OfType<CheckBox>()?.FirstOrDefault(b => b.Name == check);
                                             checkBox.IsChecked = int.Parse(value[1].ToString()) == 1;
                                         }
                                         enb = value[1].ToString();
@@ -495,9 +493,9 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                                 var wrap = "SceneWrapPanelTempe" + scsno;
 
                                 //ch
-                                var panle = childrens.OfType<WrapPanel>().FirstOrDefault(b => b.Name == wrap);
+                                var panel = children.OfType<WrapPanel>().FirstOrDefault(b => b.Name == wrap);
                                 var brightness = "SceneBrightness" + scsno;
-                                var brightnessCombo = panle?.Children?.OfType<ComboBox>()?.FirstOrDefault(b => b.Name == brightness);
+                                var brightnessCombo = panel?.Children?.OfType<ComboBox>()?.FirstOrDefault(b => b.Name == brightness);
                                 brightnessCombo.SelectedIndex = int.Parse(bt);
                             }
 
@@ -505,24 +503,24 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                             {
                                 var wrap = "SceneWrapPanelTempe" + scsno;
 
-                                //panle
-                                var panle = childrens.OfType<WrapPanel>().FirstOrDefault(b => b.Name == wrap);
+                                //panel
+                                var panel = children.OfType<WrapPanel>().FirstOrDefault(b => b.Name == wrap);
 
                                 //lab
                                 var tempe = "SceneColour" + scsno;
-                                var text = panle?.Children?.OfType<TextBlock>()?.FirstOrDefault(b => b.Name == tempe);
+                                var text = panel?.Children?.OfType<TextBlock>()?.FirstOrDefault(b => b.Name == tempe);
                                 var rgbstring = rgb.ArraySplit();
                                 // Element 0 of the split value is skipped; R, G and B are at
                                 // indexes 1 to 3 (W at 4 for rgbw).
                                 text.Text = CommonMethod.ColourGRB(rgbstring[1], rgbstring[2], rgbstring[3]);
                                 //cb
                                 tempe = "SceneButtonColour" + scsno;
-                                var cb = panle?.Children?.OfType<Button>()?.FirstOrDefault(b => b.Name == tempe);
+                                var cb = panel?.Children?.OfType<Button>()?.FirstOrDefault(b => b.Name == tempe);
 
                                 // The button colour comes from re-reading the label text, the same
                                 // path used for OpenColour.
-                                var colora = new RgbaColor(text.Text.DataFrameSplit());
-                                cb.Background = new SolidColorBrush(colora.Color);
+                                var sceneColour = new RgbaColor(text.Text.DataFrameSplit());
+                                cb.Background = new SolidColorBrush(sceneColour.Color);
                             }
 
                             if (!string.IsNullOrEmpty(rgbw) && enb == "1")
@@ -530,21 +528,21 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                                 var wrap = "SceneWrapPanelTempe" + scsno;
 
 
-                                //panle
-                                var panle = childrens.OfType<WrapPanel>().FirstOrDefault(b => b.Name == wrap);
+                                //panel
+                                var panel = children.OfType<WrapPanel>().FirstOrDefault(b => b.Name == wrap);
 
                                 //lab
                                 var tempe = "SceneColour" + scsno;
-                                var text = panle?.Children?.OfType<TextBlock>()?.FirstOrDefault(b => b.Name == tempe);
+                                var text = panel?.Children?.OfType<TextBlock>()?.FirstOrDefault(b => b.Name == tempe);
                                 var rgbstring = rgbw.ArraySplit();
                                 var colors = CommonMethod.ColourGRBW(rgbstring[1], rgbstring[2], rgbstring[3], rgbstring[4]);
                                 text.Text = colors;
                                 //cb
                                 tempe = "SceneButtonColour" + scsno;
-                                var cb = panle?.Children?.OfType<Button>()?.FirstOrDefault(b => b.Name == tempe);
+                                var cb = panel?.Children?.OfType<Button>()?.FirstOrDefault(b => b.Name == tempe);
 
-                                var colora = new RgbaColor(colors.DataFrameSplit());
-                                cb.Background = new SolidColorBrush(colora.Color);
+                                var sceneColour = new RgbaColor(colors.DataFrameSplit());
+                                cb.Background = new SolidColorBrush(sceneColour.Color);
                             }
                         }
                     }
@@ -669,7 +667,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
 
 
             // Must run before Scenes is copied below so unsaved scene edits are included.
-            FindChildControls(ScenarioCnfigGrid);
+            FindChildControls(ScenarioConfigGrid);
 
             deviceModel.Scenes = viewModel.Scenes;
             deviceModel.DimmingCurve = viewModel.DimmingCurve;
@@ -829,7 +827,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void OpenColoureBtn_Click(object sender, RoutedEventArgs e)
+        private void OpenColourBtn_Click(object sender, RoutedEventArgs e)
         {
             Action<ColourModel> func = (ColourModel colour) =>
             {
@@ -852,7 +850,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void OffLineColoureBtn_Click(object sender, RoutedEventArgs e)
+        private void OffLineColourBtn_Click(object sender, RoutedEventArgs e)
         {
             Action<ColourModel> func = (ColourModel colour) =>
             {
@@ -877,14 +875,14 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         /// </summary>
         private void ColorButton_Click(object sender, RoutedEventArgs e)
         {
-            var button = (System.Windows.Controls.Button)sender;
-            var color = new System.Windows.Media.Color();
+            var button = (Button)sender;
+            var color = new Color();
             Action<ColourModel> action = (ColourModel colour) =>
             {
                 var scsno = button.Tag.ToString();
-                foreach (var item in ((System.Windows.Controls.WrapPanel)button.Parent).Children)
+                foreach (var item in ((WrapPanel)button.Parent).Children)
                 {
-                    if (item is System.Windows.Controls.TextBlock)
+                    if (item is TextBlock)
                     {
                         var label = item as TextBlock;
                         if (label.Name == "SceneColour" + scsno)
@@ -903,7 +901,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
                         color.B = (byte)(colour.ColorB);
                         color.G = (byte)(colour.ColorG);
                         color.R = (byte)(colour.ColorR);
-                        button.Background = new System.Windows.Media.SolidColorBrush(color);
+                        button.Background = new SolidColorBrush(color);
                     }
                 }
             };
@@ -930,7 +928,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         /// </summary>
         private void CloseDeviceDetail_Click(object sender, RoutedEventArgs e)
         {
-            FindChildControls(ScenarioCnfigGrid);
+            FindChildControls(ScenarioConfigGrid);
             if (!CommonMethod.IsUpateModelCacheModel(viewModel, viewModel.Groups.ToList(), viewModel.Scenes))
             {
                 if (!CustomMessageBox.Show(LangHelper.Lang("lang2024111201")))
@@ -1076,7 +1074,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         /// </summary>
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
-            FindChildControls(ScenarioCnfigGrid);
+            FindChildControls(ScenarioConfigGrid);
             var device = CommonCacheMethod.DeviceInfo(viewModel.Channel, viewModel.DeviceAddress);
             device.Scenes = viewModel.Scenes;
             CommonMethod.ViewModelUpdateCacheModel(viewModel);

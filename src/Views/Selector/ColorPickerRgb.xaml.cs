@@ -8,7 +8,6 @@ using DaliGatewayConfiguration.Common.ColorHelper;
 using DaliGatewayConfiguration.Business.DeviceManage;
 using DaliGatewayConfiguration.Business.GroupManage;
 using DaliGatewayConfiguration.Models.Model;
-using System.Windows.Markup;
 using DaliGatewayConfiguration.Enums;
 using DaliGatewayConfiguration.Models.ViewModel;
 
@@ -39,7 +38,7 @@ namespace DaliGatewayConfiguration.Views.Selector
             this.model = model;
             sendDeviceManage = new SendDeviceManage();
             sendGroupManage = new SendGroupManage();
-            Loaded += ColorPickerRgbl_Loaded;
+            Loaded += ColorPickerRgb_Loaded;
             InitializeComponent();
             sendType = model.SendType;
             groupNo = model.No;
@@ -63,7 +62,7 @@ namespace DaliGatewayConfiguration.Views.Selector
         private Int32 G = 0;
         private Int32 Blue = 0;
 
-        private void ColorPickerRgbl_Loaded(object sender, RoutedEventArgs e)
+        private void ColorPickerRgb_Loaded(object sender, RoutedEventArgs e)
         {
             // Deferred to Render priority so layout has run and the thumbs' ActualHeight and
             // ActualWidth are measured; before layout they are 0 and every thumb would sit at its
@@ -364,7 +363,7 @@ namespace DaliGatewayConfiguration.Views.Selector
         /// </summary>
         private void SendBtn_Click(object sender, RoutedEventArgs e)
         {
-            var devcieInfo = CommonCacheMethod.DeviceInfo(chl, adr);
+            var deviceInfo = CommonCacheMethod.DeviceInfo(chl, adr);
 
             string type = "rgb";
             string colourVal = "";
@@ -378,10 +377,10 @@ namespace DaliGatewayConfiguration.Views.Selector
                 colourVal = "|" + TextR.Text + "|" + TextG.Text + "|" + TextB.Text + "|" + TextW.Text;
                 type = "rgbw";
             }
-            if (devcieInfo != null)
+            if (deviceInfo != null)
             {
                 // The cached device colour is updated before sending, whichever target is chosen.
-                devcieInfo.CurrentColour = colourVal;
+                deviceInfo.CurrentColour = colourVal;
             }
             // 1 broadcasts on the current channel, 2 sends to the group, any other value sends to
             // the single device at chl and adr.

@@ -2,18 +2,13 @@ using DaliGatewayConfiguration.Business.DeviceManage;
 using DaliGatewayConfiguration.Business.GroupManage;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
-using DaliGatewayConfiguration.Models;
 using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;
-using DaliGatewayConfiguration.Views.Selector;
 using System;
 using System.ComponentModel;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
-using System.Xaml;
 using DaliGatewayConfiguration.Common.ColorHelper;
 
 namespace DaliGatewayConfiguration.Views.Selector

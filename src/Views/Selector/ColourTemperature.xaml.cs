@@ -90,14 +90,14 @@ namespace DaliGatewayConfiguration.Views.Selector
 				colorTempView.ColourTemperatureValue = colorTempView.MinValue;
             }
             //资源文件
-            base.Resources.MergedDictionaries.Add(GlobalDataViewModel.Instance.LanguageResources);
+            Resources.MergedDictionaries.Add(GlobalDataViewModel.Instance.LanguageResources);
 
-			// The DataContext must be set before the bindings below, which resolve their paths
-			// against colorTempView.
-			base.DataContext = colorTempView;
-			// Runs at Render priority after InitializeComponent, so the named scroll bar already
-			// exists.
-			base.Dispatcher.Invoke(() =>
+            // The DataContext must be set before the bindings below, which resolve their paths
+            // against colorTempView.
+            DataContext = colorTempView;
+            // Runs at Render priority after InitializeComponent, so the named scroll bar already
+            // exists.
+            Dispatcher.Invoke(() =>
 			{
 				this.TemperatureScrollBar.Orientation = Orientation.Horizontal;
 				this.TemperatureScrollBar.HorizontalAlignment = HorizontalAlignment.Center;
@@ -110,19 +110,19 @@ namespace DaliGatewayConfiguration.Views.Selector
 				this.TemperatureScrollBar.LargeChange = 100; // 设置大幅变动量
 
 				var mindata = new Binding("MinValue");
-				this.TemperatureScrollBar.SetBinding(ScrollBar.MinimumProperty, mindata);
+				this.TemperatureScrollBar.SetBinding(RangeBase.MinimumProperty, mindata);
 				var maxdata = new Binding("MaxValue");
-				this.TemperatureScrollBar.SetBinding(ScrollBar.MaximumProperty, maxdata);
+				this.TemperatureScrollBar.SetBinding(RangeBase.MaximumProperty, maxdata);
 				var valuedata= new Binding("ColourTemperatureValue");
-				this.TemperatureScrollBar.SetBinding(ScrollBar.ValueProperty, valuedata);
+				this.TemperatureScrollBar.SetBinding(RangeBase.ValueProperty, valuedata);
                 var backgrounddata = new Binding("TemperatureBackground");
-                this.TemperatureScrollBar.SetBinding(ScrollBar.BackgroundProperty, backgrounddata);
+                this.TemperatureScrollBar.SetBinding(Control.BackgroundProperty, backgrounddata);
                 LinearGradientBrush originalBrush = SetRandomScrollBarRange();
                 // Maps the device range onto the full gradient. Example: if the global maximum
                 // were 10000 and the range 2700 to 6500, the segment would run from offset 0.27 to
                 // 0.65.
-                double startOffset = (double)colorTempView.MinValue / (double)DcaConfiguration.MaxColourTemperatureValue;
-                double endOffset = (double)colorTempView.MaxValue / (double)DcaConfiguration.MaxColourTemperatureValue;
+                double startOffset = colorTempView.MinValue / (double)DcaConfiguration.MaxColourTemperatureValue;
+                double endOffset = colorTempView.MaxValue / (double)DcaConfiguration.MaxColourTemperatureValue;
                 LinearGradientBrush selectedBrush = ExtractGradientSegment(originalBrush, startOffset, endOffset);
                 TemperatureScrollBar.Scroll += TemperatureScrollBar_Scroll;
                 //变量改变事件
@@ -256,19 +256,19 @@ namespace DaliGatewayConfiguration.Views.Selector
 			// to the single device at chl/adr.
 			if (sendType == 1)//如果是广播
 			{
-				sendDeviceManage.BroadcastDeviceControl(GlobalDataViewModel.Instance.ChannelValue, "ct", ColoureTemp.Text);
+				sendDeviceManage.BroadcastDeviceControl(GlobalDataViewModel.Instance.ChannelValue, "ct", ColourTemp.Text);
 			}
 			else if (sendType == 2) //如果是群组
 			{
-				sendGroupManage.GroupDeviceControl(GlobalDataViewModel.Instance.ChannelValue, groupNo.ToString(), "ct", ColoureTemp.Text);
+				sendGroupManage.GroupDeviceControl(GlobalDataViewModel.Instance.ChannelValue, groupNo.ToString(), "ct", ColourTemp.Text);
 			}
 			else//单控
 			{
 				// Updates the cached device before sending, so the cache shows the new value even
 				// if the send fails.
-				CommonCacheMethod.DeviceInfo(chl, adr).CurrentColourTemperature = ColoureTemp.Text;
+				CommonCacheMethod.DeviceInfo(chl, adr).CurrentColourTemperature = ColourTemp.Text;
 
-				sendDeviceManage.DeviceControl(chl, adr, ((int)deviceType).ToString(), "ct", ColoureTemp.Text, DeviceStaticType.Control);
+				sendDeviceManage.DeviceControl(chl, adr, ((int)deviceType).ToString(), "ct", ColourTemp.Text, DeviceStaticType.Control);
 			}
 		}
 		/// <summary>
@@ -280,16 +280,16 @@ namespace DaliGatewayConfiguration.Views.Selector
 		{
 			// An empty box falls back to the global minimum, not this device's MinValue; the clamp
 			// below raises it if needed.
-			if (string.IsNullOrEmpty(ColoureTemp.Text))
+			if (string.IsNullOrEmpty(ColourTemp.Text))
 			{
-				ColoureTemp.Text = DcaConfiguration.MinColourTemperatureValue.ToString();
+				ColourTemp.Text = DcaConfiguration.MinColourTemperatureValue.ToString();
 			}
 
 			// Only the lower bound is applied here; TextChanged has already capped the upper
 			// bound.
-			var va = double.Parse(ColoureTemp.Text);
+			var va = double.Parse(ColourTemp.Text);
 
-			if (double.Parse(ColoureTemp.Text) < colorTempView.MinValue)
+			if (double.Parse(ColourTemp.Text) < colorTempView.MinValue)
 			{
 				va = colorTempView.MinValue;
 			}
@@ -303,7 +303,7 @@ namespace DaliGatewayConfiguration.Views.Selector
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		private void ColoureTemp_TextChanged(object sender, TextChangedEventArgs e)
+		private void ColourTemp_TextChanged(object sender, TextChangedEventArgs e)
 		{
 			TextBox textBox = sender as TextBox;
 
@@ -348,10 +348,10 @@ namespace DaliGatewayConfiguration.Views.Selector
 			colorTemperatureChanged?.Invoke(textBox.Text, selectcolor);
 		}
 
-        private void TemperatureScrollBar_Scroll(object sender, System.Windows.Controls.Primitives.ScrollEventArgs e)
+        private void TemperatureScrollBar_Scroll(object sender, ScrollEventArgs e)
         {
             // Truncates down to a multiple of 100. Example: 2750 becomes 2700.
-            colorTempView.ColourTemperatureValue = (int)((int)(e.NewValue / 100.0) * 100);//将数字转换为100的倍数 100 200 300 400 500
+            colorTempView.ColourTemperatureValue = (int)(e.NewValue / 100.0) * 100;//将数字转换为100的倍数 100 200 300 400 500
 
             // The exact ends are kept so that a minimum or maximum that is not a multiple of 100
             // can still be reached, and a value rounded down below the minimum is raised to it.

@@ -1,7 +1,6 @@
 using DaliGatewayConfiguration.Business.DeviceManage;
 using DaliGatewayConfiguration.Common;
 using DaliGatewayConfiguration.Enums;
-using DaliGatewayConfiguration.Models.Model;
 using DaliGatewayConfiguration.Models.ViewModel;
 using System.Windows;
 
@@ -21,14 +20,14 @@ namespace DaliGatewayConfiguration.Views.SensorDetail
 		public DeviceSensorDetail(DeviceSensorDetailViewModel vm)
 		{
 			InitializeComponent();
-			base.Resources.MergedDictionaries.Add(GlobalDataViewModel.Instance.LanguageResources);
+            Resources.MergedDictionaries.Add(GlobalDataViewModel.Instance.LanguageResources);
 			//发送指令文件
 			sendDeviceManage = new SendDeviceManage();
 			// Keeps the address the device has now, so the gateway is told which device to
 			// re-address.
 			oldAdress = vm.SensorAdress;
 			viewModel = vm;
-			base.DataContext = viewModel;
+            DataContext = viewModel;
 			//接收设备的改变信息
 			ReceiveDeviceManage.delegateSensorChangeStatus = SensorChangeStatus;
 			// A closed window takes no more updates and is not kept alive by the delegate.

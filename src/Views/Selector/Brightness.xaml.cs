@@ -80,8 +80,8 @@ namespace DaliGatewayConfiguration.Views.Selector
         private void BrightnessVal_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             // Typed input holding any non-digit is rejected.
-            var rege = new Regex(@"[^0-9]+");
-            e.Handled = rege.IsMatch(e.Text);
+            var regex = new Regex(@"[^0-9]+");
+            e.Handled = regex.IsMatch(e.Text);
         }
 
         private void BrightnessVal_TextChanged(object sender, TextChangedEventArgs e)
