@@ -12,7 +12,7 @@ namespace DaliGatewayConfiguration.Common
         /// <summary>
         /// 设备信息,通过设备地址获取设备信息
         /// </summary>
-        public static DeviceInfoViewModel DeviceInfoByDeviceAdderss(string chal, string adr)
+        public static DeviceInfoViewModel DeviceInfoByDeviceAddress(string chal, string adr)
         {
             // Lookup is by device address, not by No; a null DeviceAddress never matches, and the
             // match is on text, so "01" does not equal "1".

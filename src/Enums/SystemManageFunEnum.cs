@@ -12,7 +12,7 @@ namespace DaliGatewayConfiguration.Enums
         /// <summary>
         /// 读取当前电压
         /// </summary>
-        CurrentVoltag = 2,
+        CurrentVoltage = 2,
         /// <summary>
         /// 获取通道类型
         /// </summary>

@@ -22,7 +22,7 @@ namespace DaliGatewayConfiguration.KnxComm
             sendSystemManage = new Business.SystemManage.SendSystemManage();
         }
         private static int knxConnectLen = 30;
-        readonly static int sendRepeate = 3;
+        readonly static int sendRepeat = 3;
         /// <summary>
         /// 单次消息任务
         /// </summary>
@@ -134,7 +134,7 @@ namespace DaliGatewayConfiguration.KnxComm
                                 {
                                     SendVoltageTime = now;
                                     string spanText = GlobalDataViewModel.Instance.ChannelValue?.ToString() ?? "0";
-                                    var message = sendSystemManage?.CurrentVoltag(spanText);
+                                    var message = sendSystemManage?.CurrentVoltage(spanText);
                                     sendMessage?.KnxHeartbeat(message);
 
                                 }
@@ -183,14 +183,14 @@ namespace DaliGatewayConfiguration.KnxComm
             }
             catch (Exception e)
             {
-                // Up to sendRepeate retries, waiting 1, 2 and then 3 seconds; the caller gets the
+                // Up to sendRepeat retries, waiting 1, 2 and then 3 seconds; the caller gets the
                 // result of the retry.
                 LogUtil.Error($"【协议发送错误】{e}");
-                if (msg.RepeateCount < sendRepeate)
+                if (msg.RepeatCount < sendRepeat)
                 {
-                    msg.RepeateCount++;
-                    Thread.Sleep(1000 * msg.RepeateCount);// 按顺序暂停发送
-                    LogUtil.Error($"【第{msg.RepeateCount}重发送数据】{msg.Data}");
+                    msg.RepeatCount++;
+                    Thread.Sleep(1000 * msg.RepeatCount);// 按顺序暂停发送
+                    LogUtil.Error($"【第{msg.RepeatCount}重发送数据】{msg.Data}");
                     return KnxCmdFunc(msg);// 重发送
                 }
                 return false;
@@ -470,7 +470,7 @@ namespace DaliGatewayConfiguration.KnxComm
                         var rsitemStr = rsitem + "*";
                         // Replies to the periodic voltage query are not logged, to keep the log
                         // readable.
-                        if (!rsitemStr.Contains("cmd=" + CmdEnum.System.IntToString() + ";fun=" + SystemManageFunEnum.CurrentVoltag.IntToString()))
+                        if (!rsitemStr.Contains("cmd=" + CmdEnum.System.IntToString() + ";fun=" + SystemManageFunEnum.CurrentVoltage.IntToString()))
                         {
                             LogUtil.Info($"【数据<<<接收】{msg.SessionId}{rsitemStr}");
                         }
@@ -602,8 +602,8 @@ namespace DaliGatewayConfiguration.KnxComm
                         break;
                     }
                     // The repeat counter is shared with SendUpgradeKnx. Once it reaches
-                    // sendRepeate, no more blocks are sent.
-                    if (upgradeModel.UpgradeRepeateCount >= sendRepeate)
+                    // sendRepeat, no more blocks are sent.
+                    if (upgradeModel.UpgradeRepeatCount >= sendRepeat)
                     {
                         LogUtil.Error($"【升级异常】跳出传输固件循环");
                         break;
@@ -686,7 +686,7 @@ namespace DaliGatewayConfiguration.KnxComm
                 var res = SendUpgradeKnx(Encoding.ASCII.GetBytes(frame), sid);// 发送类型转换
                 // A piece that ran out of retries is not added to the result or to the progress
                 // counters.
-                if (upgradeModel.UpgradeRepeateCount >= sendRepeate)
+                if (upgradeModel.UpgradeRepeatCount >= sendRepeat)
                 {
                     LogUtil.Error($"【升级异常】跳出数据块循环");
                     break;
@@ -764,18 +764,18 @@ namespace DaliGatewayConfiguration.KnxComm
             {
                 byte[] resp = null;
                 // A frame is retried until it gets a reply or the shared repeat count reaches
-                // sendRepeate. The wait grows by one second per attempt.
+                // sendRepeat. The wait grows by one second per attempt.
                 while (resp == null)
                 {
-                    if (upgradeModel.UpgradeRepeateCount >= sendRepeate)
+                    if (upgradeModel.UpgradeRepeatCount >= sendRepeat)
                     {
                         break;
                     }
 
-                    Thread.Sleep(1000 * upgradeModel.UpgradeRepeateCount);// 按顺序暂停发送
+                    Thread.Sleep(1000 * upgradeModel.UpgradeRepeatCount);// 按顺序暂停发送
                     resp = SendMcuData(dLen, i, num, sendBytes, sid);
 
-                    upgradeModel.UpgradeRepeateCount++;
+                    upgradeModel.UpgradeRepeatCount++;
 
 
                 }
@@ -784,7 +784,7 @@ namespace DaliGatewayConfiguration.KnxComm
                 {
                     // A success clears the shared repeat count, so the limit applies to
                     // consecutive failures only.
-                    upgradeModel.UpgradeRepeateCount = 0;
+                    upgradeModel.UpgradeRepeatCount = 0;
                     res.AddRange(resp);
                 }
             }
@@ -841,7 +841,7 @@ ReadFunctionProperty(ObjectType.None, 208, copybyte, ref loopbyte);
 
             // A completed read clears the shared repeat count, even when it was reached through
             // SendUpgradeKnx.
-            upgradeModel.UpgradeRepeateCount = 0;
+            upgradeModel.UpgradeRepeatCount = 0;
 
             Thread.Sleep(50);
             // The status byte is stripped; the rest is reply text padded with zeros.

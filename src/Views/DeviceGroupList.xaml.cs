@@ -799,7 +799,7 @@ namespace DaliGatewayConfiguration.Views
         /// </summary>
         private void InitializeData()
         {
-            ReceiveSystemManage.delegateCurrentVoltag = new ReceiveSystemManage.DelegateCurrentVoltag(SetCurrentVoltag);
+            ReceiveSystemManage.delegateCurrentVoltage = new ReceiveSystemManage.DelegateCurrentVoltage(SetCurrentVoltage);
             ReceiveDeviceManage.delegateDeviceClashAddress = new ReceiveDeviceManage.DelegateDeviceClashAddress(DeviceClashAddress);
             GlobalDataViewModel.Instance.EtsStatus = ReceiveAckEnum.Success;
             CreateCardTemplate();
@@ -968,13 +968,13 @@ namespace DaliGatewayConfiguration.Views
         /// 设置电压值
         /// </summary>
         /// <param name="value"></param>
-        public void SetCurrentVoltag(string value)
+        public void SetCurrentVoltage(string value)
         {
             try
             {
                 Application.Current.Dispatcher.Invoke(() =>
                {
-                   GlobalDataViewModel.Instance.CurrentVoltag = value;
+                   GlobalDataViewModel.Instance.CurrentVoltage = value;
                });
             }
             catch (Exception ex)

@@ -647,7 +647,7 @@ namespace DaliGatewayConfiguration.Views
                 MessageBoxHelper.Info(LangHelper.Lang("lang2024090401"));
                 return;
             }
-            DeviceSensorDetail deviceSensor = new DeviceSensorDetail(new DeviceSensorDetailViewModel() { SensorAdress = temp.DeviceAddress, SensorTypeDescription = temp.DeviceType.ToDescriptionString(), SensorStatus = temp.DeviceStatus, Brightness = temp.CurrentBrightness });
+            DeviceSensorDetail deviceSensor = new DeviceSensorDetail(new DeviceSensorDetailViewModel() { SensorAddress = temp.DeviceAddress, SensorTypeDescription = temp.DeviceType.ToDescriptionString(), SensorStatus = temp.DeviceStatus, Brightness = temp.CurrentBrightness });
             deviceSensor.Title =LangHelper.Lang("lang2024073101")+" "+ temp.DeviceAddress;
             deviceSensor.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             deviceSensor.ShowDialog();

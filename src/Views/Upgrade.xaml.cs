@@ -126,7 +126,7 @@ namespace DaliGatewayConfiguration.Views
 
 
             //升级次数初始化
-            upgradeModel.UpgradeRepeateCount = 0;
+            upgradeModel.UpgradeRepeatCount = 0;
 
             if (string.IsNullOrEmpty(upgradeModel.FirmwareVersion))
             {

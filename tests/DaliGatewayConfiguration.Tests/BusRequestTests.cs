@@ -14,7 +14,7 @@ namespace DaliGatewayConfiguration.Tests
         [Fact]
         public void VoltageQueryIsAFrameWithItsChecksum()
         {
-            var message = new SendSystemManage().CurrentVoltag("1");
+            var message = new SendSystemManage().CurrentVoltage("1");
 
             string body = $"{message.SessionId};cmd=3;fun=2;pst=0;chal=1;";
             Assert.Equal("#" + body + Crc8Helper.ComputeChecksum(System.Text.Encoding.ASCII.GetBytes(body)) + "*", message.Data);
@@ -36,7 +36,7 @@ namespace DaliGatewayConfiguration.Tests
             var send = typeof(SendMessage).GetMethod("KnxCmdFunc", BindingFlags.NonPublic | BindingFlags.Instance);
             try
             {
-                var delivered = send.Invoke(new SendMessage(), new object[] { new SendSystemManage().CurrentVoltag("1") });
+                var delivered = send.Invoke(new SendMessage(), new object[] { new SendSystemManage().CurrentVoltage("1") });
 
                 Assert.Equal(true, delivered);
             }

@@ -97,7 +97,7 @@ namespace DaliGatewayConfiguration.Tests
         public void VoltageReplyIsHandedToThePageInMilliampsAndVolts()
         {
             string shown = null;
-            ReceiveSystemManage.delegateCurrentVoltag = value => shown = value;
+            ReceiveSystemManage.delegateCurrentVoltage = value => shown = value;
 
             new ReceiveSystemManage().ReceiveSystemManageMessage("2", "#7;cmd=3;fun=2;pst=2;chal=0,ma=120,vt=2305;5A*");
 

@@ -206,7 +206,7 @@ namespace DaliGatewayConfiguration.Business.DeviceManage
             {
                 // If the new address is already held by a cached device, the user is warned and ""
                 // is returned without sending anything.
-                if (CommonCacheMethod.DeviceInfoByDeviceAdderss(chal, nadr) != null)
+                if (CommonCacheMethod.DeviceInfoByDeviceAddress(chal, nadr) != null)
                 {
                     MessageBoxHelper.Warn(LangHelper.Lang("lang2024070201"));
                     return "";

@@ -22,7 +22,7 @@ namespace DaliGatewayConfiguration.Business.SystemManage
         /// 接收到当前电压命令
         /// </summary>
         /// <param name="receive">The receive.</param>
-        void ReceiveCurrentVoltag(string receive);
+        void ReceiveCurrentVoltage(string receive);
 
         /// <summary>
         /// 接收到ets通道类型

@@ -3,7 +3,7 @@ using DaliGatewayConfiguration.Models.Model;
 namespace DaliGatewayConfiguration.Business.SystemManage
 {
     /// <summary>
-    /// Send side of system management; CurrentVoltag is the only member that returns a result
+    /// Send side of system management; CurrentVoltage is the only member that returns a result
     /// rather than just sending.
     /// </summary>
     public interface ISendSystemManage
@@ -18,7 +18,7 @@ namespace DaliGatewayConfiguration.Business.SystemManage
         /// </summary>
         /// <param name="chal">通道名称</param>
         /// <returns>电压值</returns>
-        KnxMessageModel<string> CurrentVoltag(string chal);
+        KnxMessageModel<string> CurrentVoltage(string chal);
 
         /// <summary>
         /// ets通道类型

@@ -9,9 +9,9 @@ namespace DaliGatewayConfiguration.Business.SystemManage
     /// </summary>
     public class ReceiveSystemManage : IReceiveSystemManage
     {
-        public delegate void DelegateCurrentVoltag(string value);
+        public delegate void DelegateCurrentVoltage(string value);
 
-        public static DelegateCurrentVoltag delegateCurrentVoltag;
+        public static DelegateCurrentVoltage delegateCurrentVoltage;
 
         /// <summary>
         /// 系统管理接收分发
@@ -27,7 +27,7 @@ namespace DaliGatewayConfiguration.Business.SystemManage
                     break;
 
                 case "2":
-                    ReceiveCurrentVoltag(recStr);
+                    ReceiveCurrentVoltage(recStr);
                     break;
 
                 case "3":
@@ -54,7 +54,7 @@ namespace DaliGatewayConfiguration.Business.SystemManage
         /// 接收电流电压数据
         /// </summary>
         /// <param name="receive"></param>
-        public void ReceiveCurrentVoltag(string receive)
+        public void ReceiveCurrentVoltage(string receive)
         {
             // Parses with raw ';', ',' and '=' splits rather than SplitHelper; only segments
             // containing a comma are examined.
@@ -94,7 +94,7 @@ namespace DaliGatewayConfiguration.Business.SystemManage
             }
 
             // Throws NullReferenceException if no handler is subscribed to the static delegate.
-            delegateCurrentVoltag($"{ma}mA/{vt}V");
+            delegateCurrentVoltage($"{ma}mA/{vt}V");
         }
 
         /// <summary>

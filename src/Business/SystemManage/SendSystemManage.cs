@@ -36,12 +36,12 @@ namespace DaliGatewayConfiguration.Business.SystemManage
         /// <summary>
         /// 获取回路电流电压
         /// </summary>
-        public KnxMessageModel<string> CurrentVoltag(string chal)
+        public KnxMessageModel<string> CurrentVoltage(string chal)
         {
             // Builds the message and returns it without queueing it; the caller decides when to
             // send it.
             int sessionId = GlobalDataModel.GetSessionId;
-            string data = $"{sessionId};cmd={(byte)CmdEnum.System};fun={(int)SystemManageFunEnum.CurrentVoltag};pst=0;chal={chal};";
+            string data = $"{sessionId};cmd={(byte)CmdEnum.System};fun={(int)SystemManageFunEnum.CurrentVoltage};pst=0;chal={chal};";
             string receiveSumCheck = Crc8Helper.ComputeChecksum(Encoding.ASCII.GetBytes(data));
             string msgBuilder = "#" + data + receiveSumCheck + "*";
 
@@ -49,9 +49,9 @@ namespace DaliGatewayConfiguration.Business.SystemManage
             {
                 Data = msgBuilder,
                 SessionId = sessionId,
-                UniqueId = sessionId + CmdEnum.System.ToInt() + SystemManageFunEnum.CurrentVoltag.ToInt(),
+                UniqueId = sessionId + CmdEnum.System.ToInt() + SystemManageFunEnum.CurrentVoltage.ToInt(),
                 Cmd = CmdEnum.System.IntToString(),
-                Fun = SystemManageFunEnum.CurrentVoltag.IntToString(),
+                Fun = SystemManageFunEnum.CurrentVoltage.IntToString(),
             };
         }
 

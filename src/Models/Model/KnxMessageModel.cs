@@ -27,7 +27,7 @@ namespace DaliGatewayConfiguration.Models.Model
         /// <summary>
         /// 重发次数
         /// </summary>
-        public int RepeateCount { get; set; }
+        public int RepeatCount { get; set; }
 
         /// <summary>
         /// 超时时间相关

@@ -4,7 +4,7 @@ namespace DaliGatewayConfiguration.Models.ViewModel
 {
     /// <summary>
     /// Row view model for one sensor. No holds the one-based display number and is derived from
-    /// SensorAdress.
+    /// SensorAddress.
     /// </summary>
     public class DeviceSensorDetailViewModel : ViewModelBase
     {
@@ -21,18 +21,18 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                 OnPropertyChanged("No");
             }
         }
-        private string sensorAdress;
+        private string sensorAddress;
         /// <summary>
         /// 传感器地址
         /// </summary>
-        public string SensorAdress
+        public string SensorAddress
         {
-            get { return sensorAdress; }
+            get { return sensorAddress; }
             set
             {
-                sensorAdress = value;
+                sensorAddress = value;
                 // A null or empty address clears No instead of parsing it.
-                if (string.IsNullOrEmpty(sensorAdress))
+                if (string.IsNullOrEmpty(sensorAddress))
                 {
                     No = "";
                 }
@@ -40,9 +40,9 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                 {
                     // Address plus one, e.g. "5" gives "6". Non-numeric text throws after the
                     // field has been assigned, but before the change notification is raised.
-                    No = (int.Parse(SensorAdress) + 1).ToString();
+                    No = (int.Parse(SensorAddress) + 1).ToString();
                 }
-                OnPropertyChanged("SensorAdress");
+                OnPropertyChanged("SensorAddress");
             }
         }
 

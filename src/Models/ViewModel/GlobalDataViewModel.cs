@@ -87,19 +87,19 @@ namespace DaliGatewayConfiguration.Models.ViewModel
             }
         }
 
-        private string currentVoltag;
-        public string CurrentVoltag
+        private string currentVoltage;
+        public string CurrentVoltage
         {
             get
             {
-                return currentVoltag;
+                return currentVoltage;
             }
             set
             {
-                if (currentVoltag != value)
+                if (currentVoltage != value)
                 {
-                    currentVoltag = value;
-                    OnPropertyChanged("CurrentVoltag");
+                    currentVoltage = value;
+                    OnPropertyChanged("CurrentVoltage");
                 }
             }
         }

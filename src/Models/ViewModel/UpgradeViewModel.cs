@@ -345,20 +345,20 @@ namespace DaliGatewayConfiguration.Models.ViewModel
         /// <summary>
         /// How many times the upgrade has been repeated; nothing here limits it.
         /// </summary>
-        private int upgradeRepeateCount;
+        private int upgradeRepeatCount;
         /// <summary>
         /// 升级重复次数
         /// </summary>
-        public int UpgradeRepeateCount
+        public int UpgradeRepeatCount
         {
             get
             {
-                return upgradeRepeateCount;
+                return upgradeRepeatCount;
             }
             set
             {
-                upgradeRepeateCount = value;
-                OnPropertyChanged("UpgradeRepeateCount");
+                upgradeRepeatCount = value;
+                OnPropertyChanged("UpgradeRepeatCount");
             }
         }
     }

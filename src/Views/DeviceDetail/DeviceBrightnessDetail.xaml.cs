@@ -461,7 +461,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
             FindChildControls(ScenarioConfigGrid);
             // Asks for confirmation if the scene and group state differs from the cache, or if a
             // scene panel was clicked.
-            if (!CommonMethod.IsUpateModelCacheModel(viewModel, viewModel.Groups.ToList(), viewModel.Scenes))
+            if (!CommonMethod.IsUpdateModelCacheModel(viewModel, viewModel.Groups.ToList(), viewModel.Scenes))
             {
                 if (!CustomMessageBox.Show(LangHelper.Lang("lang2024111201")))
                 {

@@ -929,7 +929,7 @@ namespace DaliGatewayConfiguration.Views.DeviceDetail
         private void CloseDeviceDetail_Click(object sender, RoutedEventArgs e)
         {
             FindChildControls(ScenarioConfigGrid);
-            if (!CommonMethod.IsUpateModelCacheModel(viewModel, viewModel.Groups.ToList(), viewModel.Scenes))
+            if (!CommonMethod.IsUpdateModelCacheModel(viewModel, viewModel.Groups.ToList(), viewModel.Scenes))
             {
                 if (!CustomMessageBox.Show(LangHelper.Lang("lang2024111201")))
                 {

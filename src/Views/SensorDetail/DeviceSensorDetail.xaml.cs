@@ -25,7 +25,7 @@ namespace DaliGatewayConfiguration.Views.SensorDetail
 			sendDeviceManage = new SendDeviceManage();
 			// Keeps the address the device has now, so the gateway is told which device to
 			// re-address.
-			oldAdress = vm.SensorAdress;
+			oldAddress = vm.SensorAddress;
 			viewModel = vm;
             DataContext = viewModel;
 			//接收设备的改变信息
@@ -40,20 +40,20 @@ namespace DaliGatewayConfiguration.Views.SensorDetail
 			};
 		}
 
-		private string oldAdress = "";
+		private string oldAddress = "";
 		private void SendButton_Click(object sender, RoutedEventArgs e)
 		{
 			//不为空才发脚本
-			if (string.IsNullOrEmpty(viewModel.SensorAdress))
+			if (string.IsNullOrEmpty(viewModel.SensorAddress))
 			{
 				MessageBoxHelper.Info(LangHelper.Lang("lang2024092511"));
 				return;
 			}
 
-			var newSensorAdress = viewModel.SensorAdress;
+			var newSensorAddress = viewModel.SensorAddress;
 
 			// No command is sent if the address did not change.
-			if (newSensorAdress == oldAdress)
+			if (newSensorAddress == oldAddress)
 			{
 				MessageBoxHelper.Info(LangHelper.Lang("lang2024070201"));
 				return;
@@ -61,9 +61,9 @@ namespace DaliGatewayConfiguration.Views.SensorDetail
 
 			//发送指令给网关
 			// Once the gateway has taken the new address, it is the one a later change starts from.
-			if (sendDeviceManage.DeviceAddressAllot(GlobalDataViewModel.Instance.ChannelValue, newSensorAdress, oldAdress, DeviceStaticType.Sensor,true))
+			if (sendDeviceManage.DeviceAddressAllot(GlobalDataViewModel.Instance.ChannelValue, newSensorAddress, oldAddress, DeviceStaticType.Sensor,true))
 			{
-				oldAdress = newSensorAdress;
+				oldAddress = newSensorAddress;
 			}
 		}
 
