@@ -397,13 +397,13 @@ namespace DaliGatewayConfiguration.Views
                     // Diagnosis DataContext binding stays on the same object.
                     diagnosis.viewModel.Total = viewModel.Total;
                     diagnosis.viewModel.FaultCount = viewModel.FaultCount;
-                    diagnosis.viewModel.TotalPercen = viewModel.TotalPercen;
+                    diagnosis.viewModel.TotalPercent = viewModel.TotalPercent;
                     diagnosis.viewModel.LampTotal = viewModel.LampTotal;
                     diagnosis.viewModel.LampFaultCount = viewModel.LampFaultCount;
-                    diagnosis.viewModel.LampPercen = viewModel.LampPercen;
+                    diagnosis.viewModel.LampPercent = viewModel.LampPercent;
                     diagnosis.viewModel.AmperiteTotal = viewModel.AmperiteTotal;
                     diagnosis.viewModel.AmperiteFaultCount = viewModel.AmperiteFaultCount;
-                    diagnosis.viewModel.AmperiteFaultPercen = viewModel.AmperiteFaultPercen;
+                    diagnosis.viewModel.AmperiteFaultPercent = viewModel.AmperiteFaultPercent;
                 }
                 else
                 {

@@ -95,13 +95,13 @@ namespace DaliGatewayConfiguration.Views
                 viewModels.Clear();
                 viewModel.Total = 0;
                 viewModel.FaultCount = 0;
-                viewModel.TotalPercen = 0;
+                viewModel.TotalPercent = 0;
                 viewModel.LampTotal = 0;
                 viewModel.LampFaultCount = 0;
-                viewModel.LampPercen = 0;
+                viewModel.LampPercent = 0;
                 viewModel.AmperiteTotal = 0;
                 viewModel.AmperiteFaultCount = 0;
-                viewModel.AmperiteFaultPercen = 0;
+                viewModel.AmperiteFaultPercent = 0;
                 #endregion
             });
 
@@ -186,13 +186,13 @@ namespace DaliGatewayConfiguration.Views
             }
             // Every listed device counts one lamp and one ballast, so Total is twice the device
             // count. Example: 4 devices with one fault of type 3 give FaultCount 2, Total 8,
-            // TotalPercen 25.
+            // TotalPercent 25.
             viewModel.LampTotal += 1;
-            viewModel.LampPercen = Percen(viewModel.LampFaultCount, viewModel.LampTotal);
+            viewModel.LampPercent = Percent(viewModel.LampFaultCount, viewModel.LampTotal);
             viewModel.AmperiteTotal += 1;
-            viewModel.AmperiteFaultPercen = Percen(viewModel.AmperiteFaultCount, viewModel.AmperiteTotal);
+            viewModel.AmperiteFaultPercent = Percent(viewModel.AmperiteFaultCount, viewModel.AmperiteTotal);
             viewModel.Total = viewModel.LampTotal + viewModel.AmperiteTotal;
-            viewModel.TotalPercen = Percen(viewModel.FaultCount, viewModel.Total);
+            viewModel.TotalPercent = Percent(viewModel.FaultCount, viewModel.Total);
             // The shared statistics object keeps running totals across all channels; only the
             // channel tag follows the latest reply.
             viewModel.Channel = chal;
@@ -212,13 +212,13 @@ namespace DaliGatewayConfiguration.Views
                 {
                     existingViewModel.Total = viewModel.Total;
                     existingViewModel.FaultCount = viewModel.FaultCount;
-                    existingViewModel.TotalPercen = viewModel.TotalPercen;
+                    existingViewModel.TotalPercent = viewModel.TotalPercent;
                     existingViewModel.LampTotal = viewModel.LampTotal;
                     existingViewModel.LampFaultCount = viewModel.LampFaultCount;
-                    existingViewModel.LampPercen = viewModel.LampPercen;
+                    existingViewModel.LampPercent = viewModel.LampPercent;
                     existingViewModel.AmperiteTotal = viewModel.AmperiteTotal;
                     existingViewModel.AmperiteFaultCount = viewModel.AmperiteFaultCount;
-                    existingViewModel.AmperiteFaultPercen = viewModel.AmperiteFaultPercen;
+                    existingViewModel.AmperiteFaultPercent = viewModel.AmperiteFaultPercent;
                 }
                 else
                 {
@@ -234,7 +234,7 @@ namespace DaliGatewayConfiguration.Views
         /// 计算百分数
         /// </summary>
         /// <returns></returns>
-        public float Percen(float sub, float den)
+        public float Percent(float sub, float den)
         {
             // Returns 0 instead of dividing by zero when nothing has been counted yet.
             if (den == 0)

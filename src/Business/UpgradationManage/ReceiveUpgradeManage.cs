@@ -80,7 +80,7 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
             string mainVersion = "";
             string mainMinor = "";
             // Defaults to "0" when the reply has no spaceenb key, which maps to enum value 0.
-            string ispace = "0";
+            string ampleSpace = "0";
             foreach (var item in dataFrame)
             {
                 if (SplitHelper.ParameterContains(item))
@@ -100,7 +100,7 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
                                 break;
 
                             case "spaceenb":
-                                ispace = splitKeyValue[1];
+                                ampleSpace = splitKeyValue[1];
                                 break;
                         }
                     }
@@ -113,7 +113,7 @@ namespace DaliGatewayConfiguration.Business.UpgradationManage
             upgradeModel.DeviceVersion = $"V{mainVersion}.{mainMinor}";
             // Any spaceenb value other than "0" counts as 1, so unexpected values are treated the
             // same as "1".
-            upgradeModel.IsAmpleSpace = (UpgradeSpaceEnum)(ispace == "0" ? 0 : 1);
+            upgradeModel.IsAmpleSpace = (UpgradeSpaceEnum)(ampleSpace == "0" ? 0 : 1);
         }
 
         /// <summary>

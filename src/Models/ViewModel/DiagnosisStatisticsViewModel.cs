@@ -47,23 +47,23 @@ namespace DaliGatewayConfiguration.Models.ViewModel
             }
         }
 
-        private float totalpercen;
+        private float totalPercent;
         /// <summary>
         /// The percentage is stored as given and never worked out from the total and the fault
         /// count here, so the caller keeps the two in step.
         /// </summary>
-        public float TotalPercen
+        public float TotalPercent
         {
             get
             {
-                return totalpercen;
+                return totalPercent;
             }
             set
             {
-                if (totalpercen != value)
+                if (totalPercent != value)
                 {
-                    totalpercen = value;
-                    OnPropertyChanged("TotalPercen");
+                    totalPercent = value;
+                    OnPropertyChanged("TotalPercent");
                 }
             }
         }
@@ -102,19 +102,19 @@ namespace DaliGatewayConfiguration.Models.ViewModel
             }
         }
 
-        private float lampPercen;
-        public float LampPercen
+        private float lampPercent;
+        public float LampPercent
         {
             get
             {
-                return lampPercen;
+                return lampPercent;
             }
             set
             {
-                if (lampPercen != value)
+                if (lampPercent != value)
                 {
-                    lampPercen = value;
-                    OnPropertyChanged("LampPercen");
+                    lampPercent = value;
+                    OnPropertyChanged("LampPercent");
                 }
             }
         }
@@ -153,19 +153,19 @@ namespace DaliGatewayConfiguration.Models.ViewModel
             }
         }
 
-        private float amperiteFaultPercen;
-        public float AmperiteFaultPercen
+        private float amperiteFaultPercent;
+        public float AmperiteFaultPercent
         {
             get
             {
-                return amperiteFaultPercen;
+                return amperiteFaultPercent;
             }
             set
             {
-                if (amperiteFaultPercen != value)
+                if (amperiteFaultPercent != value)
                 {
-                    amperiteFaultPercen = value;
-                    OnPropertyChanged("AmperiteFaultPercen");
+                    amperiteFaultPercent = value;
+                    OnPropertyChanged("AmperiteFaultPercent");
                 }
             }
         }

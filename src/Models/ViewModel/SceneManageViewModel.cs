@@ -110,10 +110,10 @@ namespace DaliGatewayConfiguration.Models.ViewModel
                 // Numeric text is rounded to the nearest 100 with halves rounded up, e.g. 2750
                 // becomes 2800 and 2749 becomes 2700; other text is kept unchanged.
                 _ColourTemperature = value;
-                if (int.TryParse(value, out int sec))
+                if (int.TryParse(value, out int colourTemperature))
                 {
-                    int netsec = (int)(Math.Round(Convert.ToDouble(sec) / 100, MidpointRounding.AwayFromZero)) * 100;
-                    _ColourTemperature = netsec.ToString();
+                    int roundedColourTemperature = (int)(Math.Round(Convert.ToDouble(colourTemperature) / 100, MidpointRounding.AwayFromZero)) * 100;
+                    _ColourTemperature = roundedColourTemperature.ToString();
                 }
                 OnPropertyChanged("ColourTemperature");
             }
