@@ -557,11 +557,9 @@ namespace DaliGatewayConfiguration.KnxComm
                     // more characters. Each byte becomes two hex characters, so an odd length
                     // would split a byte across two pieces.
                     var len = dataLen - cdBytes.Length - 2 - 1;
+                    if (len % 2 != 0)// 0x0A为奇数则EDCD结果错误
                     {
-                        if (len % 2 != 0)// 0x0A为奇数则EDCD结果错误
-                        {
-                            len--;
-                        }
+                        len--;
                     }
                     // The stop request is checked once per block. A block already being sent runs
                     // to the end of its pieces and polling.
